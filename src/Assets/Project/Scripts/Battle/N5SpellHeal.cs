@@ -1,0 +1,45 @@
+using UnityEngine;
+using System.Collections;
+
+public class N5SpellHeal : N5Spell 
+{
+	public ParticleSystem		particleHeal;
+	private N5EnemyForce 		enemyForce;
+
+	void Awake()
+	{
+		enemyForce = GetComponent<N5EnemyForce>();
+	}
+	void OnDestroy()
+	{
+		LsEventListener.RemoveListener(this);
+	}
+	
+	IEnumerator READY_STATE()
+	{
+		SetNextState(State.ACTIVE);
+		NextState();
+
+		yield return null;
+	}
+	
+	IEnumerator ACTIVE_STATE()
+	{
+		onActive 			= true;
+		particleHeal.gameObject.SetActive(true);
+		particleHeal.Clear();
+		particleHeal.Play(true);
+		LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.SPELL_HEAL);
+		yield return new WaitForSeconds(2f);
+		LsEventListener.Broadcast("EVENT_RECOVER_HP");
+		SetNextState(State.END);
+		NextState();
+	}
+	
+	IEnumerator END_STATE()
+	{
+		Goto(State.DEACTIVE);
+		LsEventListener.Broadcast("EVENT_SPELL_END", N5Spell.Type.HEAL);
+		yield return null;
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class N5RampartShake : MonoBehaviour 
+{
+	void Start() 
+	{
+	}
+}

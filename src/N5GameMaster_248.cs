@@ -506,6 +506,21 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				return false;
 			}
 		}
+
+		[System.Diagnostics.DebuggerHidden]
+		void IEnumerator.Reset()
+		{
+			throw new NotSupportedException();
+		}
+
+		object IEnumerator.Current
+		{
+			[System.Diagnostics.DebuggerHidden]
+			get
+			{
+				return current;
+			}
+		}
 	}
 
 	public void ON_CLICK_SETTING_BACKUP_WARN_OK()

@@ -197,4 +197,16 @@ public class N5UIListItemCannonball : MonoBehaviour
 
         textPower.text = N5Config.Static.arrayCannonBallDamageFromLevel[level].ToString();
     }
+
+    // set by the knight manager (ON_CLICK_BUTTON_CANNON); nothing here calls it yet
+    public System.Action CallbackDisplay;
+
+    // shows the cannon of a slot with its first ball
+    public void Setup(int cannonSlot)
+    {
+        N5Inven.Cannon inCannon = N5Inven.Static.GetCannonFromSlot(cannonSlot);
+        List<N5Inven.CannonBall> balls = inCannon.GetBallList();
+        Initialize(inCannon, balls.Count > 0 ? balls[0] : null);
+        gameObject.SetActive(true);
+    }
 }

@@ -361,4 +361,18 @@ public class N5UIListItemKnight : MonoBehaviour
     // Special Ability Info
     public void ON_CLICK_KNIGHT_SPECIAL_DETAIL()
     {}
+
+    // fills the item for an owned knight (knight manage list)
+    public void Setup(int tableID)
+    {
+        foreach (Button button in new Button[] { buttonBuy, buttonDelete, buttonUpgrade, buttonAbility })
+            if (button)
+                button.onClick.RemoveAllListeners();
+
+        bool levelOK = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable(tableID);
+        bool isGoldCost = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable2(tableID);
+        long price = isGoldCost ? N5Data.Static.GetPriceGoldFromKnightTable(tableID) : N5Data.Static.GetPriceGemFromKnightTable(tableID);
+        Initialize(tableID, N5GameMaster.Static, false, levelOK, isGoldCost, price.ToString(), N5Data.Static.GetSellPriceGoldFromKnightTable(tableID).ToString());
+        SetHave(N5Inven.Static.GetUnitList().FindAll(unit => unit.tableID == tableID).Count, N5Inven.Static.GetUnitListReserve().FindAll(unit => unit.tableID == tableID).Count);
+    }
 }

@@ -13,7 +13,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 {
   //==================================================
   IEnumerator CoroutineStageClear() {
-    while(playerScript.GetState() != N5UnitPlayer.ko.IDLE || playerScript.IsThereAddUnitInField()) {
+    while(playerScript.GetState() != N5UnitPlayer.State.IDLE || playerScript.IsThereAddUnitInField()) {
       yield return null;
     }
     LsEventListener.Broadcast("EVENT_STOP_SOUND_BGM", SOUND_BGM.BGM_1);
@@ -179,70 +179,17 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
     yield return new WaitForSeconds(0.5f);
     LsEventListener.Broadcast("EVENT_PLAY_SOUND_BGM", SOUND_BGM.BGM_1);
-    enemyForce.SetNextState(N5EnemyForce.bu.SPAWN);
-    playerScript.SetNextState(N5UnitPlayer.ko.IDLE);
+    enemyForce.SetNextState(N5EnemyForce.Type.SPAWN);
+    playerScript.SetNextState(N5UnitPlayer.State.IDLE);
     SetNextState(cu.ON_GAME);
     NextState();
   }
 
 
-  IEnumerator CoroutineGameOver() {
-    if(gameMode == GameMode.WORLD) {
-      N5Inven.Static.waveRecent = currentWave;
-    }
-    N5Application.Static.SaveGameRecent();
-
-    StopCoroutine("CoroutineCheckAlert");
-    StopCoroutine("CoroutineCheckSkillButton");
-    StopCoroutine("CoroutineKnaightManageButton");
-
-    orbitCamera.enabled = false;
-
-    objectSmokeRoot.SetActive(true);
-    tipShoot.SetActive(false);
-
-    imageGameOver.gameObject.SetActive(true);
-
-    LsEventListener.Broadcast("EVENT_STOP_SOUND_BGM", SOUND_BGM.BGM_1);
-
-    Hashtable args;
-    args = LsUtiliTween.AddHash_scale(null, imageGameOver.transform.localScale * 0.1f);
-    args = LsUtiliTween.AddHash_time(args, 0.5f);
-    args = LsUtiliTween.AddHash_easetype(args, iTween.EaseType.easeOutElastic);
-    iTween.ScaleFrom(imageGameOver.gameObject, args);
-
-
-
-    foreach(ParticleEmitter e in objectSmokeRoot.GetComponentsInChildren<ParticleEmitter>()) {
-      e.ClearParticles();
-      e.Emit();
-    }
-    LsEventListener.Broadcast("EVENT_UI_PRINCESS_ENDING");
-    iTween.ShakeRotation(Camera.main.gameObject, Vector3.one * 0.05f, 100f);
-    yield return new WaitForSeconds(3.5f);
-    LsEventListener.Broadcast("EVENT_UI_ENDING_EVENT_ENDED");
-
-    LsUtiliTween.RemoveTweenRecursive(Camera.main.gameObject);
-    orbitCamera.enabled = true;
-
-    if(gameMode != GameMode.CHALLENGE) {
-      ProcessGameResult();
-    }
-    else {
-      ProcessGameResultChallenge();
-    }
-
-    imageGameOver.gameObject.SetActive(false);
-    LsEventListener.Broadcast("EVENT_UI_PRINCESS_ANIMATION", "idle");
-
-    SetNextState(cu.GOTO_IDLE);
-    NextState();
-  }
-
   //==================================================
 
   IEnumerator CoroutineStageStart() {
-    while(playerScript.GetState() != N5UnitPlayer.ko.IDLE || playerScript.IsThereAddUnitInField()) {
+    while(playerScript.GetState() != N5UnitPlayer.State.IDLE || playerScript.IsThereAddUnitInField()) {
       yield return null;
     }
     StopCoroutine("CoroutineCheckSkillButton");
@@ -256,8 +203,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
     yield return new WaitForSeconds(0.5f);
 
-    enemyForce.SetNextState(N5EnemyForce.bu.SPAWN);
-    playerScript.SetNextState(N5UnitPlayer.ko.IDLE);
+    enemyForce.SetNextState(N5EnemyForce.Type.SPAWN);
+    playerScript.SetNextState(N5UnitPlayer.State.IDLE);
     SetNextState(cu.ON_GAME);
     NextState();
   }
@@ -386,7 +333,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     gameStarted = true;
     StartCoroutine("CoroutineCheckSkillButton");
     StartCoroutine("CoroutineKnaightManageButton");
-    EVENT_PLAYER_STATE(N5UnitPlayer.ko.IDLE);
+    EVENT_PLAYER_STATE(N5UnitPlayer.State.IDLE);
 
     while(m_State == cu.ON_GAME) {
       if(testFxMode == false)

@@ -2,13 +2,12 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 using UnityEngine.Analytics;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.Advertisements;
 
 
-public partial class N5GameMaster : LsState<N5GameMaster.State>
+public partial class N5GameMaster : LsState<N5GameMaster.cu>
 {
 	// --- Event Function start
 	void EVENT_ADD_EXP( int inAddExp, Vector3 inFromPosition )
@@ -214,7 +213,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 	public void StartGame()
 	{
 		StopAllCoroutines();
-		SetNextState(State.PREFARE);
+		SetNextState(cu.PREFARE);
 		NextState();
 	}
 
@@ -240,7 +239,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		
 		if(spellManager.OnSpell())
 			return;
-		if(m_State != State.ON_GAME)
+		if(m_State != cu.ON_GAME)
 			return;
 		
 		if(Input.touchCount == 1)
@@ -344,27 +343,6 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		movePositionPrev = movePosition;
 	}
 
-	IEnumerator CoroutineChangeTile()
-	{
-		float accumTimer = 0.0f;
-		while(true)
-		{
-			float duration = 0.75f;
-			float playRate =  accumTimer / duration;
-			
-			foreach(SpriteRenderer r in arraySpriteRendererGround)
-			{
-				r.sprite = arraySpriteTile[currentTileSet];
-			}
-			
-			accumTimer += Time.deltaTime;
-			if(accumTimer >= duration)
-				break;
-			
-			yield return null;
-		}
-	}
-
 
 	#region state
 
@@ -375,7 +353,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		enemyForce.PrepareEnemy(currentWave);
 		backgourndManager.Prepare();
 		yield return new WaitForSeconds(0.5f);
-		SetNextState(State.PLAY);
+		SetNextState(cu.GOTO_IDLE);
 		LsStateMachine.NextState();
 	}
 
@@ -442,7 +420,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		SetGameSpeed(-1.0f);
 		// while 종료 후
 
-		SetNextState(State.COUNT);
+		SetNextState(cu.ON_GAME);
 		NextState();
 	}
 
@@ -525,7 +503,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		SetGameSpeed(-1.0f);
 		// while 종료 후
 
-		SetNextState(State.END);
+		SetNextState(cu.END);
 		NextState();
 	}
 	
@@ -556,7 +534,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		// while 종료 후
 
 
-		SetNextState(State.COUNT);
+		SetNextState(cu.GOTO_IDLE);
 		NextState();
 	}
 	#endregion // gamestate
@@ -866,22 +844,6 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		}
 	}
 	
-	IEnumerator CoruotineEffectAddGem(int inAmount)
-	{
-		float accumTimer = 0.0f;
-		float duration = 1.2f;
-		// 실행 코드 종료
-		int num = inAmount >= 100 ? 12 : 1;
-		int inc = (int)(inAmount / num);
-		
-		for(int i=0; i<num; i++)
-		{
-			AddDigitEffectNormal(textGem.transform, inc, "+");
-			StartCoroutine(CoroutineAddGemEffect());
-			yield return new WaitForSeconds(duration / num);
-		}
-	}
-
 	IEnumerator CoroutineEffectAddGold(int inAmount)
 	{
 		float accumTimer = 0.0f;
@@ -971,81 +933,6 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		particleGold.Play(true);
 		
 		yield return null;		
-	}
-
-	IEnumerator CoroutineLevelupUnlockKnight(int levelCurrent)
-	{
-
-		int num = N5Data.Static.GetKnightCountFromCount(N5Inven.Static.princessLevel);
-		
-		if(num >= N5Data.Static.numMunmun)
-		{
-			LsUtiliTween.RemoveTweenRecursive(rootAlertLeft);
-			LsUtiliTween.RemoveTweenRecursive(rootAlertRight);
-			rootAlertLeft.transform.localScale = Vector3.zero;
-			rootAlertRight.transform.localScale = Vector3.zero;
-			rootAlertLeft.SetActive(false);
-			rootAlertRight.SetActive(false);
-			
-			ON_CLICK_KNIGHT_GET_CHEER();
-		}
-		else
-		{
-			textKnightNew.text = "";
-			switch(num)
-			{
-			case 1:
-				textKnightNew.text = N5Data.Static.GetString(10030);
-				break;
-			case 2:
-				textKnightNew.text = N5Data.Static.GetString(10031);
-				break;
-			case 3:
-				textKnightNew.text = N5Data.Static.GetString(10032);
-				break;
-			case 4:
-				textKnightNew.text = N5Data.Static.GetString(10033);
-				break;
-			case 5:
-				textKnightNew.text = N5Data.Static.GetString(10034);
-				break;
-			case 6:
-				textKnightNew.text = N5Data.Static.GetString(10035);
-				break;
-			default:
-				textKnightNew.text = N5Data.Static.GetString(10036);
-				break;
-			}
-
-			TweenAlpha tween = TweenAlpha.Begin( textKnightNew.gameObject, 0.5f, 1);
-			tween.from = 0;
-			
-			TweenScale scaleIn = TweenScale.Begin( textKnightNew.gameObject, 0.1f, 2 * Vector3.one);
-			scaleIn.delay = 0.5f;
-			scaleIn.from = new Vector3(3.35f, 3.35f, 3.35f);
-
-			TweenScale scaleOut = TweenScale.Begin( textKnightNew.gameObject, 0.1f, Vector3.one);
-			scaleOut.delay = 0.5f + scaleIn.duration;
-			scaleOut.from = 2 * Vector3.one;
-
-			TweenAlpha tween2 = TweenAlpha.Begin( textKnightNew.gameObject, 0.5f, 0);
-			tween2.delay = 1 + scaleIn.duration + scaleOut.duration;
-			tween2.from = 1;
-			
-			// 데이터 갱신 : 레벨업 즉시 갱신하자. 지연 갱신은 엉망이 된디.
-			N5Inven.Static.princessLevel = N5Inven.Static.princessLevelReal;
-			EVENT_REFRESH_UI();
-			
-			
-			mobForceRate = 1.0f;
-			FlushMobForceRate();
-			moneyBombTimer = 0.0f;
-			
-			StopCoroutine("CoroutineLevelup");
-			StartCoroutine("CoroutineLevelup");
-			yield break;
-			
-		}
 	}
 
 	IEnumerator CoroutineLevelup()

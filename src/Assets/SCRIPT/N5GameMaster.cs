@@ -3,13 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.Video;
 using UnityEngine.UI;
 using UnityEngine.Advertisements;
-using UnityEngine.Playables;
-using Boomlagoon.JSON;
 
-public partial class N5GameMaster : LsState<N5GameMaster.STATE>
+public partial class N5GameMaster : LsState<N5GameMaster.cu>
 {
 	IEnumerator CoroutineGCProcess()
 	{
@@ -135,19 +132,6 @@ public partial class N5GameMaster : LsState<N5GameMaster.STATE>
 
 		if(tipKnightUpgrade.activeSelf && dicListItemKnight.ContainsKey(knightID))
 			StartCoroutine("CoroutineTipKnightUpgrade", knightID);
-	}
-
-	IEnumerator CoroutineTipKnightUpgrade(int knightID)
-	{
-		tipKnightUpgrade.SetActive(false);
-		tipKnightUpgrade1.SetActive(true);
-
-		while(knightObject.activeSelf && !Input.anyKey)
-		{
-			tipKnightUpgrade1.transform.position = dicListItemKnight[knightID].transform.position;
-			yield return null;
-		}
-		tipKnightUpgrade1.SetActive(false);
 	}
 
 	IEnumerator CoroutineProcessGetSpecialKnight(int knightId)

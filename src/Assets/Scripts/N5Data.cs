@@ -952,4 +952,9 @@ public class N5Data: MonoBehaviour
         return (data != null);
     }
 
+    public int GetSortLevelKnight(int inID)
+    {
+        return GetDisplayLevelKnight(inID);
+    }
+
 }

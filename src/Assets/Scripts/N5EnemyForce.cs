@@ -515,7 +515,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 			}
 
 			// 스턴 상태라면
-			if (unitScript.GetState () == N5UnitBlock.ii.STUN)
+			if (unitScript.GetState () == N5UnitBlock.State.STUN)
 			{
 				return false;
 			}
@@ -928,7 +928,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 
 		yield return new WaitForSeconds (0.2f);
 
-		unitBlock.SetNextState (N5UnitBlock.ii.CRASH_WALL);
+		unitBlock.SetNextState (N5UnitBlock.State.CRASH_WALL);
 
 		yield return new WaitForSeconds (0.8f);
 
@@ -945,7 +945,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 
 		while (true) 
 		{
-			bool hideVar = (N5GameMaster.Static.playerScript.GetState () >= N5UnitPlayer.ko.CHARGE_FIRE) || ((m_State != N5EnemyForce.Type.ATTACK) && (m_State != N5EnemyForce.Type.B_ATTACK));
+			bool hideVar = (N5GameMaster.Static.playerScript.GetState () >= N5UnitPlayer.State.CHARGE_FIRE) || ((m_State != N5EnemyForce.Type.ATTACK) && (m_State != N5EnemyForce.Type.B_ATTACK));
 			if( hideVar && (N5GameMaster.gameMode == GameMode.CLASSIC) )
 			{
 				spawnTimeAccum = 0.0f;
@@ -1122,9 +1122,9 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 				if (unitScript)
 				{
 					// 스턴상태이면, 일단 풀어둔다
-					if (unitScript.GetState () == N5UnitBlock.ii.STUN) 
+					if (unitScript.GetState () == N5UnitBlock.State.STUN) 
 					{
-						unitScript.SetNextState(N5UnitBlock.ii.ALIVE);
+						unitScript.SetNextState(N5UnitBlock.State.ALIVE);
 					}
 				}
 			}
@@ -1160,7 +1160,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 			}
 
 			bool isThereAnyMonster = IsThereAnyMonster();
-			if( (isThereAnyMonster == false) && (N5GameMaster.Static.playerScript.GetState() == N5UnitPlayer.ko.IDLE ) )
+			if( (isThereAnyMonster == false) && (N5GameMaster.Static.playerScript.GetState() == N5UnitPlayer.State.IDLE ) )
 			{
 				SetNextState(Type.SPAWN);
 
@@ -1512,7 +1512,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 				break;
 			}
 
-			bool allClear = IsBossBattleEnd () && (N5GameMaster.Static.playerScript.GetState() == N5UnitPlayer.ko.IDLE );
+			bool allClear = IsBossBattleEnd () && (N5GameMaster.Static.playerScript.GetState() == N5UnitPlayer.State.IDLE );
 			if (allClear) 
 			{				
 				if( currentSummonTurn > 0 )
@@ -1559,4 +1559,27 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 		NextState ();
 	}
 	#endregion
+
+	// readies the field for a wave
+	public void PrepareEnemy(int inWave)
+	{
+		Reset();
+		wavelCurrent = inWave;
+		levelCurrent = startLevelForWave = N5Data.Static.GetStartStageFromWave(inWave);
+	}
+
+	// takes one enemy off the field
+	public void RemoveEnemy()
+	{
+		foreach (N5UnitBlock unitScript in arrayEnemy)
+		{
+			if (unitScript)
+			{
+				EraseTileBuffer(unitScript);
+				arrayEnemy[unitScript.tileX, unitScript.tileZ] = null;
+				LsObjectPool.Static.Return(unitScript.gameObject);
+				return;
+			}
+		}
+	}
 }

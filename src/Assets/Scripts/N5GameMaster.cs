@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public partial class N5GameMaster : LsState<N5GameMaster.State>
+public partial class N5GameMaster : LsState<N5GameMaster.cu>
 {
     private IEnumerator CoroutineSpellButtonEnableProcess()
     {
@@ -344,17 +344,6 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
         uriObj.Call("startActivity", chooser);
 
         yield return null;
-    }
-
-    private IEnumerator CoroutineCapture(string savePath)
-    {
-        yield return new WaitForEndOfFrame();
-
-        Texture2D screenTex = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, true);
-        screenTex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0, true);
-        screenTex.Apply();
-        byte[] bytes = screenTex.EncodeToPNG();
-        System.IO.File.WriteAllBytes(savePath, bytes);
     }
 
     private IEnumerator CoroutineGotoMainMenu()

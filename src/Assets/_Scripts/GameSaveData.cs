@@ -771,4 +771,6 @@ public class GameSaveData
 		return result;
 	}
 
+	// time the last ad was shown
+	public DateTime _adDisplayTime { get { return lastAdDisplay; } }
 }

@@ -58,7 +58,7 @@ public partial class N5GameMaster {
 
                 bool levelOK = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable( id );
                 bool isGoldCost = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable2( id );
-                string pricetype = N5Data.Static.GetPriceTypeGoldFromKnightTable( id );
+                int pricetype = N5Data.Static.GetPriceTypeGoldFromKnightTable( id );
                 long price = ( isGoldCost ) ? N5Data.Static.GetPriceGoldFromKnightTable( id ) : N5Data.Static.GetPriceGemFromKnightTable( id );
                 string strPrice = null;
                 SetDigitWithScaling ( price, out strPrice );
@@ -114,7 +114,7 @@ public partial class N5GameMaster {
                 bool isNew = listNewKnightId.Contains( id );
                 bool levelOK = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable( id );
                 bool isGoldCost = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable2( id );
-                string pricetype = N5Data.Static.GetPriceTypeGoldFromKnightTable( id );
+                int pricetype = N5Data.Static.GetPriceTypeGoldFromKnightTable( id );
                 long price = ( isGoldCost ) ? N5Data.Static.GetPriceGoldFromKnightTable( id ) : N5Data.Static.GetPriceGemFromKnightTable( id );
                 string strPrice = null;
                 SetDigitWithScaling ( price, out strPrice );
@@ -175,7 +175,7 @@ public partial class N5GameMaster {
 
                 bool levelOK = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable( id );
                 bool isGoldCost = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable2( id );
-                string pricetype = N5Data.Static.GetPriceTypeGoldFromKnightTable( id );
+                int pricetype = N5Data.Static.GetPriceTypeGoldFromKnightTable( id );
                 long price = ( isGoldCost ) ? N5Data.Static.GetPriceGoldFromKnightTable( id ) : N5Data.Static.GetPriceGemFromKnightTable( id );
                 string strPrice = null;
                 SetDigitWithScaling ( price, out strPrice );
@@ -236,7 +236,7 @@ public partial class N5GameMaster {
 
                 bool levelOK = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable( id );
                 bool isGoldCost = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable2( id );
-                string pricetype = N5Data.Static.GetPriceTypeGoldFromKnightTable( id );
+                int pricetype = N5Data.Static.GetPriceTypeGoldFromKnightTable( id );
                 long price = ( isGoldCost ) ? N5Data.Static.GetPriceGoldFromKnightTable( id ) : N5Data.Static.GetPriceGemFromKnightTable( id );
                 string strPrice = null;
                 SetDigitWithScaling ( price, out strPrice );

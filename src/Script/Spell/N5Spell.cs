@@ -10,6 +10,9 @@ public class N5Spell : LsState<N5Spell.SpellState>
 		HEAL,
 		FIREBALL,
 		END,
+		Evasion,
+		DISARMAMENT,
+		THUNDER = METHO,
 	}
 
 	public enum SpellState

@@ -44,7 +44,7 @@ public class N5UnitEnemyLeader : N5UnitBlock
     //
     IEnumerator READY_STATE()
     {
-        while(m_State == ii.READY)
+        while(m_State == State.READY)
         {
             yield return null;
         }
@@ -53,7 +53,7 @@ public class N5UnitEnemyLeader : N5UnitBlock
 
     IEnumerator ALIVE_STATE()
     {
-        while(m_State == ii.ALIVE)
+        while(m_State == State.ALIVE)
         {
             yield return null;
         }
@@ -76,7 +76,7 @@ public class N5UnitEnemyLeader : N5UnitBlock
             fxControl.Stop();
         }
 
-        while(m_State == ii.DEAD)
+        while(m_State == State.DEAD)
         {
             yield return null;
         }

@@ -99,7 +99,7 @@ public class N5UnitKnightJail : N5UnitBlock
 
     IEnumerator READY_STATE()
     {
-        while(m_State == ii.READY)
+        while(m_State == State.READY)
         {
             yield return null;
         }
@@ -108,7 +108,7 @@ public class N5UnitKnightJail : N5UnitBlock
 
     IEnumerator ALIVE_STATE()
     {
-        while(m_State == ii.ALIVE)
+        while(m_State == State.ALIVE)
         {
             yield return null;
         }
@@ -136,7 +136,7 @@ public class N5UnitKnightJail : N5UnitBlock
             fxControl.Stop();
         }
 
-        while(m_State == ii.DEAD)
+        while(m_State == State.DEAD)
         {
             yield return null;
         }

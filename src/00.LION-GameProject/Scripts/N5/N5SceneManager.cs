@@ -267,4 +267,16 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
         onFading = false;
         yield break;
     }
+
+	// a fade is running
+	public bool isBusy
+	{
+		get { return onFading; }
+	}
+
+	// marks the wave game as the current scene (it is already loaded)
+	public void GoScenePatchWaveGame()
+	{
+		sceneCurrent = Scene.S2_PLAY;
+	}
 }

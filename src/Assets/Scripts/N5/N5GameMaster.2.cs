@@ -663,8 +663,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			{
 				state = -1;
 				LsEventListener.Broadcast("EVENT_PLAY_SOUND_BGM", SOUND_BGM.BGM_1);
-				n5GameMaster.enemyForce.SetNextState(N5EnemyForce.bu.SPAWN);
-				n5GameMaster.playerScript.SetNextState(N5UnitPlayer.ko.IDLE);
+				n5GameMaster.enemyForce.SetNextState(N5EnemyForce.Type.SPAWN);
+				n5GameMaster.playerScript.SetNextState(N5UnitPlayer.State.IDLE);
 				n5GameMaster.SetNextState(cu.ON_GAME);
 				n5GameMaster.NextState();
 				return false;
@@ -672,7 +672,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			}
 			if (num <= 1)
 			{
-				if (n5GameMaster.playerScript.GetState() != N5UnitPlayer.ko.IDLE || n5GameMaster.playerScript.IsThereAddUnitInField())
+				if (n5GameMaster.playerScript.GetState() != N5UnitPlayer.State.IDLE || n5GameMaster.playerScript.IsThereAddUnitInField())
 				{
 					current = null;
 					state = 1;
@@ -860,13 +860,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				break;
 			case 2:
 				state = -1;
-				n5GameMaster.enemyForce.SetNextState(N5EnemyForce.bu.SPAWN);
-				n5GameMaster.playerScript.SetNextState(N5UnitPlayer.ko.IDLE);
+				n5GameMaster.enemyForce.SetNextState(N5EnemyForce.Type.SPAWN);
+				n5GameMaster.playerScript.SetNextState(N5UnitPlayer.State.IDLE);
 				n5GameMaster.SetNextState(cu.ON_GAME);
 				n5GameMaster.NextState();
 				return false;
 			}
-			if (n5GameMaster.playerScript.GetState() != N5UnitPlayer.ko.IDLE || n5GameMaster.playerScript.IsThereAddUnitInField())
+			if (n5GameMaster.playerScript.GetState() != N5UnitPlayer.State.IDLE || n5GameMaster.playerScript.IsThereAddUnitInField())
 			{
 				current = null;
 				state = 1;

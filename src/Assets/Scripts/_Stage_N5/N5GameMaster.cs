@@ -2,14 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using UnityStandardAssets.ImageEffects;
-
 using UnityEngine.SocialPlatforms;
-using UnityEngine.SocialPlatforms.GameCenter;
-
-using GooglePlayGames;
-
-using Soomla.Store;
 
 public partial class N5GameMaster : LsState<N5GameMaster.cu>
 {
@@ -169,7 +162,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		StartCoroutine("CoroutineCheckSkillButton");
 		StartCoroutine("CoroutineKnaightManageButton");
 		
-		EVENT_PLAYER_STATE(N5UnitPlayer.ko.IDLE);
+		EVENT_PLAYER_STATE(N5UnitPlayer.State.IDLE);
 		while(m_State == cu.ON_GAME) {
 			if(testFxMode == false) {
 				UpdateTouch();
@@ -349,34 +342,4 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		}
 	}
 	//========================================
-	
-	#region Unlock Knight
-	IEnumerator CoroutineLevelupUnlockKnight(int levelCurrent)
-	{
-		List<int> listUnlockedKnights = N5Data.Static.GetUnlockKnightList(levelCurrent);
-		
-		rootLevelupUnlock.SetActive(false);
-		
-		yield return null;
-		
-		foreach(int knightIndex in listUnlockedKnights) {
-			rootLevelupUnlock.SetActive(false);
-			rootLevelupUnlock.transform.localScale = Vector3.one * 0.1f;
-			
-			yield return null;
-
-			rootLevelupUnlock.SetActive(true);
-			Sprite knightIcon = Resources.Load<Sprite>("Sprites/knight/" + N5Data.Static.GetIconFromKnightTable(knightIndex));
-			imageLevelupUnlockBlack.sprite = knightIcon;
-			imageLevelupUnlockKnight.sprite = knightIcon;
-
-			float fWait = Time.realtimeSinceStartup;
-			while(Time.realtimeSinceStartup - fWait < 1f) {
-				yield return null;
-			}
-		}
-		
-		yield return null;
-	}
-	#endregion
 }

@@ -59,14 +59,14 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			if (textGetSpecialDesc)
 			{
 				id = N5Data.Static.GetSkillDescFromKnightTable(knightId);
-				textGetSpecialDesc.text = N5Data.Static.GetString(id, N5Data.Static.GetSkillValue1(knightId), N5Data.Static.GetSkillValue2(knightId));
+				textGetSpecialDesc.text = N5Data.Static.GetString(id, N5Data.Static.GetSkillValue1(knightId, 0), N5Data.Static.GetSkillValue2(knightId, 0));
 			}
 			if (textGetSpecialDesc2)
 			{
 				if ( N5Data.Static.GetSkillType_2(knightId) > 0 )
 				{
 					id = N5Data.Static.GetSkillDescFromKnightTable2(knightId);
-					textGetSpecialDesc2.text = N5Data.Static.GetString(id, N5Data.Static.GetSkillValue1_2(knightId), N5Data.Static.GetSkillValue2_2(knightId));
+					textGetSpecialDesc2.text = N5Data.Static.GetString(id, N5Data.Static.GetSkillValue1_2(knightId, 0), N5Data.Static.GetSkillValue2_2(knightId, 0));
 					textGetSpecialDesc2.enabled = true;
 				}
 				else

@@ -11,6 +11,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 {
 	private sealed partial class gi : IEnumerator<object>, IEnumerator, IDisposable
 	{
+		private object avz;
 		object IEnumerator.Current
 		{
 			[DebuggerHidden]
@@ -18,6 +19,32 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			{
 				return this.avz;
 			}
+		}
+
+		[DebuggerHidden]
+		void IDisposable.Dispose()
+		{
+		}
+
+		// the body was not emitted: it ends at once
+		bool IEnumerator.MoveNext()
+		{
+			return false;
+		}
+
+		object IEnumerator<object>.Current
+		{
+			[DebuggerHidden]
+			get
+			{
+				return this.avz;
+			}
+		}
+
+		[DebuggerHidden]
+		void IEnumerator.Reset()
+		{
+			throw new NotSupportedException();
 		}
 	}
 
@@ -982,6 +1009,61 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			case 0:
 			case 1:
 				return;
+			}
+		}
+
+		// finally helpers of its four loops (axv: string lists, axw: the int list)
+		private void axx()
+		{
+			this.axl = -1;
+			this.axv.Dispose();
+		}
+
+		private void axy()
+		{
+			this.axl = -1;
+			this.axw.Dispose();
+		}
+
+		private void axz()
+		{
+			this.axl = -1;
+			this.axv.Dispose();
+		}
+
+		private void aya()
+		{
+			this.axl = -1;
+			this.axv.Dispose();
+		}
+
+		// the body was not emitted: it ends at once
+		bool IEnumerator.MoveNext()
+		{
+			return false;
+		}
+
+		object IEnumerator<object>.Current
+		{
+			[DebuggerHidden]
+			get
+			{
+				return this.axm;
+			}
+		}
+
+		[DebuggerHidden]
+		void IEnumerator.Reset()
+		{
+			throw new NotSupportedException();
+		}
+
+		object IEnumerator.Current
+		{
+			[DebuggerHidden]
+			get
+			{
+				return this.axm;
 			}
 		}
 	}

@@ -43,7 +43,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         if (!N5Application.Static.CanUseSpear())
             return false;
 
-        if (playerScript.GetState() != N5UnitPlayer.ko.IDLE)
+        if (playerScript.GetState() != N5UnitPlayer.State.IDLE)
             return false;
 
         if (!spellManager.CanSpell(N5Spell.Type.SPEAR_TRAP))
@@ -86,7 +86,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
      */
     bool CanManageKnight()
     {
-        if (playerScript.GetState() != N5UnitPlayer.ko.IDLE)
+        if (playerScript.GetState() != N5UnitPlayer.State.IDLE)
             return false;
 
         if (gameMode == GameMode.CHALLENGE)
@@ -157,7 +157,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
                     ON_CLICK_KNIGHT_CONFIRM();
             }
 
-            TweenEnableButton(buttonKnightManage, enable);
+            TweenEnableButton(buttonKnightManage.gameObject, enable);
         }
     }
 
@@ -172,14 +172,6 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
             ts.duration = 0.2f;
             if (!inEnable) inTarget.transform.localScale = Vector3.one;
             ts.ResetToBeginning();
-        }
-    }
-
-    IEnumerator CoroutineFireballMark()
-    {
-        while (true)
-        {
-            yield return null;
         }
     }
 

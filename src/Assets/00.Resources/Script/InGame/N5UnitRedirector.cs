@@ -66,7 +66,7 @@ public class N5UnitRedirector : N5UnitBlock
 
 	private IEnumerator READY_STATE()
 	{
-		while(m_State == ii.READY)
+		while(m_State == State.READY)
 			yield return null;
 		
 		NextState();
@@ -74,7 +74,7 @@ public class N5UnitRedirector : N5UnitBlock
 	
 	private IEnumerator ALIVE_STATE()
 	{
-		while(m_State == ii.ALIVE)
+		while(m_State == State.ALIVE)
 			yield return null;
 		
 		NextState();

@@ -33,7 +33,7 @@ public class N5SpellFireball : N5Spell
 
 	IEnumerator READY_STATE()
 	{
-		SetNextState(State.ACTIVE);
+		SetNextState(SpellState.ACTIVE);
 		NextState();
 
 		yield return null;
@@ -44,13 +44,13 @@ public class N5SpellFireball : N5Spell
 		yield return null;
 
 
-		SetNextState(State.END);
+		SetNextState(SpellState.END);
 		NextState();
 	}
 
 	IEnumerator END_STATE()
 	{
-		Goto(State.DEACTIVE);
+		Goto(SpellState.DEACTIVE);
 
 		yield return null;
 	}

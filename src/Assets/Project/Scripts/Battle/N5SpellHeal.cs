@@ -17,7 +17,7 @@ public class N5SpellHeal : N5Spell
 	
 	IEnumerator READY_STATE()
 	{
-		SetNextState(State.ACTIVE);
+		SetNextState(SpellState.ACTIVE);
 		NextState();
 
 		yield return null;
@@ -32,13 +32,13 @@ public class N5SpellHeal : N5Spell
 		LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.SPELL_HEAL);
 		yield return new WaitForSeconds(2f);
 		LsEventListener.Broadcast("EVENT_RECOVER_HP");
-		SetNextState(State.END);
+		SetNextState(SpellState.END);
 		NextState();
 	}
 	
 	IEnumerator END_STATE()
 	{
-		Goto(State.DEACTIVE);
+		Goto(SpellState.DEACTIVE);
 		LsEventListener.Broadcast("EVENT_SPELL_END", N5Spell.Type.HEAL);
 		yield return null;
 	}

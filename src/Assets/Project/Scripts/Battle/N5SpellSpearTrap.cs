@@ -38,7 +38,7 @@ public class N5SpellSpearTrap : N5Spell
 	
 	IEnumerator READY_STATE()
 	{
-		SetNextState(State.ACTIVE);
+		SetNextState(SpellState.ACTIVE);
 		NextState();
 
 		yield return null;
@@ -77,13 +77,13 @@ public class N5SpellSpearTrap : N5Spell
 
 		Camera.main.cullingMask |= 1 << LayerMask.NameToLayer("level");
 
-		SetNextState(State.END);
+		SetNextState(SpellState.END);
 		NextState();
 	}
 
 	IEnumerator END_STATE()
 	{
-		Goto(State.DEACTIVE);
+		Goto(SpellState.DEACTIVE);
 		yield return null;
 	}
 }

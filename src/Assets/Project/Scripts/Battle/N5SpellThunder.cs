@@ -17,7 +17,7 @@ public class N5SpellThunder : N5Spell
 
 	IEnumerator READY_STATE()
 	{
-		Goto(State.ACTIVE);
+		Goto(SpellState.ACTIVE);
 		yield return null;
 	}
 							
@@ -73,11 +73,11 @@ public class N5SpellThunder : N5Spell
 		
 		float					playTime			= 0;
 		
-		while(m_State == N5Spell.State.ACTIVE)
+		while(m_State == N5Spell.SpellState.ACTIVE)
 		{
 			if(playTime > duration)
 			{
-				SetNextState(State.END);
+				SetNextState(SpellState.END);
 				break;
 			}
 			playTime 			+= Time.deltaTime;
@@ -91,7 +91,7 @@ public class N5SpellThunder : N5Spell
 
 	IEnumerator END_STATE()
 	{
-		Goto(State.DEACTIVE);
+		Goto(SpellState.DEACTIVE);
 		yield return null;
 	}
 }

@@ -7,7 +7,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
 {
     public enum State
     {
-        READY, IDLE, AIM, AIM_LOCK, ATTACK, RETREAT, WAIT, BREAK, STAGE_END, END
+        READY, IDLE, AIM, AIM_LOCK, CHARGE_FIRE, ATTACK, RETREAT, WAIT, BREAK, STAGE_END, END
     }
 
     private const float constDefaultDragOffsetScreen = 0.15f;

@@ -21,6 +21,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.State>{
         THUNDER     ,
         SPEAR_TRAP  ,
         FIREBALL    ,
+        MONSTER     ,
         END
     }
 	public enum ShieldDirection
@@ -34,8 +35,11 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.State>{
     public enum Type
     {
         NORMAL = 0,
+        MOB = NORMAL,           // 일반 몹
+        GOBLIN_NORMAL = NORMAL, // GOBLIN_NORMAL..ORC_RED: the fighting mobs
         LEADER,         // 우두머리
         BOSS,
+        ORC_RED = BOSS,
         JAIL,
         REDIRECTOR,
         GOLD,
@@ -232,17 +236,17 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.State>{
 					}
                 }
 
-                if (unitBase.HaveSkill(N5UnitMyBase.SkillType.CLONE) && unitBase.GetState() == N5UnitMyBase.State.FIRE)
+                if (unitBase.HaveSkill(N5UnitMyBase.SkillType.CLONE) && unitBase.GetState() == N5UnitMyBase.STATE.FIRE)
                 {
                     LsEventListener.Broadcast("EVENT_CLONE_KNIGHT", unitBase);
                 }
 
-                if (unitBase.HaveSkill(N5UnitMyBase.SkillType.JUMP_OVER) && unitBase.GetState() == N5UnitMyBase.State.FIRE)
+                if (unitBase.HaveSkill(N5UnitMyBase.SkillType.JUMP_OVER) && unitBase.GetState() == N5UnitMyBase.STATE.FIRE)
                 {
                     unitBase.TryJumpOver(this);
                 }
 
-                if (typeMob != Type.BOSS && unitBase.HaveSkill(N5UnitMyBase.SkillType.STUN) && unitBase.GetState() == N5UnitMyBase.State.FIRE)
+                if (typeMob != Type.BOSS && unitBase.HaveSkill(N5UnitMyBase.SkillType.STUN) && unitBase.GetState() == N5UnitMyBase.STATE.FIRE)
                 {
                     int ratio = unitBase.GetSkillValue_1(N5UnitMyBase.SkillType.STUN);
                     if(Random.Range(0, int.MaxValue) % 100 < ratio) {
@@ -250,7 +254,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.State>{
                     }
                 }
 
-                if (unitBase.HaveSkill(N5UnitMyBase.SkillType.TRANSFER) && unitBase.GetState() == N5UnitMyBase.State.FIRE)
+                if (unitBase.HaveSkill(N5UnitMyBase.SkillType.TRANSFER) && unitBase.GetState() == N5UnitMyBase.STATE.FIRE)
                 {
                     int ratio = unitBase.GetSkillValue_1(N5UnitMyBase.SkillType.TRANSFER);
                     if (Random.Range(0, int.MaxValue) % 100 < ratio)
@@ -260,7 +264,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.State>{
                     }
                 }
 
-                if (unitBase.HaveSkill(N5UnitMyBase.SkillType.BUFF_FORTRESS) && unitBase.GetState() == N5UnitMyBase.State.FIRE)
+                if (unitBase.HaveSkill(N5UnitMyBase.SkillType.BUFF_FORTRESS) && unitBase.GetState() == N5UnitMyBase.STATE.FIRE)
                 {
                     int nCriticalRatio          = Mathf.RoundToInt(unitBase.buffCriticalChance * 100);
                     int nPercentCritical        = Random.Range(N5Config.Static.criticalDamagePercentMin, N5Config.Static.criticalDamagePercentMax);
@@ -417,7 +421,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.State>{
         yield return new WaitForSeconds(constDemageSkipTime);
         while (true)
         {
-            if (unitBase.GetState() != N5UnitMyBase.State.FIRE)
+            if (unitBase.GetState() != N5UnitMyBase.STATE.FIRE)
                 break;
             ncheckTileX  += Off_X;
             ncheckTileZ  += Off_Y;

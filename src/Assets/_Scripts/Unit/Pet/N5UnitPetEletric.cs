@@ -20,14 +20,14 @@ public class N5UnitPetEletric : N5UnitPetBase
         LsEventListener.RemoveListener(this);
     }
 
-    void EVENT_PLAYER_STATE(N5UnitPlayer.ko inState)
+    void EVENT_PLAYER_STATE(N5UnitPlayer.State inState)
     {
-        if (inState == N5UnitPlayer.ko.ATTACK)
+        if (inState == N5UnitPlayer.State.ATTACK)
         {
             SetNextState(State.SEARCH);
         }
 
-        if( inState == N5UnitPlayer.ko.STAGE_END)
+        if( inState == N5UnitPlayer.State.STAGE_END)
         {
             SetNextState(State.IDLE);
         }

@@ -512,4 +512,16 @@ public class N5Inven : MonoBehaviour
 	void OnDestroy() 
 	{      
 	}
+
+	// level the exp has reached (princessLevel may lag behind during the level-up show)
+	public int princessLevelReal
+	{
+		get
+		{
+			int level = 1;
+			while (princessExp >= N5Data.Static.GetExpFromLevelTable(level) && N5Data.Static.GetExpFromLevelTable(level + 1) >= 0)
+				level++;
+			return level;
+		}
+	}
 }

@@ -236,4 +236,17 @@ public class N5Config : MonoBehaviour
         Debug.LogWarning(currentStageLevel + " - " + damage);
         return damage;
     }
+
+    public int waveLineCount = 10;
+    public int storeGemFirstStoreLevel = 5; // level-up that brings the gem reward
+    public int freereward_watchAdCount = 3;
+    public int packageReward_incAmountOfGem = 1;
+    public long packageReward_percentageOfGold = 1;
+    public string unityAdsRewardPlachmentId = "rewardedVideo";
+
+    // knight manage list: time runs at 0 there, so real seconds
+    public WaitForSecondsRealtime waitForSecondsEarlyManageKnight = new WaitForSecondsRealtime(0.025f);
+    public WaitForSecondsRealtime waitForSecondsBeforeCannonDisplay = new WaitForSecondsRealtime(0.1f);
+    public WaitForSecondsRealtime waitForSecondsBeforeCannonDisplay2 = new WaitForSecondsRealtime(0.1f);
+    public WaitForSecondsRealtime waitForSecondsManageCannon = new WaitForSecondsRealtime(0.025f);
 }

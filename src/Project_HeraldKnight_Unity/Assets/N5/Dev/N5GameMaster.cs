@@ -7,16 +7,12 @@ using UnityEngine.UI;
 
 using UnityEngine.SceneManagement;
 
-using UnityEngine.Purchasing;
-
 using UnityEngine.Experimental.Networking;
 
 using UnityEngine.Advertisements;
 
-using NJ;
-
 // this stuff is JOB OF GAME MASTER
-public partial class N5GameMaster : LsState<N5GameMaster.CONTROLLER>
+public partial class N5GameMaster : LsState<N5GameMaster.cu>
 {
     //============================================================
     #region GAME FLOW SCENARIO STATEMACHINE

@@ -55,7 +55,7 @@ public class N5UnitBomb : N5UnitBlock
 	{
 		while(true)
 		{
-			if(m_State != ii.READY)
+			if(m_State != State.READY)
 			{
 				NextState();
 				yield break;
@@ -68,7 +68,7 @@ public class N5UnitBomb : N5UnitBlock
 	{
 		while (true)
 		{
-			if (m_State != ii.ALIVE)
+			if (m_State != State.ALIVE)
 			{
 				NextState();
 				yield break;
@@ -96,7 +96,7 @@ public class N5UnitBomb : N5UnitBlock
 
 		while (true)
 		{
-			if (m_State != ii.DEAD)
+			if (m_State != State.DEAD)
 			{
 				NextState();
 				yield break;

@@ -22,19 +22,19 @@ public class N5UnitCannon : N5UnitCannonBase
 
 	bool IsDeadBlock()
 	{
-		return targetBlock.GetState() == N5UnitBlock.ii.DEAD || targetBlock.gameObject.activeSelf == false;
+		return targetBlock.GetState() == N5UnitBlock.State.DEAD || targetBlock.gameObject.activeSelf == false;
 	}
 
-	void EVENT_PLAYER_STATE(N5UnitPlayer.ko inState)
+	void EVENT_PLAYER_STATE(N5UnitPlayer.State inState)
 	{
 		if(gameObject.activeSelf == false)
 		{
 			return;
 		}
 
-		if(inState == N5UnitPlayer.ko.ATTACK)
+		if(inState == N5UnitPlayer.State.ATTACK)
 		{
-			SetNextState(jb.SEARCH);
+			SetNextState(STATE.SEARCH);
 
 			N5Inven.Cannon cannonHere = N5Inven.Static.GetCannonFromSlot(cannonSlot);
 
@@ -45,9 +45,9 @@ public class N5UnitCannon : N5UnitCannonBase
 			activeCannon = true;
 		}
 
-		if(inState == N5UnitPlayer.ko.STAGE_END)
+		if(inState == N5UnitPlayer.State.STAGE_END)
 		{
-			SetNextState(jb.IDLE);
+			SetNextState(STATE.IDLE);
 			activeCannon = false;
 
 			N5Inven.Cannon cannon = N5Inven.Static.GetCannonFromSlot(cannonSlot);
@@ -66,7 +66,7 @@ public class N5UnitCannon : N5UnitCannonBase
 		N5Inven.Cannon cannonInven = N5Inven.Static.GetCannonFromSlot(cannonSlot);
 		if(cannonInven == null)
 		{
-			SetNextState(jb.IDLE);
+			SetNextState(STATE.IDLE);
 			NextState();
 			yield break;
 		}
@@ -74,7 +74,7 @@ public class N5UnitCannon : N5UnitCannonBase
 		// 총알 없다.
 		if(listCannonBallCopy.Count < 1)
 		{
-			SetNextState(jb.IDLE);
+			SetNextState(STATE.IDLE);
 			NextState();
 			yield break;
 		}
@@ -83,7 +83,7 @@ public class N5UnitCannon : N5UnitCannonBase
 
 		while (true)
 		{
-			if(m_State != jb.FIRE)
+			if(m_State != STATE.FIRE)
 			{
 				NextState();
 				yield break;
@@ -91,7 +91,7 @@ public class N5UnitCannon : N5UnitCannonBase
 
 			if(IsDeadBlock() == true)
 			{
-				SetNextState(jb.SEARCH);
+				SetNextState(STATE.SEARCH);
 				NextState();
 				yield break;
 			}
@@ -129,7 +129,7 @@ public class N5UnitCannon : N5UnitCannonBase
 			}
 			else
 			{
-				SetNextState(jb.IDLE);
+				SetNextState(STATE.IDLE);
 			}
 
             yield return null;
@@ -151,7 +151,7 @@ public class N5UnitCannon : N5UnitCannonBase
 				{
 					targetBlock = arrayBlock[j, i];
 				}
-				if (targetBlock && targetBlock.GetState() != N5UnitBlock.ii.DEAD)
+				if (targetBlock && targetBlock.GetState() != N5UnitBlock.State.DEAD)
 				{
 					break;
 				}
@@ -162,7 +162,7 @@ public class N5UnitCannon : N5UnitCannonBase
 				for (int j = 0; j < 6; j++)
 				{
 					targetBlock = arrayBlock[j, i];
-					if(targetBlock && targetBlock.GetState() != N5UnitBlock.ii.DEAD)
+					if(targetBlock && targetBlock.GetState() != N5UnitBlock.State.DEAD)
 					{
 						listBlock.Add(targetBlock);
 					}
@@ -191,11 +191,11 @@ public class N5UnitCannon : N5UnitCannonBase
 		//---	new state	---//
 		if (targetBlock && activeCannon == true)
 		{
-			SetNextState(jb.LOOKAT);
+			SetNextState(STATE.LOOKAT);
 		}
 		else
 		{
-			SetNextState(jb.IDLE);
+			SetNextState(STATE.IDLE);
 		}
 
 		NextState();

@@ -1,0 +1,22 @@
+// Sound effect ids: index into N5SoundManager.arrayFx (fewer than 21).
+public enum SOUND_FX
+{
+	ATTACK,
+	BLOCK,
+	HIT,
+	CRITICAL,
+	MOB_MOVE,
+	MOB_DEATH,
+	CANNON_FIRE,
+	RECALL,
+	SPELL_START,
+	SPELL_METEO,
+	SPELL_TRAP,
+	SPELL_HEAL,
+	COIN_REWARD,
+	STAGE_CLEAR,
+	GET_KNIGHT,
+	GACHA_COUNT,
+	GACHA_SUCCESS,
+	GACHA_FAIL,
+}

@@ -1,0 +1,5 @@
+// Size of the enemy field's grid.
+public static class N5ColumnRow
+{
+	public static float column = N5EnemyForce.constTileWidth;
+}

@@ -1,0 +1,5 @@
+// Page ids passed to MyAdvertisementManager.OnShowNativeAds.
+public static class PageRapeSecret
+{
+	public const int PageKnightInfo = 2;
+}

@@ -1,0 +1,8 @@
+public enum GameMode
+{
+	NORMAL = 0,
+	CHALLENGE,
+	CLASSIC,
+	FIELD,
+	WORLD,
+}

@@ -1,0 +1,679 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections;
+using System.Collections.Generic;
+using PelvovelGuard;
+
+// The members that the other parts of N5GameMaster use and none of them declares.
+public partial class N5GameMaster
+{
+	public Text knightArrivePower;
+	public Text textAdWatchReward;
+	public Text textBackupMessage;
+	public Text textBest;
+	public Text textCannonBuyPrice;
+	public Text textCannonNonActiveMessage;
+	public Text textChallengeCostGem;
+	public Text textChallengeCostTime;
+	public Text textChallengeFreeTryResetTime;
+	public Text textClearAdRewardGem;
+	public Text textClearBestScore;
+	public Text textClearFailMessage;
+	public Text textClearMessage;
+	public Text textClearReward;
+	public Text textClearStageNo;
+	public Text textGCKnightCost;
+	public Text textGCKnightPower;
+	public Text textGemReward;
+	public Text textGemShopAdTime;
+	public Text textGetSpecialAttack;
+	public Text textGetSpecialDesc;
+	public Text textGetSpecialDesc2;
+	public Text textGetSpecialName;
+	public Text textGold;
+	public Text textGoldReward;
+	public Text textGoldShopAdTime;
+	public Text textHaveGem;
+	public Text textHaveGemInGame;
+	public Text textHaveGoldInGame;
+	public Text textHaveMax;
+	public Text textKnightDisplayNormalNewArrive;
+	public Text textKnightDisplaySpecialNewArrive;
+	public Text textKnightManageGemHave;
+	public Text textKnightManageGoldHave;
+	public Text textKnightNew;
+	public Text textKnightNumber;
+	public Text textKnightNumberTotal;
+	public Text textKnightPower;
+	public Text textKnightSpecialDetail;
+	public Text textKnightSpecialDetail2;
+	public Text textKnightSpecialDetailName;
+	public Text textKnightSpecialDetailPower;
+	public Text textKnightSpecialDetailPowerUp;
+	public Text textLevelupDesc1;
+	public Text textLevelupDesc2;
+	public Text textLevelupDesc3;
+	public Text textLevelupDesc4;
+	public Text textLevelupHave;
+	public Text textLevelupHaveMax;
+	public Text textLevelupHealth;
+	public Text textLevelupNext;
+	public Text textLevelupValueSkill1;
+	public Text textLevelupValueSkill1Next;
+	public Text textLevelupValueSkill2;
+	public Text textLevelupValueSkill2Next;
+	public Text textLine;
+	public Text textPricessHP;
+	public Text textPricessHPMax;
+	public Text textPrincessLevel;
+	public Text textPrincessLevelStart;
+	public Text textQuickKnightMax1;
+	public Text textQuickKnightMax2;
+	public Text textQuickKnightMax3;
+	public Text textQuickKnightMax4;
+	public Text textQuickKnightMax5;
+	public Text textQuickReqRevel1;
+	public Text textQuickReqRevel2;
+	public Text textQuickReqRevel3;
+	public Text textQuickReqRevel4;
+	public Text textQuickReqRevel5;
+	public Text textReviewMessage;
+	public Text textSettingNick;
+	public Text textSkill1;
+	public Text textSkill3;
+	public Text textSkillPower1;
+	public Text textSkillPower2;
+	public Text textSkillPower3;
+	public Text textStageQMode;
+	public Text textStoreGemAdRemainTime;
+	public Text textStoreGemHaveGem;
+	public Text textStoreGemHaveGold;
+	public Text textStoreGemNumber0;
+	public Text textStoreGemNumber1;
+	public Text textStoreGemNumber2;
+	public Text textStoreGemNumber3;
+	public Text textStoreGemNumberFree;
+	public Text textStoreGemPrice0;
+	public Text textStoreGemPrice1;
+	public Text textStoreGemPrice2;
+	public Text textStoreGemPrice3;
+	public Text textStoreGoldAdRemainTime;
+	public Text textStoreGoldChangeGold0;
+	public Text textStoreGoldChangeGold1;
+	public Text textStoreGoldChangeGold2;
+	public Text textStoreGoldChangeGold3;
+	public Text textStoreGoldHaveGem;
+	public Text textStoreGoldHaveGold;
+	public Text textStoreGoldNumberFree;
+	public Text textStoreGoldUseGem0;
+	public Text textStoreGoldUseGem1;
+	public Text textStoreGoldUseGem2;
+	public Text textStoreGoldUseGem3;
+	public Text textTimeLineRemain;
+	public Text textUpgradeDoneAttack;
+	public Text textUpgradeDoneAttackPrev;
+	public Text textUpgradeDoneDesc;
+	public Text textUpgradeDoneDesc2;
+	public Text textUpgradeDoneDesc2Prev;
+	public Text textUpgradeDoneDescPrev;
+	public Text textUpgradeDoneTitle;
+	public Text textVersion;
+	public Text textWatchAdReward;
+	public Text textWatchAdRewardInGame;
+	public Text textWave;
+	public Text textWaveLineCurrent;
+	public Text textWaveLineEnd;
+
+	public GameObject backupMessageRoot;
+	public GameObject backupWarnRoot;
+	public GameObject bossAlertRoot;
+	public GameObject bottomRoot;
+	public GameObject buttonSkillMetoInGame;
+	public GameObject buttonSkillSpearInGame;
+	public GameObject cannonBallContents;
+	public GameObject cannonBallTemplate;
+	public GameObject cannonBuyConfirm;
+	public GameObject canvasLanguage;
+	public GameObject canvasRestart;
+	public GameObject canvasRoot;
+	public GameObject canvasSetting;
+	public GameObject clearRoot;
+	public GameObject counterContainer;
+	public GameObject eventPopupRoot;
+	public GameObject exitRoot;
+	public GameObject exitRootWithCross;
+	public GameObject freeRewardButton;
+	public GameObject gameRoot;
+	public GameObject imagetipDrag;
+	public GameObject imagetipFinger;
+	public GameObject imagetipFire;
+	public GameObject imagetipTouch;
+	public GameObject knightArriveTip;
+	public GameObject knightContents;
+	public GameObject knightObject;
+	public GameObject knightSharePermission;
+	public GameObject knightSpecialDetail;
+	public GameObject knightTemplate;
+	public GameObject knightTemplateSpecial;
+	public GameObject levelupRoot;
+	public GameObject objectMonthlySaleStartCenter;
+	public GameObject objectMonthlySaleStoreTop;
+	public GameObject objectSmokeRoot;
+	public GameObject objectSpearMark;
+	public GameObject objectStoreGemFrontLayer;
+	public GameObject objectStoreMessage;
+	public GameObject pauseRoot;
+	public GameObject prefabCanvasPlay;
+	public GameObject princessRoot;
+	public GameObject princessUpgradeUI;
+	public GameObject quickModeOb;
+	public GameObject resultRoot;
+	public GameObject reviewIcon;
+	public GameObject reviewOK;
+	public GameObject reviewRoot;
+	public GameObject rootAlert;
+	public GameObject rootAlertLeft;
+	public GameObject rootAlertRight;
+	public GameObject rootApplinkPopup;
+	public GameObject rootArrivePopup;
+	public GameObject rootCannonballView;
+	public GameObject rootChallenge;
+	public GameObject rootChallengeCost;
+	public GameObject rootGC;
+	public GameObject rootGuideCannonManage;
+	public GameObject rootGuideCannonPurchase;
+	public GameObject rootGuideCannonUpgrade;
+	public GameObject rootGuideKnightManage;
+	public GameObject rootGuideKnightManageButton;
+	public GameObject rootGuideSkillMetho;
+	public GameObject rootGuideSkillSpear;
+	public GameObject rootKnightView;
+	public GameObject rootLevelupUnlock;
+	public GameObject rootMsg;
+	public GameObject rootSettingASMessage;
+	public GameObject rootTimeLineText;
+	public GameObject rootWaveNormal;
+	public GameObject rootWaveQuick;
+	public GameObject shareRoot;
+	public GameObject startRoot;
+	public GameObject storeGemFrontLayer;
+	public GameObject storeGemRoot;
+	public GameObject storeGoldRoot;
+	public GameObject textGetReFreeRewardMore;
+	public GameObject tileChangeBonus;
+	public GameObject tipArrow;
+	public GameObject tipKnightManage;
+	public GameObject tipKnightManageRemove;
+	public GameObject tipKnightUpgrade;
+	public GameObject tipKnightUpgrade1;
+	public GameObject tipMob1;
+	public GameObject tipMob2;
+	public GameObject tipObject;
+	public GameObject tipRecall;
+	public GameObject tipShoot;
+	public GameObject tipSkill1;
+	public GameObject tipSkill2;
+	public GameObject tipSkill3;
+	public GameObject tipSquareA;
+	public GameObject tipSquareB;
+	public GameObject tipTapRoot;
+	public GameObject topRoot;
+
+	public Image imageAppLink;
+	public Image imageAppLinkKorean;
+	public Image imageBackupAndroid;
+	public Image imageBackupIOS;
+	public Image imageBossAlert;
+	public Image imageClearNewRecord;
+	public Image imageClearShareIconApple;
+	public Image imageClearShareIconGoogle;
+	public Image imageClearTitleEng;
+	public Image imageClearTitleJap;
+	public Image imageClearTitleKor;
+	public Image imageGameLogo;
+	public Image imageGameLogoJapan;
+	public Image imageGameLogoJapanTileChange;
+	public Image imageGameLogoKorean;
+	public Image imageGameLogoKoreanTileChange;
+	public Image imageGameLogoTileChange;
+	public Image imageGameOver;
+	public Image imageGameStart;
+	public Image imageGaugeExp;
+	public Image imageGCKnight;
+	public Image imageGetSpecialKnightIcon;
+	public Image imageGoldBG;
+	public Image imageKnightManage0;
+	public Image imageKnightManage1;
+	public Image imageKnightManage2;
+	public Image imageKnightManageCannonIcon;
+	public Image imageKnightManageHeroIcon;
+	public Image imageKnightSpecialDetail;
+	public Image imageKnightSpecialDetailLevel;
+	public Image imageKnightSpecialDetailPowerup;
+	public Image imageLevelupUnlockBlack;
+	public Image imageLevelupUnlockKnight;
+	public Image imageLevelupValueSkill1Arrow;
+	public Image imageLevelupValueSkill2Arrow;
+	public Image imageMobMoveTimer;
+	public Image imagePricessHP;
+	public Image imageRestoreAndroid;
+	public Image imageRestoreIOS;
+	public Image imageSecondArrow;
+	public Image imageStarAfter;
+	public Image imageStarBefore;
+	public Image imageStoreGemWatchAd;
+	public Image imageStoreGoldWatchAd;
+	public Image imageTileChange;
+	public Image imageUpgradeDoneIcon;
+	public Image imageWarningMobApproach;
+	public Image knightArriveIcon;
+
+	public Button buttonAchievementAndroid;
+	public Button buttonAchievementIOS;
+	public Button buttonAppLink;
+	public Button buttonApplinkPopup;
+	public Button buttonBackup;
+	public Button buttonClearNext;
+	public Button buttonClearOK;
+	public Button buttonClearWatchAd;
+	public Button buttonCloseUpgradeDone;
+	public Button buttonContinue;
+	public Button buttonDatabakcup;
+	public Button buttonDataRestore;
+	public Button buttonKnightManage;
+	public Button buttonKnightManageDelete;
+	public Button buttonLeaderBoardAndroid;
+	public Button buttonLeaderBoardIOS;
+	public Button buttonLeaderboardResult;
+	public Button buttonLogout;
+	public Button buttonPause;
+	public Button buttonQuickChallenge1;
+	public Button buttonQuickChallenge2;
+	public Button buttonQuickChallenge3;
+	public Button buttonQuickChallenge4;
+	public Button buttonQuickChallenge5;
+	public Button buttonQuickChallengeRecall;
+	public Button buttonRestore;
+	public Button buttonSettingAS;
+	public Button buttonSettingClose;
+	public Button buttonShopGem;
+	public Button buttonSkill1;
+	public Button buttonSkill2;
+	public Button buttonSkill3;
+	public Button buttonStoreGemWatchAd;
+	public Button buttonStoreGoldWatchAd;
+	public Button buttonWatchAd;
+
+	public bool aimStarted;
+	public bool canSkillMeteoPerWave;
+	public bool canSkillSpearPerWave;
+	public bool forceBreakAlert;
+	public bool gameStarted;
+	public bool haveAdWatch;
+	public bool haveReachedFinalWave;
+	public bool isEnableCountdown;
+	public bool needGobackStore;
+	public bool needUpdateSkillButton;
+	public bool newRecord;
+	public bool onArrangeKnightItem;
+	public bool onClicked;
+	public bool onFireballMark;
+	public bool onMessage;
+	public bool onPressed;
+	public bool permissionDenied;
+	public bool permissionGranted;
+	public bool testFxMode;
+
+	public int cannonRecentSelected;
+	public int currentTileSet;
+	public int kinghtGetRecentID;
+	public int knightNumberOnManage;
+	public int knightPowerOnManage;
+	public int knightStrongestOnManage;
+	public int maxContentCannonballInManage;
+	public int maxContentListInManage;
+	public int princessHP;
+	public int quickModeMaxKnight;
+	public int quickModeStartStage;
+	public int recentChallengeRequireGem;
+	public int tipClearCount;
+	public int watchAdCount;
+
+	public Toggle toggleApplinkPopup;
+	public Toggle toggleBGM_Off;
+	public Toggle toggleBGM_On;
+	public Toggle toggleFxSound_Off;
+	public Toggle toggleFxSound_On;
+	public Toggle toggleJoinWar;
+	public Toggle toggleKnightDisplayCannon;
+	public Toggle toggleKnightDisplayNormal;
+	public Toggle toggleKnightDisplaySpecial;
+	public Toggle toggleQuality_High;
+	public Toggle toggleQuality_Low;
+
+	public Vector3 clickPosition;
+	public Vector3 knightDisplayFrom;
+	public Vector3 knightDisplayTo;
+	public Vector3 movePosition;
+	public Vector3 movePositionPrev;
+	public Vector3 originalLocalScaleAlert;
+	public Vector3 originalLocalScaleGold;
+	public Vector3 positionDelata;
+	public Vector3 releasePosition;
+
+	public float lockAccum;
+	public float mobForceRate;
+	public float mobSpeedFactor;
+	public float moneyBombTimer;
+	public float stateAccumtimer;
+	public float timeScaleOldKnightManage;
+	public float timeScaleOldLevelup;
+
+	public Animator animGCEnd;
+	public Animator animGCStart;
+	public Animator animGetSpecial;
+	public Animator animUpgradeDone;
+
+	public GameObject[] arrayArrivePopup;
+	public GameObject[] arrayLevelGrahpic;
+	public GameObject[] arrayObjectMonthlySaleAdd;
+	public GameObject[] arrowLevelup;
+
+	public RawImage imageApplinkPopup;
+	public RawImage rawImageCrossPopup;
+	public RawImage rawImagePopup;
+
+	public CSecureVar<int> secureCurrentLine = new CSecureVar<int>();
+	public CSecureVar<int> secureCurrentStage = new CSecureVar<int>();
+	public CSecureVar<int> secureCurrentWave = new CSecureVar<int>();
+
+	public Image[] arrayImageCannonSlot;
+	public Image[] arrayTipOnClear;
+
+	public Dictionary<int, int> dicKnightHaveID = new Dictionary<int, int>();
+	public Dictionary<int, int> dicKnightHaveIDReserve = new Dictionary<int, int>();
+
+	public List<int> listKnightHaveID = new List<int>();
+	public List<int> listNewKnightId = new List<int>();
+
+	public ParticleSystem particleGold;
+	public ParticleSystem particleLevelup;
+
+	public Sprite spriteCannonEmpty;
+	public Sprite spriteCannonOccufied;
+
+	public Button[] arrayButtonCannonSlot;
+
+	public Texture[] arrayLevelFoothold;
+
+	public Toggle[] arrayToggleNewArriveNoPopup;
+
+	public RectTransform[] arrayTransformCannon;
+
+	public Texture2D assetCurrent;
+
+	public N5UIDialogUpgrade dialogUpgrade;
+
+	public Dictionary<int, N5UIListItemKnight> dicListItemKnight = new Dictionary<int, N5UIListItemKnight>();
+
+	public Dropdown dropDownLanguage;
+
+	public N5EnemyForce enemyForce;
+
+	public string findTheCatStr;
+
+	public static GameMode gameMode = GameMode.NORMAL;
+
+	public long goldReward;
+
+	public KnightDisplay knightDisplay;
+
+	public BackgroundManager backgourndManager;
+
+	public List<N5UIDigitEffect.AddGoldData> listAddGold = new List<N5UIDigitEffect.AddGoldData>();
+
+	public List<GameObject> listFireballMarkTemp = new List<GameObject>();
+
+	public List<N5UIListItemCannonball> listListItemCannonball = new List<N5UIListItemCannonball>();
+
+	public OrbitCamera orbitCamera;
+
+	public ParticleSystemRenderer particleGoldRender;
+
+	public AndroidPermission permissionCheck;
+
+	public N5UnitPlayer playerScript;
+
+	public U5GameUILevelSection princessLevelUpgradeSection;
+
+	public ScrollRect scrollRectKnightManage;
+
+	public N5SpellManager spellManager;
+
+	public static N5GameMaster Static;
+
+	public UITexture textureBoss;
+
+	public RectTransform transformKnightSpecialDetail;
+
+	public Transform transformSpawnPlayer;
+
+	//=============================================================================
+	// Life cycle
+	//=============================================================================
+
+	void Awake()
+	{
+		Static = this;
+
+		foreach (string eventName in new string[] {
+			"EVENT_ADD_EXP", "EVENT_APPLY_FOOTHOLD_TEXTURE", "EVENT_DISPLAY_RECALL_TIP", "EVENT_STORE_INITIALIZED",
+			"EVENT_STORE_BUY_GEM", "EVENT_STORE_BUY_GEM_FAIL", "EVENT_UPGRADE_KNIGHT", "EVENT_UPGRADE_KNIGHT_CLOSE",
+			"EVENT_OPEN_STORE_GEM", "EVENT_OPEN_STORE_GOLD", "EVENT_STORE_BUY_GOLD", "EVENT_UI_EXIT",
+			"EVENT_BACKUP_SAVE", "EVENT_BACKUP_LOAD", "EVENT_PLACE_CANNON", "EVENT_UI_KNIGHT_MANAGE_POWER",
+			"EVENT_REFRESH_UI", "EVENT_PLAYER_STATE" })
+		{
+			LsEventListener.AddListener(eventName, this);
+		}
+	}
+
+	void OnDestroy()
+	{
+		LsEventListener.RemoveListener(this);
+	}
+
+	// A new game from N5SceneManager.startWave: full HP, HUD, player and enemies cleared.
+	void Reset()
+	{
+		princessHP = N5Data.Static.GetHpFromLevelTable(N5Inven.Static.princessLevel);
+		canSkillMeteoPerWave = true;
+		canSkillSpearPerWave = true;
+		InitUIControl();
+		playerScript.Reset();
+		enemyForce.Reset();
+	}
+
+	// Started by name too (StartCoroutine("Signin")).
+	IEnumerator Signin()
+	{
+		return WaitAndSignin();
+	}
+
+	void LoginCallback(bool success)
+	{
+		buttonLogout.interactable = success;
+		buttonLeaderboardResult.interactable = success;
+		if (success)
+			PlayerPrefs.SetInt("STATE_LOG_OUT", 0);
+	}
+
+	// Quick mode skips the title's set-up and starts the state flow.
+	public void OnQuickStart()
+	{
+		StartGame();
+	}
+
+	//=============================================================================
+	// Event
+	//=============================================================================
+
+	// Gold, gem, level, exp and wave on every screen that shows them.
+	void EVENT_REFRESH_UI()
+	{
+		int level = N5Inven.Static.princessLevel;
+		SetDigitWithScaling(N5Inven.Static.haveGold, textGold);
+		SetDigitWithScaling(N5Inven.Static.haveGold, textHaveGoldInGame);
+		SetDigitWithScaling(N5Inven.Static.haveGem, textHaveGem);
+		SetDigitWithScaling(N5Inven.Static.haveGem, textHaveGemInGame);
+		textPrincessLevel.text = level.ToString();
+		textHaveMax.text = N5Data.Static.GetMaxKnightLevelTable(level).ToString();
+		textWave.text = currentWave.ToString();
+
+		long expFrom = level > 1 ? N5Data.Static.GetExpFromLevelTable(level - 1) : 0;
+		long expTo = N5Data.Static.GetExpFromLevelTable(level);
+		imageGaugeExp.fillAmount = expTo > expFrom ? (float)(N5Inven.Static.princessExp - expFrom) / (expTo - expFrom) : 1;
+	}
+
+	// The skill and knight buttons depend on the player's state.
+	void EVENT_PLAYER_STATE(N5UnitPlayer.State inState)
+	{
+		needUpdateSkillButton = true;
+	}
+
+	// Exp that does not reach the next level.
+	void FlytoAddExp(Vector3 inFromPosition, int inAddExp)
+	{
+		N5Inven.Static.princessExp += inAddExp;
+		EVENT_REFRESH_UI();
+	}
+
+	// Kill gold of the mob; of the coins flown only the one with needGoldPlus pays.
+	void FlyGold(N5UnitBlock inMob, bool isBig, bool needGoldPlus)
+	{
+		if (!needGoldPlus)
+			return;
+		int gold = N5Inven.Static.GetKillPoint(inMob.GetLevel(), inMob.typeMob, currentStage, currentWave);
+		N5Inven.Static.haveGold += gold;
+		listAddGold.Add(new N5UIDigitEffect.AddGoldData(isBig, gold));
+	}
+
+	// Speed of the state timers; -1 puts the normal speed back.
+	void SetGameSpeed(float inSpeed)
+	{
+		mobSpeedFactor = inSpeed > 0 ? inSpeed : 1.0f;
+	}
+
+	// The pending mob force rate drives the state timers.
+	void FlushMobForceRate()
+	{
+		mobSpeedFactor = mobForceRate;
+	}
+
+	// Game over of a normal game: the result screen (CoroutineGotoMainMenu closes it).
+	void ProcessGameResult()
+	{
+		resultRoot.SetActive(true);
+	}
+
+	void ProcessGameResultChallenge()
+	{
+		ProcessGameResult();
+	}
+
+	//=============================================================================
+	// Knight manager
+	//=============================================================================
+
+	void ON_CLICK_BUTTON_CANNON()
+	{
+		RefreshKnightManagePowerSection();
+		RefreshCannonDamage();
+	}
+
+	// Points the list at the knight got last.
+	void SetRecentGameCenterKnightSlot()
+	{
+		if (kinghtGetRecentID > 0)
+			StartCoroutine(CoroutineIncreaseFrameKnightUpgrade(kinghtGetRecentID));
+	}
+
+	public static int CompareKnightID(int p0, int p1)
+	{
+		return p0 - p1;
+	}
+
+	public static int CompareCannon(N5Inven.Cannon p0, N5Inven.Cannon p1)
+	{
+		return p0.cannonSlot.CompareTo(p1.cannonSlot);
+	}
+
+	public static int CompareCannonball(N5Inven.CannonBall p0, N5Inven.CannonBall p1)
+	{
+		return p0.level.CompareTo(p1.level);
+	}
+
+	// Number text: in full up to 9,999, then scaled (12.3K, 4.5M, 6.7B).
+	public static void SetDigitWithScaling(long inValue, out string outText)
+	{
+		if (Math.Abs(inValue) < 10000)
+		{
+			outText = inValue.ToString("#,0");
+			return;
+		}
+		double value = inValue;
+		int unit = -1;
+		do
+		{
+			value /= 1000;
+			unit++;
+		}
+		while (Math.Round(Math.Abs(value), 1) >= 1000 && unit < 2);
+		outText = value.ToString("0.#") + "KMB"[unit];
+	}
+
+	public static void SetDigitWithScaling(long inValue, Text inText)
+	{
+		string text;
+		SetDigitWithScaling(inValue, out text);
+		inText.text = text;
+	}
+
+	//=============================================================================
+	// Storage permission (screenshot share)
+	//=============================================================================
+
+	// No runtime permission off Android: it counts as granted.
+	void CheckStoragePermission()
+	{
+		OnCheckAlready();
+	}
+
+	void OnCheckAlready()
+	{
+		permissionGranted = true;
+	}
+
+	// Asked with an explanation first: the share stops, the popup tells why.
+	void OnCheckExplain()
+	{
+		permissionDenied = true;
+		knightSharePermission.SetActive(true);
+		N5SceneManager.Static.RegisterClose(ON_CLICK_KNIGHT_PERMISSION_CLOSE);
+	}
+
+	// Asked without explanation: the answer comes to OnRequestResult.
+	void OnCheckNonExplain()
+	{
+	}
+
+	void OnCheckFailed()
+	{
+		permissionDenied = true;
+	}
+
+	void OnRequestResult()
+	{
+		permissionGranted = true;
+	}
+}

@@ -1,0 +1,58 @@
+using System;
+using UnityEngine;
+using UnityEngine.Advertisements;
+
+// Ads: rewarded videos through Unity Ads (AdMob calls take the same path) and a banner flag.
+public class LsAdHelper : MonoBehaviour
+{
+	public static LsAdHelper Static;
+
+	bool isBannerShown;
+
+	void Awake()
+	{
+		Static = this;
+	}
+
+	public bool IsThereAds()
+	{
+		return Advertisement.IsReady(N5Config.Static.unityAdsRewardPlachmentId);
+	}
+
+	// Shows a rewarded ad; the callback gets true when it was watched to the end.
+	public void PlayAds(Action<bool> inCallback)
+	{
+		ShowOptions options = new ShowOptions();
+		options.resultCallback = result =>
+		{
+			if (inCallback != null)
+				inCallback(result == ShowResult.Finished);
+		};
+		Advertisement.Show(N5Config.Static.unityAdsRewardPlachmentId, options);
+	}
+
+	public void PlayAdsAdMob(Action<bool> inCallback)
+	{
+		PlayAds(inCallback);
+	}
+
+	public void ShowAdmob(Action<bool> inCallback)
+	{
+		PlayAds(inCallback);
+	}
+
+	public void ShowBanner()
+	{
+		isBannerShown = true;
+	}
+
+	public void HideBanner()
+	{
+		isBannerShown = false;
+	}
+
+	public void DestroyBanner()
+	{
+		isBannerShown = false;
+	}
+}

@@ -66,6 +66,8 @@ namespace UnityEngine
 				old.m_Dead = true;
 				return rt;
 			}
+			if (typeof(UI.Graphic).IsAssignableFrom(type))
+				Add(typeof(RectTransform));
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.m_GameObject = this;
 			comps.Add(c);

@@ -1,0 +1,121 @@
+// Host: does Unity's part for the game and no more. Builds each scene's objects in code (Scenes.cs), loads the
+// first scene, steps frames and reads a script of input from a file or stdin:
+//   wait S | click NAME [ARG] | tap X Y | drag X1 Y1 X2 Y2 | key NAME | show
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+	static int Main(string[] args)
+	{
+		string scene = "Starter";
+		TextReader script = Console.In;
+		for (int i = 0; i < args.Length; i++)
+		{
+			if (args[i] == "--scene")
+				scene = args[++i];
+			else
+				script = File.OpenText(args[i]);
+		}
+		Scenes.Register();
+		StandIn.LoadScene(scene);
+		StandIn.Step();
+		string line;
+		while ((line = script.ReadLine()) != null && !StandIn.Quitting)
+		{
+			string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0 || w[0].StartsWith("#"))
+				continue;
+			Console.WriteLine("> " + line.Trim());
+			switch (w[0])
+			{
+				case "wait": StandIn.Wait(F(w[1])); break;
+				case "click": Click(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null); break;
+				case "tap": Tap(new Vector2(F(w[1]), F(w[2]))); break;
+				case "drag": Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4]))); break;
+				case "key": StandIn.Key(Enum.Parse<KeyCode>(w[1])); StandIn.Step(2); break;
+				case "show": Show(); break;
+				default: Console.WriteLine("unknown command: " + w[0]); break;
+			}
+		}
+		return 0;
+	}
+
+	static float F(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
+
+	// as a button wired to a public method in the scene would
+	public static void Click(string name, string arg)
+	{
+		foreach (MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+		{
+			if (!mb.enabled || !mb.gameObject.activeInHierarchy)
+				continue;
+			MethodInfo m = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+				.FirstOrDefault(x => x.Name == name && x.GetParameters().Length == (arg == null ? 0 : 1));
+			if (m == null)
+				continue;
+			object[] a = arg == null ? null : new[] { Arg(arg, m.GetParameters()[0].ParameterType) };
+			try
+			{
+				m.Invoke(mb, a);
+			}
+			catch (TargetInvocationException e)
+			{
+				Debug.LogError(e.InnerException);
+			}
+			StandIn.Step();
+			return;
+		}
+		Console.WriteLine("no active button calls " + name);
+	}
+
+	static object Arg(string s, Type t)
+	{
+		if (t.IsEnum)
+			return Enum.Parse(t, s);
+		return Convert.ChangeType(s, t, System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	public static void Tap(Vector2 p)
+	{
+		StandIn.Touch(p, TouchPhase.Began);
+		StandIn.Step();
+		StandIn.Touch(p, TouchPhase.Ended);
+		StandIn.Step();
+	}
+
+	public static void Drag(Vector2 from, Vector2 to)
+	{
+		StandIn.Touch(from, TouchPhase.Began);
+		StandIn.Step();
+		for (int i = 1; i <= 30; i++)
+		{
+			StandIn.Touch(new Vector2(from.x + (to.x - from.x) * i / 30f, from.y + (to.y - from.y) * i / 30f), TouchPhase.Moved);
+			StandIn.Step();
+		}
+		StandIn.Touch(to, TouchPhase.Ended);
+		StandIn.Step();
+	}
+
+	// each active Text as `path: text`, then each state machine's state
+	public static void Show()
+	{
+		foreach (GameObject g in StandIn.AllObjects().Where(g => g.activeInHierarchy))
+		{
+			Text t = g.GetComponent<Text>();
+			if (t && !string.IsNullOrEmpty(t.text))
+				Console.WriteLine(Path(g.transform) + ": " + t.text);
+		}
+		foreach (LsStateMachine sm in UnityEngine.Object.FindObjectsOfType<LsStateMachine>())
+		{
+			FieldInfo f = sm.GetType().GetField("m_State");
+			Console.WriteLine("[" + sm.GetType().Name + " " + sm.name + "] " + f.GetValue(sm));
+		}
+	}
+
+	static string Path(Transform t) { return t.parent ? Path(t.parent) + "/" + t.name : t.name; }
+}

@@ -7,6 +7,7 @@ public static class Scenes
 	public static void Register()
 	{
 		StandIn.RegisterScene("Starter", Starter);
+		StandIn.RegisterScene("S2_Play", Play);
 	}
 
 	static GameObject Make(string name, Transform parent = null)
@@ -34,7 +35,7 @@ public static class Scenes
 		N5SoundManager sound = g.AddComponent<N5SoundManager>();
 		sound.arrayBGM = Clips(typeof(SOUND_BGM));
 		sound.arrayFx = Clips(typeof(SOUND_FX));
-		g.AddComponent<LsObjectPool>();
+		g.AddComponent<LsObjectPool>().prefabs = Prefabs.All();
 		g.AddComponent<LsAdHelper>();
 		g.AddComponent<LsGPGS>();
 		g.AddComponent<N5SceneManager>().imageFade = Make("Fade", g.transform).AddComponent<Image>();
@@ -53,5 +54,93 @@ public static class Scenes
 		loading.canvasDeactive = Make("canvasDeactive", loading.transform);
 		loading.canvasUpdate.SetActive(false);
 		loading.canvasDeactive.SetActive(false);
+	}
+
+	// the play scene: game master and its screens, camera, enemy force with the spells, light, princess
+	static void Play()
+	{
+		GameObject camera = Make("Main Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>().fieldOfView = 20;
+		camera.AddComponent<OrbitCamera>();
+		camera.AddComponent<N5DeadCameraAction>();
+
+		GameObject force = Make("EnemyForce");
+		N5EnemyForce enemyForce = force.AddComponent<N5EnemyForce>();
+		enemyForce.leftTop = Make("leftTop", force.transform).transform;
+		enemyForce.leftTop.position = new Vector3(-10, 0, 40);
+		N5SpellManager spellManager = force.AddComponent<N5SpellManager>();
+		force.AddComponent<N5SpellThunder>().typeSpell = N5Spell.Type.METHO;
+		force.AddComponent<N5SpellSpearTrap>().typeSpell = N5Spell.Type.SPEAR_TRAP;
+		force.AddComponent<N5SpellHeal>().typeSpell = N5Spell.Type.HEAL;
+		force.AddComponent<N5SpellFireball>().typeSpell = N5Spell.Type.FIREBALL;
+
+		Make("Light").AddComponent<N5LightControl>().arrayTiles = new MeshRenderer[0];
+		Make("Princess").AddComponent<N5UIAnimationPrincess>();
+
+		GameObject master = Make("GameMaster");
+		master.AddComponent<AudioSource>();
+		N5GameMaster gm = master.AddComponent<N5GameMaster>();
+		gm.enemyForce = enemyForce;
+		gm.spellManager = spellManager;
+		gm.transformSpawnPlayer = Make("SpawnPlayer", master.transform).transform;
+		gm.transformSpawnPlayer.position = new Vector3(0, 0, -4);
+		gm.pauseRoot = Make("pauseRoot", master.transform);
+		gm.pauseRoot.AddComponent<N5UIPopupPause>();
+		Arrays(gm, 5);
+		StandIn.FillReferences(master);
+		foreach (System.Reflection.FieldInfo f in typeof(N5GameMaster).GetFields())
+			if (f.FieldType == typeof(GameObject) && f.GetValue(gm) is GameObject g && g.transform.parent == master.transform)
+				g.SetActive(false);
+		foreach (string path in paths)
+		{
+			string[] p = path.Split(':');
+			Transform t = ((GameObject)typeof(N5GameMaster).GetField(p[0]).GetValue(gm)).transform;
+			foreach (string name in p[1].Split('/'))
+				t = t.Find(name) ?? Make(name, t).transform;
+			if (p.Length > 2)
+				t.gameObject.AddComponent<TweenScale>();
+			else
+				t.gameObject.AddComponent<Text>();
+		}
+		gm.topRoot.SetActive(true);
+		gm.bottomRoot.SetActive(true);
+		gm.canvasRoot.SetActive(true);
+	}
+
+	// children of the screens that the game looks up by path
+	static readonly string[] paths = {
+		"backupMessageRoot:root/02.title", "backupMessageRoot:root/04.message", "canvasRestart:root/04.message",
+		"canvasSetting:root/00.image_bg/06.button_language", "canvasSetting:root/00.image_bg/07.button_logout",
+		"canvasSetting:root/00.image_bg/backup", "canvasSetting:root/Panel_Caution", "clearRoot:root/01.button/share",
+		"clearRoot:root/Fail", "knightObject:root/00.image_bg/00.image_bg_Line/Bt_Share:TweenScale",
+		"knightObject:root/Panel_Special/Panel_Box/Image_Panel_Bg/Image_Panel_Title/Text_Title",
+		"levelupRoot:root/00.image_bg/00.image_HP/Text_Hp_Fix", "levelupRoot:root/00.image_bg/00.image_Princess_Bg/Text_Lv_fix",
+		"levelupRoot:root/00.image_bg/01.image_title/01.Title", "resultRoot:root/01.button/LeaderBoard",
+		"resultRoot:root/01.button/share", "resultRoot:root/GAMEOVER", "resultRoot:root/stage_title",
+		"rootSettingASMessage:00.image_bg/Text_Message", "rootSettingASMessage:00.image_bg/Title_Bg/Text_Title",
+		"rootSettingASMessage:CANCEL/Text", "rootSettingASMessage:OK/Text", "startRoot:button_applink",
+		"startRoot:button_challenge", "startRoot:button_share" };
+
+	// arrays set in the Inspector: n blank objects each
+	static void Arrays(Component c, int n)
+	{
+		foreach (System.Reflection.FieldInfo f in c.GetType().GetFields())
+		{
+			System.Type t = f.FieldType.GetElementType();
+			if (!f.FieldType.IsArray || !typeof(Object).IsAssignableFrom(t) || f.GetValue(c) != null)
+				continue;
+			System.Array a = System.Array.CreateInstance(t, n);
+			for (int i = 0; i < n; i++)
+			{
+				if (t == typeof(GameObject))
+					a.SetValue(Make(f.Name + i, c.transform), i);
+				else if (typeof(Component).IsAssignableFrom(t))
+					a.SetValue(Make(f.Name + i, c.transform).AddComponent(t), i);
+				else
+					a.SetValue(Resources.Load(f.Name + i, t), i);
+			}
+			f.SetValue(c, a);
+		}
 	}
 }

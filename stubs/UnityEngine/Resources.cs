@@ -22,7 +22,7 @@ namespace UnityEngine
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
 		// registered object, text file, or a blank placeholder for art
-		static Object Load(string path, Type type)
+		public static Object Load(string path, Type type)
 		{
 			if (StandIn.resources.TryGetValue(path, out Object o))
 				return type.IsInstanceOfType(o) ? o : null;

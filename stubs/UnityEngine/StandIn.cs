@@ -122,14 +122,14 @@ namespace UnityEngine
 				FillReferences(child.gameObject);
 		}
 
-		// null public fields of engine object types get a blank named after the field
+		// null public fields of engine object types get a blank named after the field (game behaviours are the scene's to set)
 		static void Fill(Component c)
 		{
 			for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
 				{
 					Type ft = f.FieldType;
-					if (f.IsInitOnly || ft.IsAbstract || !typeof(Object).IsAssignableFrom(ft) || !(f.GetValue(c) is null))
+					if (f.IsInitOnly || ft.IsAbstract || !typeof(Object).IsAssignableFrom(ft) || ft.Assembly != typeof(Object).Assembly || !(f.GetValue(c) is null))
 						continue;
 					Object v;
 					if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))

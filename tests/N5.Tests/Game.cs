@@ -22,3 +22,15 @@ public abstract class GameTest : IDisposable
 		File.Delete(prefs);
 	}
 }
+
+// The game as the host starts it: the Starter scene, loading, then the play scene until the title screen is up.
+public static class Host
+{
+	public static void StartToIdle()
+	{
+		Scenes.Register();
+		StandIn.LoadScene("Starter");
+		for (int i = 0; i < 1200 && !(N5GameMaster.Static && N5GameMaster.Static.GetState() == N5GameMaster.cu.IDLE); i++)
+			StandIn.Step();
+	}
+}

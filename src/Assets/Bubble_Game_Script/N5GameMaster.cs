@@ -346,7 +346,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
 	#region state
 
-	IEnumerator PREFARE_STATE()
+	IEnumerator PREFARE_STATE_BUBBLE()
 	{
 		N5SceneManager.Static.GoScenePatchWaveGame();
 		stateAccumtimer = 0.0f;
@@ -357,37 +357,37 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		LsStateMachine.NextState();
 	}
 
-	IEnumerator IDLE_STATE()
+	IEnumerator IDLE_STATE_BUBBLE()
 	{
 		stateAccumtimer = 0.0f;
 		yield break;
 	}
 
-	IEnumerator GOTO_IDLE_STATE()
+	IEnumerator GOTO_IDLE_STATE_BUBBLE()
 	{
 		stateAccumtimer = 0.0f;
 		yield break;
 	}
 
-	IEnumerator GOTO_READY_STATE()
+	IEnumerator GOTO_READY_STATE_BUBBLE()
 	{
 		stateAccumtimer = 0.0f;
 		yield break;
 	}
 
-	IEnumerator READY_STATE()
+	IEnumerator READY_STATE_BUBBLE()
 	{
 		stateAccumtimer = 0.0f;
 		yield break;
 	}
 
-	IEnumerator BREAK_STATE()
+	IEnumerator BREAK_STATE_BUBBLE()
 	{
 		stateAccumtimer = 0.0f;
 		yield break;
 	}
 
-	IEnumerator BREAK_ONESHOT_STATE()
+	IEnumerator BREAK_ONESHOT_STATE_BUBBLE()
 	{
 		stateAccumtimer = 0.0f;
 		yield break;
@@ -483,7 +483,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 	#region gamestate
 
 
-	IEnumerator ON_GAME_STATE()
+	IEnumerator ON_GAME_STATE_BUBBLE()
 	{
 		// 초기화
 		bool onProcessing = true;
@@ -507,7 +507,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		NextState();
 	}
 	
-	IEnumerator END_STATE()
+	IEnumerator END_STATE_BUBBLE()
 	{
 		// 초기화
 		bool onProcessing = true;

@@ -62,7 +62,13 @@ public class N5Data: MonoBehaviour
 
     IEnumerator CoroutineRead(N5CSVParserStage parser, bool immediately)
     {
-        yield break;
+        if (!immediately)
+        {
+            LsEventListener.Broadcast("EVENT_READ_TABLE", 0f);
+            yield return null;
+        }
+        parser.Read();
+        LsEventListener.Broadcast("EVENT_READ_TABLE", 1f);
     }
 
     

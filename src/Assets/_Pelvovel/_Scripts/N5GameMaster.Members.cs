@@ -472,7 +472,7 @@ public partial class N5GameMaster
 			"EVENT_STORE_BUY_GEM", "EVENT_STORE_BUY_GEM_FAIL", "EVENT_UPGRADE_KNIGHT", "EVENT_UPGRADE_KNIGHT_CLOSE",
 			"EVENT_OPEN_STORE_GEM", "EVENT_OPEN_STORE_GOLD", "EVENT_STORE_BUY_GOLD", "EVENT_UI_EXIT",
 			"EVENT_BACKUP_SAVE", "EVENT_BACKUP_LOAD", "EVENT_PLACE_CANNON", "EVENT_UI_KNIGHT_MANAGE_POWER",
-			"EVENT_REFRESH_UI", "EVENT_PLAYER_STATE" })
+			"EVENT_REFRESH_UI", "EVENT_PLAYER_STATE", "EVENT_START_GAME" })
 		{
 			LsEventListener.AddListener(eventName, this);
 		}
@@ -481,6 +481,26 @@ public partial class N5GameMaster
 	void OnDestroy()
 	{
 		LsEventListener.RemoveListener(this);
+	}
+
+	// Each state of cu runs the fullest of its bodies in the parts (LsState starts "<STATE>_STATE").
+	IEnumerator PREFARE_STATE() { return CoroutineInit(); }
+	IEnumerator GOTO_IDLE_STATE() { return CoroutineGotoIdle(); }
+	IEnumerator IDLE_STATE() { return CoroutineIdle(); }
+	IEnumerator GOTO_READY_STATE() { return CoroutineGotoGame(); }
+	IEnumerator READY_STATE() { return CoroutineReady(); }
+	IEnumerator ON_GAME_STATE() { return CoroutineOnGame(); }
+	IEnumerator BREAK_STATE() { return CoroutineStageClear(); }
+	IEnumerator BREAK_ONESHOT_STATE() { return CoroutineStageStart(); }
+	IEnumerator END_STATE() { return CoroutineGameOver(); }
+
+	// The start buttons (continue, challenge, restart, play dialog) leave the title screen.
+	void EVENT_START_GAME()
+	{
+		if (m_State == cu.IDLE)
+		{
+			SetNextState(cu.GOTO_READY);
+		}
 	}
 
 	// A new game from N5SceneManager.startWave: full HP, HUD, player and enemies cleared.
@@ -492,6 +512,7 @@ public partial class N5GameMaster
 		InitUIControl();
 		playerScript.Reset();
 		enemyForce.Reset();
+		EVENT_REFRESH_UI();
 	}
 
 	// Started by name too (StartCoroutine("Signin")).

@@ -46,7 +46,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
 				imageGaugeExp.fillAmount = (float)(N5Inven.Static.princessExp - expFromLevelTable_current) / (expFromLevelTable_next - expFromLevelTable_current);
 
-				StartCoroutine("CoroutineLevelup");
+				StartCoroutine("CoroutineLevelupEffect");
 			}
 		}
 	}

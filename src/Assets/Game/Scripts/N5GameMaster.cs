@@ -287,7 +287,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         playerScript.StartGame();
         if (!N5Application.Static.IsDoneTip())
         {
-            yield return StartCoroutine("CoroutineTipShoot");
+            yield return StartCoroutine("CoroutineTouchWaitForUpDo");
             enemyForce.Reset();
             yield return new WaitForSeconds(0.5f);
             enemyForce.FirstSpawn();

@@ -467,14 +467,13 @@ public partial class N5GameMaster
 	{
 		Static = this;
 
-		foreach (string eventName in new string[] {
-			"EVENT_ADD_EXP", "EVENT_APPLY_FOOTHOLD_TEXTURE", "EVENT_DISPLAY_RECALL_TIP", "EVENT_STORE_INITIALIZED",
-			"EVENT_STORE_BUY_GEM", "EVENT_STORE_BUY_GEM_FAIL", "EVENT_UPGRADE_KNIGHT", "EVENT_UPGRADE_KNIGHT_CLOSE",
-			"EVENT_OPEN_STORE_GEM", "EVENT_OPEN_STORE_GOLD", "EVENT_STORE_BUY_GOLD", "EVENT_UI_EXIT",
-			"EVENT_BACKUP_SAVE", "EVENT_BACKUP_LOAD", "EVENT_PLACE_CANNON", "EVENT_UI_KNIGHT_MANAGE_POWER",
-			"EVENT_REFRESH_UI", "EVENT_PLAYER_STATE", "EVENT_START_GAME" })
+		// every EVENT_* handler of the parts
+		foreach (System.Reflection.MethodInfo method in GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
 		{
-			LsEventListener.AddListener(eventName, this);
+			if (method.Name.StartsWith("EVENT_"))
+			{
+				LsEventListener.AddListener(method.Name, this);
+			}
 		}
 	}
 
@@ -484,7 +483,11 @@ public partial class N5GameMaster
 	}
 
 	// Each state of cu runs the fullest of its bodies in the parts (LsState starts "<STATE>_STATE").
-	IEnumerator PREFARE_STATE() { return CoroutineInit(); }
+	IEnumerator PREFARE_STATE()
+	{
+		StartCoroutine(CoroutineAddGold());
+		return CoroutineInit();
+	}
 	IEnumerator GOTO_IDLE_STATE() { return CoroutineGotoIdle(); }
 	IEnumerator IDLE_STATE() { return CoroutineIdle(); }
 	IEnumerator GOTO_READY_STATE() { return CoroutineGotoGame(); }
@@ -503,12 +506,70 @@ public partial class N5GameMaster
 		}
 	}
 
+	// The enemy force has cleared a wave: the clear screen (BREAK) for the wave it moves on to.
+	void EVENT_NEXT_WAVE(int inWave, bool isLastWave)
+	{
+		currentWave = inWave;
+		haveReachedFinalWave = isLastWave;
+		SetNextState(cu.BREAK);
+	}
+
+	// A monster reached the wall; at no HP the game is over.
+	void EVENT_SET_DAMAGE(int inDamage)
+	{
+		StartCoroutine(CoroutineAddPrincessHP(-inDamage));
+		if (princessHP <= 0 && m_State == cu.ON_GAME)
+		{
+			SetNextState(cu.END);
+			LsEventListener.Broadcast("EVENT_END_OF_GAME");
+		}
+	}
+
+	// A killed monster drops its gold.
+	void EVENT_KILL_ENEMY(N5UnitBlock inMob)
+	{
+		StartCoroutine(CoroutineFlyGold(0f, inMob));
+	}
+
+	// Gold that has reached the counter; only the paying coin of a drop adds.
+	void EVENT_ADD_GOLD(int inGold, bool isBig, bool needGoldPlus)
+	{
+		if (!needGoldPlus)
+			return;
+		N5Inven.Static.haveGold += inGold;
+		listAddGold.Add(new N5UIDigitEffect.AddGoldData(isBig, inGold));
+		EVENT_REFRESH_UI();
+	}
+
+	void EVENT_ADD_GEM(int inGem)
+	{
+		StartCoroutine("CoruotineEffectAddGem", inGem);
+		N5Inven.Static.haveGem += inGem;
+		N5Application.Static.Save();
+	}
+
+	// The time left until the monsters move; below 0 the timer is off.
+	void EVENT_UI_SET_MOBMOVE_TIMER(float inRemain, float inInterval)
+	{
+		imageMobMoveTimer.fillAmount = inRemain < 0 ? 0 : inRemain / inInterval;
+	}
+
+	// Monsters near the wall: the warning on the HUD until they move off or the wave breaks.
+	void EVENT_MONSTER_APPROACH_WARNING(bool inEnable)
+	{
+		if (inEnable && !imageWarningMobApproach.gameObject.activeSelf)
+			StartCoroutine(CoroutineTutorialWarningMobApproach());
+		else if (!inEnable && imageWarningMobApproach.gameObject.activeSelf)
+			forceBreakAlert = true;
+	}
+
 	// A new game from N5SceneManager.startWave: full HP, HUD, player and enemies cleared.
 	void Reset()
 	{
 		princessHP = N5Data.Static.GetHpFromLevelTable(N5Inven.Static.princessLevel);
 		canSkillMeteoPerWave = true;
 		canSkillSpearPerWave = true;
+		newRecord = false;
 		InitUIControl();
 		playerScript.Reset();
 		enemyForce.Reset();
@@ -569,14 +630,15 @@ public partial class N5GameMaster
 		EVENT_REFRESH_UI();
 	}
 
-	// Kill gold of the mob; of the coins flown only the one with needGoldPlus pays.
+	// One coin flies from the mob to the gold counter (N5UIScore); it pays through EVENT_ADD_GOLD when it arrives.
 	void FlyGold(N5UnitBlock inMob, bool isBig, bool needGoldPlus)
 	{
-		if (!needGoldPlus)
-			return;
 		int gold = N5Inven.Static.GetKillPoint(inMob.GetLevel(), inMob.typeMob, currentStage, currentWave);
-		N5Inven.Static.haveGold += gold;
-		listAddGold.Add(new N5UIDigitEffect.AddGoldData(isBig, gold));
+		GameObject coin = LsObjectPool.Static.Take("N5UIScore");
+		coin.transform.SetParent(canvasRoot.transform, false);
+		coin.transform.position = Camera.main.WorldToScreenPoint(inMob.transform.position);
+		coin.SetActive(true);
+		coin.GetComponent<N5UIScore>().FlyTo(gold, coin.transform.position, textGold.transform.position, isBig, needGoldPlus);
 	}
 
 	// Speed of the state timers; -1 puts the normal speed back.
@@ -591,9 +653,13 @@ public partial class N5GameMaster
 		mobSpeedFactor = mobForceRate;
 	}
 
-	// Game over of a normal game: the result screen (CoroutineGotoMainMenu closes it).
+	// Game over of a normal game: the result screen with the wave reached and the best (ON_CLICK_EXIT closes it).
 	void ProcessGameResult()
 	{
+		textClearStageNo.text = currentWave.ToString();
+		textClearBestScore.text = N5Application.Static.saveData.maxWave.ToString();
+		imageClearNewRecord.gameObject.SetActive(newRecord);
+		N5Application.Static.Save();
 		resultRoot.SetActive(true);
 	}
 

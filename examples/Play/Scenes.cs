@@ -103,6 +103,7 @@ public static class Scenes
 			else
 				t.gameObject.AddComponent<Text>();
 		}
+		gm.imageTileChange.gameObject.SetActive(false);
 		gm.topRoot.SetActive(true);
 		gm.bottomRoot.SetActive(true);
 		gm.canvasRoot.SetActive(true);

@@ -1,6 +1,7 @@
 // Host: does Unity's part for the game and no more. Builds each scene's objects in code (Scenes.cs), loads the
 // first scene, steps frames and reads a script of input from a file or stdin:
 //   wait S | click NAME [ARG] | tap X Y | drag X1 Y1 X2 Y2 | key NAME | show
+// Options: --scene NAME (first scene), --server DIR (a folder standing in for the studio's web server).
 using System;
 using System.IO;
 using System.Linq;
@@ -18,6 +19,8 @@ public static class Program
 		{
 			if (args[i] == "--scene")
 				scene = args[++i];
+			else if (args[i] == "--server")
+				StandIn.ServerFolder = args[++i];
 			else
 				script = File.OpenText(args[i]);
 		}
@@ -47,17 +50,25 @@ public static class Program
 
 	static float F(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
 
-	// as a button wired to a public method in the scene would
+	// as a button wired to a public method in the scene would; of several, the innermost (a popup over its screen)
 	public static void Click(string name, string arg)
 	{
-		foreach (MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+		MonoBehaviour mb = null;
+		MethodInfo m = null;
+		foreach (MonoBehaviour b in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
 		{
-			if (!mb.enabled || !mb.gameObject.activeInHierarchy)
+			if (!b.enabled || !b.gameObject.activeInHierarchy || (mb && Depth(b.transform) <= Depth(mb.transform)))
 				continue;
-			MethodInfo m = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+			MethodInfo bm = b.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
 				.FirstOrDefault(x => x.Name == name && x.GetParameters().Length == (arg == null ? 0 : 1));
-			if (m == null)
-				continue;
+			if (bm != null)
+			{
+				mb = b;
+				m = bm;
+			}
+		}
+		if (m != null)
+		{
 			object[] a = arg == null ? null : new[] { Arg(arg, m.GetParameters()[0].ParameterType) };
 			try
 			{
@@ -72,6 +83,8 @@ public static class Program
 		}
 		Console.WriteLine("no active button calls " + name);
 	}
+
+	static int Depth(Transform t) { return t.parent ? Depth(t.parent) + 1 : 0; }
 
 	static object Arg(string s, Type t)
 	{
@@ -101,15 +114,20 @@ public static class Program
 		StandIn.Step();
 	}
 
-	// each active Text as `path: text`, then each state machine's state
+	// each active Text as `path: text` and each Toggle that is on as `path: on`, the time scale unless 1, then each state machine's state
 	public static void Show()
 	{
 		foreach (GameObject g in StandIn.AllObjects().Where(g => g.activeInHierarchy))
 		{
 			Text t = g.GetComponent<Text>();
-			if (t && !string.IsNullOrEmpty(t.text))
+			if (t && t.enabled && !string.IsNullOrEmpty(t.text))
 				Console.WriteLine(Path(g.transform) + ": " + t.text);
+			Toggle o = g.GetComponent<Toggle>();
+			if (o && o.isOn)
+				Console.WriteLine(Path(g.transform) + ": on");
 		}
+		if (Time.timeScale != 1f)
+			Console.WriteLine("Time.timeScale: " + Time.timeScale);
 		foreach (LsStateMachine sm in UnityEngine.Object.FindObjectsOfType<LsStateMachine>())
 		{
 			FieldInfo f = sm.GetType().GetField("m_State");

@@ -7,6 +7,7 @@ public static class Scenes
 	public static void Register()
 	{
 		StandIn.RegisterScene("Starter", Starter);
+		StandIn.RegisterScene("S0_Lobby", Lobby.Build);
 		StandIn.RegisterScene("S2_Play", Play);
 	}
 
@@ -29,6 +30,7 @@ public static class Scenes
 	{
 		GameObject g = Make("Global");
 		g.AddComponent<N5Config>();
+		g.GetComponent<N5Config>().arrayFont = new[] { Resources.Load<Font>("Font/Default"), Resources.Load<Font>("Font/Korean") };
 		g.AddComponent<N5Inven>();
 		g.AddComponent<N5Data>();
 		g.AddComponent<N5Application>();
@@ -59,16 +61,19 @@ public static class Scenes
 	// the play scene: game master and its screens, camera, enemy force with the spells, light, princess
 	static void Play()
 	{
+		// looks at the middle of the field, from the castle's side
 		GameObject camera = Make("Main Camera");
 		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>().fieldOfView = 20;
-		camera.AddComponent<OrbitCamera>();
+		camera.AddComponent<Camera>().fieldOfView = 12;
+		camera.AddComponent<OrbitCamera>().target = Make("CameraTarget").transform;
+		camera.GetComponent<OrbitCamera>().target.position = new Vector3(0, 0, 9);
 		camera.AddComponent<N5DeadCameraAction>();
+		Field();
 
 		GameObject force = Make("EnemyForce");
 		N5EnemyForce enemyForce = force.AddComponent<N5EnemyForce>();
 		enemyForce.leftTop = Make("leftTop", force.transform).transform;
-		enemyForce.leftTop.position = new Vector3(-10, 0, 40);
+		enemyForce.leftTop.position = new Vector3(-12, 0, 36);
 		N5SpellManager spellManager = force.AddComponent<N5SpellManager>();
 		force.AddComponent<N5SpellThunder>().typeSpell = N5Spell.Type.METHO;
 		force.AddComponent<N5SpellSpearTrap>().typeSpell = N5Spell.Type.SPEAR_TRAP;
@@ -76,7 +81,8 @@ public static class Scenes
 		force.AddComponent<N5SpellFireball>().typeSpell = N5Spell.Type.FIREBALL;
 
 		Make("Light").AddComponent<N5LightControl>().arrayTiles = new MeshRenderer[0];
-		Make("Princess").AddComponent<N5UIAnimationPrincess>();
+		// the princess's model: its material shows the ending texture
+		Make("Body", Make("Princess").AddComponent<N5UIAnimationPrincess>().transform).AddComponent<SkinnedMeshRenderer>();
 
 		GameObject master = Make("GameMaster");
 		master.AddComponent<AudioSource>();
@@ -84,7 +90,7 @@ public static class Scenes
 		gm.enemyForce = enemyForce;
 		gm.spellManager = spellManager;
 		gm.transformSpawnPlayer = Make("SpawnPlayer", master.transform).transform;
-		gm.transformSpawnPlayer.position = new Vector3(0, 0, -4);
+		gm.transformSpawnPlayer.position = new Vector3(0, 0, -10);
 		gm.pauseRoot = Make("pauseRoot", master.transform);
 		gm.pauseRoot.AddComponent<N5UIPopupPause>();
 		Arrays(gm, 5);
@@ -104,9 +110,35 @@ public static class Scenes
 				t.gameObject.AddComponent<Text>();
 		}
 		gm.imageTileChange.gameObject.SetActive(false);
+		gm.imageGameStart.gameObject.AddComponent<LsUIFadein>();
+		gm.tipObject.AddComponent<RectTransform>();
+		gm.imageGameStart.gameObject.SetActive(false);
 		gm.topRoot.SetActive(true);
 		gm.bottomRoot.SetActive(true);
 		gm.canvasRoot.SetActive(true);
+		SceneUi.Place(gm);
+	}
+
+	// the field: 6 x 10 tiles of 4 x 4 from leftTop (-12, 36) down to the castle at z -4; the player stands at z -10
+	static void Field()
+	{
+		Wall("WallLeft", "wall", new Vector3(-14, 0, 10), new Vector3(4, 10, 64)).AddComponent<N5CollideWall>();
+		Wall("WallRight", "wall", new Vector3(14, 0, 10), new Vector3(4, 10, 64)).AddComponent<N5CollideWall>();
+		Wall("WallTop", "wall_far", new Vector3(0, 0, 38), new Vector3(32, 10, 4)).AddComponent<N5CollideWall>();
+		// layer 13: a knight that touches it is back (N5UnitMyBase.OnCollisionStay)
+		Wall("RetreatLine", null, new Vector3(0, 0, -20), new Vector3(32, 10, 4)).layer = 13;
+		// under the knights (y 0..2): the player's touches are cast onto it
+		Wall("Ground", "ground_touch", new Vector3(0, -2, 10), new Vector3(400, 2, 400));
+	}
+
+	static GameObject Wall(string name, string layer, Vector3 position, Vector3 size)
+	{
+		GameObject g = Make(name);
+		g.transform.position = position;
+		g.AddComponent<BoxCollider>().size = size;
+		if (layer != null)
+			g.layer = LayerMask.NameToLayer(layer);
+		return g;
 	}
 
 	// children of the screens that the game looks up by path

@@ -170,7 +170,7 @@ public static class N5GameSaveXML {
         FileInfo file;
         StreamWriter sw;
 
-        file = new FileInfo(Application.dataPath + "\\save_game_xml.xml");
+        file = new FileInfo(Application.dataPath + "/save_game_xml.xml");
 
         if (!file.Exists) {
             sw = file.CreateText();

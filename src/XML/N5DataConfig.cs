@@ -46,10 +46,23 @@ public class N5DataConfig : XMLParserIf
 	public String appLinkImageUrl = null;
 	public Texture2D textureAppLink = null;
 
+	// the studio's server
+	const String serverURL = "http://www.studio.example/root/p007/";
+
+	// data.xml: server version and game data; without it the defaults stay
 	public IEnumerator Load()
 	{
+		WWW www = new WWW(serverURL + "data.xml");
+		yield return www;
+		if (String.IsNullOrEmpty(www.error))
+		{
+			document.LoadXml(www.text);
+			version = GetAttributeSTRING("GLOBAL", "version_android");
+			// the local build number is the one in brackets, e.g. "9.4 (104)"
+			CheckVersion(N5Config.constVersion.Split('(', ')')[1], version);
+			ReadGameData();
+		}
 		readDone = true;
-		yield break;
 	}
 
 	public IEnumerator DownloadCrossImage()

@@ -1,4 +1,5 @@
-// Stand-in for the EncryptedPlayerPrefs plug-in: values kept XOR-masked and Base64 in PlayerPrefs under an MD5-hashed key.
+// Stand-in for the EncryptedPlayerPrefs plug-in: values kept XOR-masked and Base64 in PlayerPrefs under an MD5-hashed key,
+// with a check; a changed value reads as missing (the default).
 using System;
 using System.Security.Cryptography;
 using System.Text;
@@ -20,15 +21,24 @@ public static class EncryptedPlayerPrefs
 		return b;
 	}
 
+	static string Check(string masked)
+	{
+		return Key(masked + Encoding.UTF8.GetString(mask)).Substring(0, 8);
+	}
+
+	// "masked:check"
 	public static void SetString(string key, string value)
 	{
-		PlayerPrefs.SetString(Key(key), Convert.ToBase64String(Xor(Encoding.UTF8.GetBytes(value ?? ""))));
+		string masked = Convert.ToBase64String(Xor(Encoding.UTF8.GetBytes(value ?? "")));
+		PlayerPrefs.SetString(Key(key), masked + ":" + Check(masked));
 	}
 
 	public static string GetString(string key, string defaultValue)
 	{
-		string k = Key(key);
-		return PlayerPrefs.HasKey(k) ? Encoding.UTF8.GetString(Xor(Convert.FromBase64String(PlayerPrefs.GetString(k, "")))) : defaultValue;
+		string[] f = PlayerPrefs.GetString(Key(key), "").Split(':');
+		if (f.Length != 2 || f[1] != Check(f[0]))
+			return defaultValue;
+		return Encoding.UTF8.GetString(Xor(Convert.FromBase64String(f[0])));
 	}
 
 	public static void SetInt(string key, int value)

@@ -32,7 +32,7 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static string dataPath { get { return AppContext.BaseDirectory; } }
-		public static string persistentDataPath { get { return Directory.CreateDirectory("PersistentData").FullName; } }
+		public static string persistentDataPath { get { return Directory.CreateDirectory(StandIn.DataFolder).FullName; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 

@@ -17,6 +17,11 @@ namespace UnityEngine
 
 		public void Play()
 		{
+			if (!enabled || !gameObject.activeInHierarchy)
+			{
+				Debug.LogWarning("Can not play a disabled audio source");
+				return;
+			}
 			isPlaying = true;
 			paused = false;
 		}

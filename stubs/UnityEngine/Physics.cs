@@ -370,16 +370,17 @@ namespace UnityEngine
 						continue;
 					}
 					Vector3 va = ra != null ? ra.velocity : Vector3.zero, vb = rb != null ? rb.velocity : Vector3.zero;
-					string msg = "OnCollisionStay";
 					if (!touching.Contains(key))
 					{
-						msg = "OnCollisionEnter";
 						float share = Moving(ra) && Moving(rb) ? 0.5f : 1f;
 						Bounce(ra, n, depth * share);
 						Bounce(rb, -n, depth * share);
+						a.gameObject.SendMessage("OnCollisionEnter", Report(b, rb, vb - va, p, n));
+						b.gameObject.SendMessage("OnCollisionEnter", Report(a, ra, va - vb, p, -n));
 					}
-					a.gameObject.SendMessage(msg, Report(b, rb, vb - va, p, n));
-					b.gameObject.SendMessage(msg, Report(a, ra, va - vb, p, -n));
+					// Stay on the first step too: in Unity the bounce leaves the pair touching for the next step
+					a.gameObject.SendMessage("OnCollisionStay", Report(b, rb, vb - va, p, n));
+					b.gameObject.SendMessage("OnCollisionStay", Report(a, ra, va - vb, p, -n));
 				}
 			touching = now;
 		}

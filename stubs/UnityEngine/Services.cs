@@ -1,5 +1,6 @@
 // Stand-in for Unity's services and platform bridges: ads, analytics, Social sign-in, WWW/UnityWebRequest
-// (no network here: they answer at once with an error) and the Android Java bridge (prints what it is asked).
+// (no network here: they answer at once with an error; WWW serves the host's server folder) and the Android Java bridge
+// (prints what it is asked).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -85,7 +86,10 @@ namespace UnityEngine
 		static void Report(string what, Action<bool> callback)
 		{
 			if (localUser.authenticated)
+			{
 				Reports.Add(what);
+				Debug.Log("[Social] reported " + what);
+			}
 			if (callback != null)
 				callback(localUser.authenticated);
 		}
@@ -111,15 +115,25 @@ namespace UnityEngine
 		}
 	}
 
-	// Done at once, with an error and no data (no network here).
+	// Done at once: a file of the server folder (StandIn.ServerFolder/<host>/<path>) if there is one,
+	// else an error and no data (no network here).
 	public class WWW : IEnumerator
 	{
 		public string error;
+		public string text;
 		public Texture2D texture;
 
 		public WWW(string url)
 		{
-			error = "Cannot connect to " + url + ": no network";
+			Uri uri;
+			string file = StandIn.ServerFolder != null && Uri.TryCreate(url, UriKind.Absolute, out uri) ? System.IO.Path.Combine(StandIn.ServerFolder, uri.Host + uri.AbsolutePath) : null;
+			if (file == null || !System.IO.File.Exists(file))
+			{
+				error = "Cannot connect to " + url + ": no network";
+				return;
+			}
+			text = System.IO.File.ReadAllText(file);
+			texture = new Texture2D(0, 0, TextureFormat.RGB24, false) { name = url };
 		}
 
 		public object Current { get { return null; } }

@@ -34,6 +34,10 @@ namespace UnityEngine
 				PlayerPrefs.Reload();
 			}
 		}
+		// Application.persistentDataPath (the cloud-save folder lives in it)
+		public static string DataFolder { get; set; } = "PersistentData";
+		// stands in for the studio's web server: WWW answers with its files (null: no server)
+		public static string ServerFolder { get; set; }
 		public static int Frame { get; private set; }
 		public static bool Quitting { get; internal set; }
 
@@ -57,6 +61,7 @@ namespace UnityEngine
 			Time.timeScale = 1f;
 			Frame = 0;
 			Quitting = false;
+			ServerFolder = null;
 			Random.InitState(1);
 			PlayerPrefs.Reload();
 		}

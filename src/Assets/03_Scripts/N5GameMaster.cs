@@ -108,6 +108,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
       saveData.clearWaveTimes - saveData.prevSharePopup >= N5Config.Static.gotoShareWaveTime)
     {
       Debug.Log("dbg--显示分享页面--shareRoot");
+      StartCoroutine("WAIT_AND_NON_SHARE_DONE");
       N5Application.Static.saveData.prevSharePopup = N5Application.Static.saveData.clearWaveTimes;
     }
 

@@ -139,7 +139,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		N5Application.Static.Save();
 		
 		int giveGold = LsIApManager.Static.GetGiveGoldFromGoldStore(slotIndex);
-		StartCoroutine("CoroutineEffectAddGold", giveGold);
+		StartCoroutine("CoroutineAddGoldDigitEffect", giveGold);
 		
 		// 실행 코드 종료
 		
@@ -153,7 +153,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		var jo = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		var context = jo.GetStatic<AndroidJavaObject> ("currentActivity");
 		jc.CallStatic ("exit", context);
-		
+		EnableExitPopup(!IsEnableExitPopup());
 	}
 	
 	void EVENT_BACKUP_SAVE( bool isSuccess )

@@ -25,6 +25,7 @@ public class N5Data: MonoBehaviour
     void Awake()
     {
         Static = this;
+        languageSelected = (SystemLanguage)PlayerPrefs.GetInt("LANGUAGE", (int)languageSelected); // the settings' choice
         
         dataConfig = new N5DataConfig();
 

@@ -25,7 +25,16 @@ public class N5Application : MonoBehaviour
 	public bool Load(string inBackup)
 	{
 		if (inBackup != null)
-			return saveData.StringToData(inBackup);
+		{
+			try
+			{
+				return saveData.StringToData(inBackup);
+			}
+			catch (System.Exception)
+			{
+				return false;
+			}
+		}
 
 		saveData.LoadFromPlayerPrefs();
 		saveData.LoadGameRecent();
@@ -92,10 +101,10 @@ public class N5Application : MonoBehaviour
 		yield return new WaitForSecondsRealtime(inSeconds);
 	}
 
-	// the cloud is a folder on this machine
+	// the cloud is a folder on this machine (the host sets it), a file per signed-in player
 	string CloudPath()
 	{
-		return Application.persistentDataPath + "/cloud/" + GameSaveData.saveFileName;
+		return Application.persistentDataPath + "/cloud/" + Social.localUser.id + "/" + GameSaveData.saveFileName;
 	}
 
 	public void BackupToCloud()
@@ -115,6 +124,15 @@ public class N5Application : MonoBehaviour
 
 	public void RestoreFromCloud()
 	{
-		LsEventListener.Broadcast("EVENT_BACKUP_LOAD", File.Exists(CloudPath()) && Load(File.ReadAllText(CloudPath())));
+		bool isSuccess = false;
+		if (File.Exists(CloudPath()))
+		{
+			// a bad backup puts the inventory back as it was
+			string current = saveData.DataToString();
+			isSuccess = Load(File.ReadAllText(CloudPath()));
+			if (!isSuccess)
+				Load(current);
+		}
+		LsEventListener.Broadcast("EVENT_BACKUP_LOAD", isSuccess);
 	}
 }

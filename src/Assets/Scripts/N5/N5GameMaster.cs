@@ -370,8 +370,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 		timeScaleOldKnightManage = Time.timeScale;
 		Time.timeScale = 0;
 
-		StopCoroutine("CoroutineAdDisplayTimeCheckGold");
-		StartCoroutine("CoroutineAdDisplayTimeCheckGold");
+		StopCoroutine("CoroutineCheckAdState");
+		StartCoroutine("CoroutineCheckAdState");
 	}
 
 	private IEnumerator CoroutineAdDisplayTimeCheckGold() {
@@ -389,7 +389,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 		storeGoldRoot.SetActive(false);
 		N5SceneManager.Static.UnregisterClose(ON_CLICK_STORE_GOLD_CLOSE);
 		Time.timeScale = timeScaleOldKnightManage >= 1 ? timeScaleOldKnightManage : 1;
-		StopCoroutine("CoroutineAdDisplayTimeCheckGold");
+		StopCoroutine("CoroutineCheckAdState");
 		if (needGobackStore) {
 			needGobackStore = false;
 			ON_CLICK_KNIGHT_MANAGE();
@@ -470,8 +470,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 
 		Time.timeScale = 0;
 
-		StopCoroutine("CoroutineAdDisplayTimeCheckGem");
-		StartCoroutine("CoroutineAdDisplayTimeCheckGem");
+		StopCoroutine("TextRefreshStoreGemADRemainTime");
+		StartCoroutine("TextRefreshStoreGemADRemainTime");
 	}
 
 	private IEnumerator CoroutineAdDisplayTimeCheckGem() {
@@ -489,7 +489,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 		storeGemRoot.SetActive(false);
 		N5SceneManager.Static.UnregisterClose(ON_CLICK_STORE_GEM_CLOSE);
 		Time.timeScale = timeScaleOldKnightManage >= 1 ? timeScaleOldKnightManage : 1;
-		StopCoroutine("CoroutineAdDisplayTimeCheckGem");
+		StopCoroutine("TextRefreshStoreGemADRemainTime");
 		if (needGobackStore) {
 			needGobackStore = false;
 			ON_CLICK_KNIGHT_MANAGE();
@@ -628,7 +628,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 		N5DataConfig config = N5Data.Static.GetConfig();
 		if (config.dictionaryCS.ContainsKey(Social.localUser.id)) {
 			N5DataConfig.CSItem item = config.dictionaryCS[Social.localUser.id];
-			if (item != null) {
+			if (item != null && item.seq > EncryptedPlayerPrefs.GetInt("AS_SEQ_NUMBER", 0)) {
 				if (item.gem_add > 0) {
 					N5Inven.Static.haveGem += item.gem_add;
 				}
@@ -648,6 +648,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 				EncryptedPlayerPrefs.SetInt("AS_SEQ_NUMBER", item.seq);
 				N5Application.Static.Save();
 				LsEventListener.Broadcast("EVENT_REFRESH_UI");
+				StartCoroutine(DataBackup());
 			}
 		}
 

@@ -514,6 +514,15 @@ public partial class N5GameMaster
 		SetNextState(cu.BREAK);
 	}
 
+	// The enemy force moved on to another stage of the wave: the line on the HUD.
+	void EVENT_NEXT_STAGE(int inStage)
+	{
+		currentStage = inStage;
+		currentLine = inStage - N5Data.Static.GetStartStageFromWave(currentWave) + 1;
+		textLine.text = currentLine.ToString();
+		textWaveLineCurrent.text = currentLine.ToString();
+	}
+
 	// A monster reached the wall; at no HP the game is over.
 	void EVENT_SET_DAMAGE(int inDamage)
 	{
@@ -772,6 +781,17 @@ public partial class N5GameMaster
 	// Settings, pause and exit
 	//=============================================================================
 
+	// Home from the pause: the game stops and the title comes back (gold and the wave reached stay).
+	void EVENT_GOTO_IDLE()
+	{
+		if (m_State == cu.ON_GAME)
+		{
+			StopCoroutine("CoroutineCheckSkillButton");
+			StopCoroutine("CoroutineKnaightManageButton");
+			SetNextState(cu.GOTO_IDLE);
+		}
+	}
+
 	//=============================================================================
 	// Save, backup and restore
 	//=============================================================================
@@ -779,4 +799,10 @@ public partial class N5GameMaster
 	//=============================================================================
 	// Social, review, share and start-up popups
 	//=============================================================================
+
+	// Started by name at a wave clear when a review is due.
+	IEnumerator CoroutineReview()
+	{
+		return WAIT_AND_REVIEW_DONE();
+	}
 }

@@ -403,6 +403,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         toggleQuality_Low.isOn = !enableHighQuality;
 
         buttonLogout.interactable = LsGPGS.Static.isLogined;
+        textSettingNick.text = LsGPGS.Static.isLogined ? Social.localUser.userName : "";
         Debug.LogWarning("buttonLogout.interactable - " + buttonLogout.interactable);
 
         if (N5Data.Static.languageSelected == SystemLanguage.Korean)

@@ -1,10 +1,20 @@
-// Store offers from N5Config; buying gems needs billing, which this build does not have.
+using System;
+using UnityEngine.Purchasing;
+
+// Store offers from N5Config; gem products are bought through billing, which answers unpaid here.
 public class LsIApManager
 {
 	public static LsIApManager Static = new LsIApManager();
 
 	// Prices of the four gem products (N5Config's notes).
 	static readonly string[] gemPrices = { "$1.29", "$3.89", "$12.99", "$41.99" };
+	static readonly string[] gemProductIds = { "gem_01", "gem_02", "gem_03", "gem_04" };
+
+	// Billing needs no set-up here: the store is ready on first use.
+	LsIApManager()
+	{
+		LsEventListener.Broadcast("EVENT_STORE_INITIALIZED");
+	}
 
 	public int GetGiveGoldFromGoldStore(int slotIndex)
 	{
@@ -39,10 +49,13 @@ public class LsIApManager
 		return (slotIndex >= 0 && slotIndex < gemPrices.Length) ? gemPrices[slotIndex] : "";
 	}
 
-	// No billing here: every purchase fails (issue 8 brings the purchase).
+	// A paid product brings its slot's gems (EVENT_STORE_BUY_GEM); anything else fails.
 	public void BuyProductID(string inProductId)
 	{
-		LsEventListener.Broadcast("EVENT_STORE_BUY_GEM_FAIL");
+		if (UnityPurchasing.Purchase(inProductId))
+			LsEventListener.Broadcast("EVENT_STORE_BUY_GEM", Array.IndexOf(gemProductIds, inProductId));
+		else
+			LsEventListener.Broadcast("EVENT_STORE_BUY_GEM_FAIL");
 	}
 
 	static int Pick(int slotIndex, params int[] values)

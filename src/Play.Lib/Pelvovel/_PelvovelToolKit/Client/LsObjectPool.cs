@@ -16,7 +16,7 @@ public class LsObjectPool : MonoBehaviour
 		Static = this;
 	}
 
-	// Hands out an inactive instance (a returned one, else a new one); the caller places it and activates it.
+	// Hands out an inactive instance (a returned one, else a new one in the scene); the caller places it and activates it.
 	public GameObject Take(string inKey)
 	{
 		List<GameObject> list;
@@ -44,7 +44,6 @@ public class LsObjectPool : MonoBehaviour
 		}
 
 		GameObject newObj = Instantiate(prefab);
-		newObj.transform.SetParent(transform, false);
 		newObj.SetActive(false);
 		dicKey[newObj] = inKey;
 		return newObj;

@@ -35,6 +35,7 @@ public class LsUtil
 			GameObject obj = new GameObject("LsUtil.PlaySound");
 			Object.DontDestroyOnLoad(obj);
 			audioSource = obj.AddComponent<AudioSource>();
+			obj.AddComponent<N5SoundControl>(); // off with the game's effect sounds
 		}
 		audioSource.clip = audioClip;
 		audioSource.volume = volume;

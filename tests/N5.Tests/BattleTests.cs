@@ -1,0 +1,129 @@
+// The battle: a game started from the title screen, knights fired at the blocks, kills, the wall, wave clear, game over.
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class BattleTests : GameTest
+{
+	N5GameMaster gm;
+
+	// the title screen, then the continue button; the first-play tutorial is done unless asked for
+	void StartGame(bool tutorial = false)
+	{
+		Host.StartToIdle();
+		gm = N5GameMaster.Static;
+		if (!tutorial)
+			N5Application.Static.DoneTip();
+		Program.Click("ON_CLICK_CONTINUE", null);
+		for (int i = 0; i < 3000 && gm.GetState() != N5GameMaster.cu.ON_GAME; i++)
+			StandIn.Step();
+		StandIn.Wait(1f);
+	}
+
+	List<N5UnitBlock> Monsters()
+	{
+		var list = new List<N5UnitBlock>();
+		for (int x = 0; x < N5EnemyForce.constTileNumberWidth; x++)
+			for (int z = 0; z < N5EnemyForce.constTileNumberDepth; z++)
+				if (gm.enemyForce.GetMonster(x, z) is N5UnitBlock b && b && !list.Contains(b))
+					list.Add(b);
+		return list;
+	}
+
+	int TotalHealth()
+	{
+		int sum = 0;
+		foreach (N5UnitBlock b in Monsters())
+			sum += b.GetHealth();
+		return sum;
+	}
+
+	[Fact]
+	public void ContinueStartsFirstGameThroughTutorial()
+	{
+		StartGame(tutorial: true);
+		Assert.False(N5Application.Static.IsDoneTip());
+		StandIn.Wait(10f);
+
+		Assert.Equal(N5GameMaster.cu.ON_GAME, gm.GetState());
+		Assert.True(N5Application.Static.IsDoneTip());
+		Assert.True(gm.gameRoot.activeSelf);
+		Assert.False(gm.startRoot.activeSelf);
+		Assert.Equal("1", gm.textWave.text);
+		Assert.NotEmpty(Monsters());
+	}
+
+	[Fact]
+	public void FiredKnightsHitBlocksAndKillsPay()
+	{
+		StartGame();
+		int health = TotalHealth();
+
+		Program.Drag(new Vector2(360, 262), new Vector2(400, 562));
+		StandIn.Wait(3f);
+
+		Assert.True(TotalHealth() < health);
+		Assert.True(N5Inven.Static.haveGold > 0);
+		Assert.Equal(N5Inven.Static.haveGold.ToString(), gm.textGold.text);
+		Assert.True(N5Inven.Static.princessExp > 0);
+		Assert.Equal(N5UnitPlayer.State.IDLE, gm.playerScript.GetState());
+	}
+
+	[Fact]
+	public void MonsterAtWallHurtsPrincessUntilGameOver()
+	{
+		StartGame();
+		int hp = gm.princessHP;
+
+		N5UnitBlock block = Monsters()[0];
+		block.Goto(N5UnitBlock.State.CRASH_WALL);
+		StandIn.Wait(1f);
+		Assert.Equal(hp - N5Config.Static.GetDamageMobNormal(), gm.princessHP);
+		Assert.Equal(gm.princessHP.ToString(), gm.textPricessHP.text);
+
+		while (gm.princessHP > 0)
+			LsEventListener.Broadcast("EVENT_SET_DAMAGE", N5Config.Static.GetDamageMobNormal());
+		Assert.Equal(0, gm.princessHP);
+		StandIn.Wait(10f);
+
+		Assert.True(gm.resultRoot.activeSelf);
+		Assert.Equal(N5GameMaster.cu.IDLE, gm.GetState());
+		Assert.Equal(1, N5Inven.Static.waveRecent);
+	}
+
+	[Fact]
+	public void WaveClearPaysTableGemsAndKeepsBestWhenHigher()
+	{
+		StartGame();
+		N5Application.Static.saveData.maxWave = 5;
+
+		gm.enemyForce.StopAllCoroutines();
+		gm.enemyForce.Goto(N5EnemyForce.Type.BREAK);
+		StandIn.Wait(6f);
+
+		Assert.Equal(N5GameMaster.cu.BREAK, gm.GetState());
+		Assert.True(gm.clearRoot.activeSelf);
+		Assert.Equal(N5Data.Static.GetWaveReward(1), N5Inven.Static.haveGem);
+		Assert.Equal(5, N5Application.Static.saveData.maxWave);
+
+		Program.Click("ON_CLICK_NEXT_WAVE", null);
+		StandIn.Wait(4f);
+		Assert.Equal(N5GameMaster.cu.ON_GAME, gm.GetState());
+		Assert.Equal("2", gm.textWave.text);
+	}
+
+	[Fact]
+	public void LevelUpAtExactExpThreshold()
+	{
+		StartGame();
+		long threshold = N5Data.Static.GetExpFromLevelTable(1);
+
+		LsEventListener.Broadcast("EVENT_ADD_EXP", (int)(threshold - 1), Vector3.zero);
+		Assert.Equal(1, N5Inven.Static.princessLevel);
+		LsEventListener.Broadcast("EVENT_ADD_EXP", 1, Vector3.zero);
+		Assert.Equal(2, N5Inven.Static.princessLevel);
+
+		StandIn.Wait(10f);
+		Assert.Equal(N5Data.Static.GetHpFromLevelTable(2), gm.princessHP);
+	}
+}

@@ -7,28 +7,12 @@ public class BattleTests : GameTest
 {
 	N5GameMaster gm;
 
-	// the title screen, then the continue button; the first-play tutorial is done unless asked for
 	void StartGame(bool tutorial = false)
 	{
-		Host.StartToIdle();
-		gm = N5GameMaster.Static;
-		if (!tutorial)
-			N5Application.Static.DoneTip();
-		Program.Click("ON_CLICK_CONTINUE", null);
-		for (int i = 0; i < 3000 && gm.GetState() != N5GameMaster.cu.ON_GAME; i++)
-			StandIn.Step();
-		StandIn.Wait(1f);
+		gm = Host.StartGame(tutorial);
 	}
 
-	List<N5UnitBlock> Monsters()
-	{
-		var list = new List<N5UnitBlock>();
-		for (int x = 0; x < N5EnemyForce.constTileNumberWidth; x++)
-			for (int z = 0; z < N5EnemyForce.constTileNumberDepth; z++)
-				if (gm.enemyForce.GetMonster(x, z) is N5UnitBlock b && b && !list.Contains(b))
-					list.Add(b);
-		return list;
-	}
+	static List<N5UnitBlock> Monsters() { return Host.Monsters(); }
 
 	int TotalHealth()
 	{

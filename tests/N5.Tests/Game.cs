@@ -33,4 +33,29 @@ public static class Host
 		for (int i = 0; i < 1200 && !(N5GameMaster.Static && N5GameMaster.Static.GetState() == N5GameMaster.cu.IDLE); i++)
 			StandIn.Step();
 	}
+
+	// the title screen, then the continue button, until the game is on; the first-play tutorial is done unless asked for
+	public static N5GameMaster StartGame(bool tutorial = false)
+	{
+		StartToIdle();
+		N5GameMaster gm = N5GameMaster.Static;
+		if (!tutorial)
+			N5Application.Static.DoneTip();
+		Program.Click("ON_CLICK_CONTINUE", null);
+		for (int i = 0; i < 3000 && gm.GetState() != N5GameMaster.cu.ON_GAME; i++)
+			StandIn.Step();
+		StandIn.Wait(1f);
+		return gm;
+	}
+
+	// the monsters on the board
+	public static System.Collections.Generic.List<N5UnitBlock> Monsters()
+	{
+		var list = new System.Collections.Generic.List<N5UnitBlock>();
+		for (int x = 0; x < N5EnemyForce.constTileNumberWidth; x++)
+			for (int z = 0; z < N5EnemyForce.constTileNumberDepth; z++)
+				if (N5GameMaster.Static.enemyForce.GetMonster(x, z) is N5UnitBlock b && b && !list.Contains(b))
+					list.Add(b);
+		return list;
+	}
 }

@@ -22,6 +22,7 @@ public static class Lobby
 		lobby.canvasSetting = Make("canvasSetting", g.transform, false);
 		lobby.textSettingMusic = Make("textSettingMusic", lobby.canvasSetting.transform).AddComponent<Text>();
 		lobby.canvasLanguage = Make("canvasLanguage", g.transform, false);
+		Make("English", lobby.canvasLanguage.transform).AddComponent<Text>().text = "English";
 		lobby.canvasPromotion = Make("canvasPromotion", g.transform, false);
 		lobby.bestRecord = Make("bestRecord", g.transform);
 		lobby.textMaxStage = Make("textMaxStage", lobby.bestRecord.transform).AddComponent<Text>();

@@ -187,7 +187,7 @@ public class SaveTests : GameTest, IDisposable
 
 		Gm.ON_CLICK_SETTING_AS();
 		Gm.ON_CLICK_SETTING_AS_CONFIRM_YES();
-		StandIn.Step();
+		StandIn.Step(2);
 		Assert.Equal(gem + 5, Inv.haveGem);
 		Assert.Equal(4, Inv.princessLevel);
 		Assert.False(Gm.rootSettingASMessage.activeSelf);

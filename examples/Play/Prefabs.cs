@@ -33,6 +33,7 @@ public static class Prefabs
 		all.Add(critical);
 		// an owned cannon, placed at its slot by PlaceCannon (after a restore too)
 		all.Add(Make("Cannon01").AddComponent<N5UnitCannon>().gameObject);
+		Fx(all);
 		foreach (GameObject g in all)
 		{
 			StandIn.FillReferences(g);
@@ -125,5 +126,38 @@ public static class Prefabs
 		GameObject g = Make("N5UIScore");
 		g.AddComponent<N5UIScore>();
 		return g;
+	}
+
+	// the battle's extras: a cannonball per level, the shield's "BLOCK", a move effect on each block, effects that return themselves
+	static void Fx(List<GameObject> all)
+	{
+		for (int level = 0; level <= 10; level++)
+		{
+			GameObject ball = Make("CANNON_BALL_" + level.ToString("D2"));
+			ball.AddComponent<Rigidbody>();
+			ball.AddComponent<SphereCollider>().isTrigger = true;
+			ball.AddComponent<N5UnitCannonBall>();
+			all.Add(ball);
+		}
+		all.Add(Make("BLOCK"));
+		GameObject move = Make("CFXM_Move");
+		move.AddComponent<ParticleSystem>().duration = 0.5f;
+		move.AddComponent<LsUnscaledParticle>();
+		move.AddComponent<N5FxPlayer>();
+		Make("Smoke", move.transform).AddComponent<CFX_AutoDestructShuriken>();
+		all.Add(move);
+		foreach (GameObject g in all)
+		{
+			if (g.GetComponent<N5UnitBlock>())
+			{
+				N5FxControl fx = Make("FxMove", g.transform).AddComponent<N5FxControl>();
+				fx.typeEffect = N5FxControl.Type.MOVE;
+				Make("Piece", fx.transform).AddComponent<N5FxPiece>().prefabName = "CFXM_Move";
+			}
+			if (g.name == "CRITICAL" || g.name == "BLOCK" || g.name == "STUN" || g.name == "TELEPORT")
+				g.AddComponent<N5DelayedReturn>();
+		}
+		// the cannon's model turns and fires
+		Make("Model", all.Find(g => g.name == "Cannon01").transform).AddComponent<Animator>();
 	}
 }

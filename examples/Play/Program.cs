@@ -81,6 +81,20 @@ public static class Program
 			StandIn.Step();
 			return;
 		}
+		// else the first active Button or Toggle whose path ends with NAME, pressed (a button wired in code)
+		foreach (GameObject g in StandIn.AllObjects().Where(g => g.activeInHierarchy && ("/" + Path(g.transform)).EndsWith("/" + name)))
+		{
+			if (g.GetComponent<Selectable>() is Selectable s && !s.interactable)
+				Console.WriteLine(name + " is not interactable");
+			else if (g.GetComponent<Button>() is Button button && button)
+				button.onClick.Invoke();
+			else if (g.GetComponent<Toggle>() is Toggle toggle && toggle)
+				toggle.isOn = !toggle.isOn;
+			else
+				continue;
+			StandIn.Step();
+			return;
+		}
 		Console.WriteLine("no active button calls " + name);
 	}
 

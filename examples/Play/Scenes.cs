@@ -117,6 +117,10 @@ public static class Scenes
 		gm.bottomRoot.SetActive(true);
 		gm.canvasRoot.SetActive(true);
 		SceneUi.Place(gm);
+		ChallengeUi.Place(gm);
+		SceneFx.Place(gm);
+		Knights.Place(gm);
+		SceneSpells.Place(gm);
 	}
 
 	// the field: 6 x 10 tiles of 4 x 4 from leftTop (-12, 36) down to the castle at z -4; the player stands at z -10

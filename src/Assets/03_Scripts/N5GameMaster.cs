@@ -331,6 +331,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
   IEnumerator CoroutineOnGame() {
     buttonPause.gameObject.SetActive(true);
     enemyForce.StartGame();
+    if(!gameStarted) StartCoroutine("CoroutineSpellButtonEnableProcess"); // the skill-button updater, once
     gameStarted = true;
     StartCoroutine("CoroutineCheckSkillButton");
     StartCoroutine("CoroutineKnaightManageButton");

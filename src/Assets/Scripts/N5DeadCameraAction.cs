@@ -214,7 +214,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.E_STATE> {
 
 	IEnumerator RETURN_STATE() {
 		yield return new WaitForSeconds(0.25f);
-		orbitCamera.pauseUpdate = true;
+		orbitCamera.pauseUpdate = false;
 
 		iTween.CameraFadeDestroy();
 

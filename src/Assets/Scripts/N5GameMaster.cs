@@ -397,7 +397,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         rootKnightView.SetActive(useKnight);
 
         StopCoroutine("CoroutineKnightDisplay");
-        StopCoroutine("CoroutineCannonDisplay");
+        StopCoroutine("UpdateCannonList");
 
         RefreshKnightManagePowerSection();
 
@@ -438,7 +438,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         if (useKnight)
             yield return StartCoroutine("CoroutineKnightDisplay");
         else
-            yield return StartCoroutine("CoroutineCannonDisplay");
+            yield return StartCoroutine("UpdateCannonList");
 
         onArrangeKnightItem = false;
         listNewKnightId.Clear();

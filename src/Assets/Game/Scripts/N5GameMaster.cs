@@ -197,6 +197,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
     private IEnumerator CoroutineGotoIdle()
     {
+        gameMode = GameMode.NORMAL;
+        rootWaveNormal.SetActive(true);
+        rootWaveQuick.SetActive(false);
         N5Application.Static.Save();
         buttonPause.gameObject.SetActive(false);
         buttonQuickChallengeRecall.gameObject.SetActive(false);

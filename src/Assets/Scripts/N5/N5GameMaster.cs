@@ -67,7 +67,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 
 		ApplyKnightManageOperation();
 		
-		StopCoroutine("CoroutineDelayKnightsPanel");
+		StopCoroutine("CoroutineShowKnight");
 		StopCoroutine("CoroutineSetRecentGCKnightSlot");
 		foreach (var item in dicListItemKnight.Values) {
 			Destroy(item.gameObject);
@@ -102,7 +102,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 
 	public void ON_CLICK_KNIGHT_CANCEL() {
 		Debug.Log("lordetec--N5GameMaster--ON_CLICK_KNIGHT_CANCEL");
-		StopCoroutine("CoroutineDelayKnightsPanel");
+		StopCoroutine("CoroutineShowKnight");
 		StopCoroutine("CoroutineSetRecentGCKnightSlot");
 		knightObject.SetActive(false);
 		N5SceneManager.Static.UnregisterClose(ON_CLICK_KNIGHT_CONFIRM);
@@ -221,7 +221,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 			textChallengeCostGem.text = "X " + recentChallengeRequireGem.ToString();
 
 			// 开启计时器显示倒计时
+			isEnableCountdown = true;
 			StartCoroutine("CoroutineChallengeTimeCheck", N5Config.Static.quickModeFreeChallengeResetPeriodSecond);
+			StartCoroutine("CoroutineChallengeCostTime", N5Config.Static.quickModeFreeChallengeResetPeriodSecond);
 
 			N5SceneManager.Static.RegisterClose(ON_CLICK_CHALLENGE_CONFIRM_CANCEL);
 		}
@@ -269,6 +271,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 
 	void StartChallenge() {
 		Debug.Log("lordetec--N5GameMaster--StartChallenge");
+		StopCoroutine("CoroutineChallengeTimeCheck");
+		StopCoroutine("CoroutineChallengeCostTime");
 		gameMode = GameMode.CHALLENGE;
 		rootWaveNormal.SetActive(false);
 		rootWaveQuick.SetActive(true);
@@ -302,6 +306,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 	public void ON_CLICK_CHALLENGE_CONFIRM_CANCEL() {
 		Debug.Log("lordetec--N5GameMaster--ON_CLICK_CHALLENGE_CONFIRM_CANCEL：");
 		RefreshUIQuickMode();
+		StopCoroutine("CoroutineChallengeCostTime");
 		rootChallengeCost.SetActive(false);
 		N5SceneManager.Static.UnregisterClose(ON_CLICK_CHALLENGE_CONFIRM_CANCEL);
 	}

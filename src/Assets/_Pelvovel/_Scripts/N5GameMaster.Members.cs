@@ -511,7 +511,9 @@ public partial class N5GameMaster
 	{
 		currentWave = inWave;
 		haveReachedFinalWave = isLastWave;
-		SetNextState(cu.BREAK);
+		canSkillMeteoPerWave = true;
+		canSkillSpearPerWave = true;
+		SetNextState(gameMode == GameMode.CHALLENGE ? cu.BREAK_ONESHOT : cu.BREAK);
 	}
 
 	// The enemy force moved on to another stage of the wave: the line on the HUD.
@@ -521,6 +523,8 @@ public partial class N5GameMaster
 		currentLine = inStage - N5Data.Static.GetStartStageFromWave(currentWave) + 1;
 		textLine.text = currentLine.ToString();
 		textWaveLineCurrent.text = currentLine.ToString();
+		textStageQMode.text = currentStage.ToString();
+		StartCoroutine(CoroutineGuideSpear());
 	}
 
 	// A monster reached the wall; at no HP the game is over.
@@ -599,12 +603,6 @@ public partial class N5GameMaster
 			PlayerPrefs.SetInt("STATE_LOG_OUT", 0);
 	}
 
-	// Quick mode skips the title's set-up and starts the state flow.
-	public void OnQuickStart()
-	{
-		StartGame();
-	}
-
 	//=============================================================================
 	// Event
 	//=============================================================================
@@ -672,11 +670,6 @@ public partial class N5GameMaster
 		resultRoot.SetActive(true);
 	}
 
-	void ProcessGameResultChallenge()
-	{
-		ProcessGameResult();
-	}
-
 	//=============================================================================
 	// Knight manager
 	//=============================================================================
@@ -692,6 +685,22 @@ public partial class N5GameMaster
 	{
 		if (kinghtGetRecentID > 0)
 			StartCoroutine(CoroutineIncreaseFrameKnightUpgrade(kinghtGetRecentID));
+	}
+
+	// Started by these names: the bodies stand under others (get-special and upgrade-done popups, the recent-knight slot).
+	IEnumerator CoroutineGetSpecialKnight(int knightId)
+	{
+		return Start_GetSpecial(knightId);
+	}
+
+	IEnumerator CoroutineUpgradeDone(int knightId)
+	{
+		return Start_LevelUp(knightId);
+	}
+
+	IEnumerator CoroutineSetRecentGCKnightSlot(int knightId)
+	{
+		return CoroutineIncreaseFrameKnightUpgrade(knightId);
 	}
 
 	public static int CompareKnightID(int p0, int p1)
@@ -810,11 +819,123 @@ public partial class N5GameMaster
 	// Boss waves, special monsters, cannons, pets and effects
 	//=============================================================================
 
+	public Image imageMsgGood;
+	public Image imageMsgNice;
+
+	// The boss's coins fly from where it fell; the boss table's reward follows at the end of the boss battle.
+	void EVENT_KILL_ENEMY_BOSS(N5UnitBlock inBoss, float inDelay)
+	{
+		StartCoroutine(CoroutineFlyGold(inDelay, inBoss));
+	}
+
+	void EVENT_UI_MSG_BOSS_ALERT(string inImagePath)
+	{
+		StartCoroutine(CoroutineTutorialBossAlert(inImagePath));
+	}
+
+	// The boss killed / the board cleared.
+	void EVENT_UI_MSG_GOOD(Vector3 inPosition)
+	{
+		StartCoroutine(CoroutineTutorialMessage(imageMsgGood, 1.0f));
+	}
+
+	void EVENT_UI_MSG_NICE(Vector3 inPosition)
+	{
+		StartCoroutine(CoroutineTutorialMessage(imageMsgNice, 1.0f));
+	}
+
+	// A knight freed in the field has joined: the arrival tip; a knight never had before is new in the knight list.
+	void EVENT_SPAWN_KNIGHT_ARRIVE(int inTableId, bool isFirst)
+	{
+		if (isFirst)
+			listNewKnightId.Add(inTableId);
+		StopCoroutine("ShowKnightArriveTip");
+		StartCoroutine("ShowKnightArriveTip", inTableId);
+	}
+
 	//=============================================================================
 	// Spells
 	//=============================================================================
 
+	// The heal spell's effect: HP back to the level's max, paid in gold per HP healed (the cost CanSpellHeal checked).
+	void EVENT_RECOVER_HP()
+	{
+		int lostHp = N5Data.Static.GetHpFromLevelTable(N5Inven.Static.princessLevel) - princessHP;
+		N5Inven.Static.haveGold -= lostHp * N5Inven.Static.GetSpellCostHeal();
+		StartCoroutine(CoroutineAddPrincessHP(lostHp));
+		EVENT_REFRESH_UI();
+	}
+
+	// The fireball: no first-commit line calls it (public, as for a scene button); the player's lane is marked while the
+	// spell passes its states on that lane (its ACTIVE state does nothing in the first commit).
+	public void SpellFireball()
+	{
+		if (spellManager.CanSpell(N5Spell.Type.FIREBALL))
+			StartCoroutine(CoroutineSpellFireball());
+	}
+
+	IEnumerator CoroutineSpellFireball()
+	{
+		StartCoroutine(CoroutineFireballMark());
+		yield return new WaitForSeconds(0.3f);
+		N5Spell fireball = spellManager.GetComponent<N5SpellFireball>();
+		spellManager.Spell_Fireball(Mathf.FloorToInt((playerScript.transform.position.x - enemyForce.leftTop.position.x) / 4f));
+		while (fireball.GetState() != N5Spell.SpellState.DEACTIVE)
+			yield return null;
+		onFireballMark = false;
+	}
+
 	//=============================================================================
 	// Challenge and quick mode
 	//=============================================================================
+
+	// The app's quick mode: the data read, the state flow started and, once the title is up, the challenge of the princess's level.
+	public void OnQuickStart()
+	{
+		StartCoroutine(N5Data.Static.CoroutineReadData(true));
+		StartGame();
+		StartCoroutine(CoroutineQuickStart());
+	}
+
+	IEnumerator CoroutineQuickStart()
+	{
+		while (m_State != cu.IDLE)
+			yield return null;
+		N5Config c = N5Config.Static;
+		int slot = 0;
+		foreach (int level in new[] { c.quickModeRequireLevel2, c.quickModeRequireLevel3, c.quickModeRequireLevel4, c.quickModeRequireLevel5 })
+			if (N5Inven.Static.princessLevel >= level)
+				slot++;
+		ON_CLICK_CONTINUE_CHALLENGE();
+		ON_CLICK_CONTINUE_QUICK(slot);
+	}
+
+	// Game over of a challenge: the quick stage reached, kept as the best of the slot (told by its start stage) when higher.
+	void ProcessGameResultChallenge()
+	{
+		N5Config c = N5Config.Static;
+		N5Inven v = N5Inven.Static;
+		if (quickModeStartStage == c.quickModeStartStage1)
+			v.challengeRecent1 = ShowChallengeResult(v.challengeRecent1);
+		else if (quickModeStartStage == c.quickModeStartStage2)
+			v.challengeRecent2 = ShowChallengeResult(v.challengeRecent2);
+		else if (quickModeStartStage == c.quickModeStartStage3)
+			v.challengeRecent3 = ShowChallengeResult(v.challengeRecent3);
+		else if (quickModeStartStage == c.quickModeStartStage4)
+			v.challengeRecent4 = ShowChallengeResult(v.challengeRecent4);
+		else
+			v.challengeRecent5 = ShowChallengeResult(v.challengeRecent5);
+		N5Application.Static.SaveGameRecent();
+		resultRoot.SetActive(true);
+	}
+
+	int ShowChallengeResult(int inBest)
+	{
+		newRecord = currentStage > inBest;
+		int best = Math.Max(currentStage, inBest);
+		textClearStageNo.text = currentStage.ToString();
+		textClearBestScore.text = best.ToString();
+		imageClearNewRecord.gameObject.SetActive(newRecord);
+		return best;
+	}
 }

@@ -746,7 +746,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
         pauseRoot.SetActive(true);
 
-        if (gameMode == GameMode.CHALLENGE)
+        if (gameMode != GameMode.CHALLENGE)
             N5Inven.Static.waveRecent = currentWave;
 
         N5Application.Static.SaveGameRecent();
@@ -899,8 +899,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
             rootGuideKnightManageButton.SetActive(false);
         }
 
-        StopCoroutine("CoroutineDelayKnightsPanel");
-        StartCoroutine("CoroutineDelayKnightsPanel", list);
+        StopCoroutine("CoroutineShowKnight");
+        StartCoroutine("CoroutineShowKnight", list);
 
         GameSaveData dataInGame = N5Application.Static.saveData;
         if (dataInGame.guideKnightManageRemoveDisplay < N5Config.Static.displayKnightManageGuideCount)
@@ -954,7 +954,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         {
             knightDisplay = KnightDisplay.NORMAL;
 
-            StopCoroutine("CoroutineDelayKnightsPanel");
+            StopCoroutine("CoroutineShowKnight");
             StopCoroutine("CoroutineSetRecentGCKnightSlot");
 
             foreach (var iter in listListItemCannonball)
@@ -967,7 +967,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
                 Destroy(iter.gameObject);
             }
             var list = N5Inven.Static.GetUnitList();
-            StartCoroutine("CoroutineDelayKnightsPanel", list);
+            StartCoroutine("CoroutineShowKnight", list);
 
         }
 
@@ -981,7 +981,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         {
             knightDisplay = KnightDisplay.SPECIAL;
 
-            StopCoroutine("CoroutineDelayKnightsPanel");
+            StopCoroutine("CoroutineShowKnight");
             StopCoroutine("CoroutineSetRecentGCKnightSlot");
 
             foreach (var iter in listListItemCannonball)
@@ -994,7 +994,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
                 Destroy(iter.gameObject);
             }
             var list = N5Inven.Static.GetUnitList();
-            StartCoroutine("CoroutineDelayKnightsPanel", list);
+            StartCoroutine("CoroutineShowKnight", list);
         }
 
         Debug.Log("ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_SPECIAL - " + isOn);
@@ -1007,7 +1007,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         {
             knightDisplay = KnightDisplay.CANNON;
 
-            StopCoroutine("CoroutineDelayKnightsPanel");
+            StopCoroutine("CoroutineShowKnight");
             StopCoroutine("CoroutineSetRecentGCKnightSlot");
 
             foreach (var iter in listListItemCannonball)
@@ -1021,7 +1021,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
             }
 
             var list = N5Inven.Static.GetUnitList();
-            StartCoroutine("CoroutineDelayKnightsPanel", list);
+            StartCoroutine("CoroutineShowKnight", list);
         }
 
         Debug.Log("ON_VALUE_CHANGED_KNIGHT_MANAGED_TAB_CANNON - " + isOn);

@@ -28,8 +28,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
             LsEventListener.Broadcast("EVENT_REFRESH_UI");
 
-            StopCoroutine("CoroutineCannonDisplay");
-            StartCoroutine("CoroutineCannonDisplay");
+            StopCoroutine("UpdateCannonList");
+            StartCoroutine("UpdateCannonList");
 
             var saveData = N5Application.Static.saveData;
             if (!rootGuideCannonUpgrade.activeSelf &&

@@ -368,7 +368,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.State>{
 		if (health < 1) {
 			health = 0;
 			textHP.enabled = false;
-			SetNextState(State.DEAD);
+			SetNextState(typeMob == Type.BOSS ? State.DEAD_CAMERA : State.DEAD);
 		}
 		if(Time.realtimeSinceStartup - prevDemageTime > constDemageSkipTime){
 			TweenScale tween = TweenScale.Begin (graphicRoot , constDemageSkipTime , scaleBackupGraphic);

@@ -90,6 +90,7 @@ public class N5LightControl : MonoBehaviour
 			}
 
 			LsEventListener.Broadcast("EVENT_ENABLE_RT_SHADOW", new object[] {inEnable});
+			LsEventListener.Broadcast("EVENT_CHANGED_RTSHADOW_OPTION", inEnable);
 
 			foreach (var tile in arrayTiles)
 			{

@@ -2,26 +2,10 @@
 // group, the upgrade dialog, and the list-item templates (knight, special knight, cannonball) as prefabs.
 using UnityEngine;
 using UnityEngine.UI;
+using static Scenes;
 
 public static class Knights
 {
-	// the parts under a parent, on or off
-	static void Under(Transform parent, bool active, params Component[] parts)
-	{
-		foreach (Component c in parts)
-		{
-			c.transform.SetParent(parent, false);
-			c.gameObject.SetActive(active);
-		}
-	}
-
-	static GameObject Make(string name, Transform parent)
-	{
-		GameObject g = new GameObject(name);
-		g.transform.SetParent(parent, false);
-		return g;
-	}
-
 	public static void Place(N5GameMaster gm)
 	{
 		Transform screen = gm.knightObject.transform;

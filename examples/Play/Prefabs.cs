@@ -2,17 +2,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using static Scenes;
 
 public static class Prefabs
 {
-	static GameObject Make(string name, Transform parent = null)
-	{
-		GameObject g = new GameObject(name);
-		if (parent)
-			g.transform.SetParent(parent, false);
-		return g;
-	}
-
 	// effects that only show: blank objects
 	static readonly string[] effects = { "CFXM_Hit_NormalMob", "CFXM_Hit_Boss", "CFXM_Explosion", "CFXM_Explosion_Cannon",
 		"CFXM_Spwan", "CFXM_Spwan_Boss", "CFXM_Clone", "CFXM_JumpOver", "CFX_GroundSmokeExplosionAlt", "CFXM_Spell_Thunderbolt",

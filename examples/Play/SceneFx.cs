@@ -3,17 +3,10 @@
 // boss alert, good/nice messages and knight arrival tip (labels stand in for their art).
 using UnityEngine;
 using UnityEngine.UI;
+using static Scenes;
 
 public static class SceneFx
 {
-	static GameObject Make(string name, Transform parent = null)
-	{
-		GameObject g = new GameObject(name);
-		if (parent)
-			g.transform.SetParent(parent, false);
-		return g;
-	}
-
 	public static void Place(N5GameMaster gm)
 	{
 		// cannon slots along the castle wall, left to right
@@ -43,8 +36,7 @@ public static class SceneFx
 		Label(gm.imageMsgGood, "GOOD").gameObject.SetActive(false);
 		Label(gm.imageMsgNice, "NICE").gameObject.SetActive(false);
 		gm.knightArriveTip.AddComponent<TweenPosition>();
-		gm.knightArriveIcon.transform.SetParent(gm.knightArriveTip.transform, false);
-		gm.knightArrivePower.transform.SetParent(gm.knightArriveTip.transform, false);
+		Under(gm.knightArriveTip.transform, true, gm.knightArriveIcon, gm.knightArrivePower);
 	}
 
 	// a spine animation over the object, played on its event

@@ -1,6 +1,7 @@
 // Host: what the spells carry in place of Unity's scene file: the meteors, the spear trap's spears, the guides' message.
 using UnityEngine;
 using UnityEngine.UI;
+using static Scenes;
 
 public static class SceneSpells
 {
@@ -11,13 +12,10 @@ public static class SceneSpells
 		thunder.fireMeteorSub = Meteor("FireMeteorSub");
 
 		// spears that rise out of the ground along the lane
-		GameObject trap = new GameObject("SpearTrap");
-		trap.transform.SetParent(gm.enemyForce.transform, false);
+		GameObject trap = Make("SpearTrap", gm.enemyForce.transform);
 		for (int i = 0; i < 3; i++)
 		{
-			GameObject spear = new GameObject("Spear" + i);
-			spear.transform.SetParent(trap.transform, false);
-			TweenPosition tween = spear.AddComponent<TweenPosition>();
+			TweenPosition tween = Make("Spear" + i, trap.transform).AddComponent<TweenPosition>();
 			tween.from = new Vector3(0, -4, i * -12);
 			tween.to = new Vector3(0, 0, i * -12);
 			tween.duration = 0.3f;
@@ -27,8 +25,7 @@ public static class SceneSpells
 
 		foreach (GameObject guide in new[] { gm.rootGuideSkillMetho, gm.rootGuideSkillSpear })
 		{
-			GameObject label = new GameObject("Text_Guide");
-			label.transform.SetParent(guide.transform, false);
+			GameObject label = Make("Text_Guide", guide.transform);
 			label.AddComponent<Text>();
 			label.AddComponent<N5UITextFromTable>().tableId = 10032;
 		}

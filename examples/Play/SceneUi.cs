@@ -3,14 +3,14 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using static Scenes;
 
 public static class SceneUi
 {
 	public static void Place(N5GameMaster gm)
 	{
-		foreach (Component c in new Component[] { gm.toggleBGM_On, gm.toggleBGM_Off, gm.toggleFxSound_On, gm.toggleFxSound_Off,
-			gm.toggleQuality_High, gm.toggleQuality_Low, gm.dropDownLanguage, gm.textSettingNick })
-			c.transform.SetParent(gm.canvasSetting.transform, false);
+		Under(gm.canvasSetting.transform, true, gm.toggleBGM_On, gm.toggleBGM_Off, gm.toggleFxSound_On, gm.toggleFxSound_Off,
+			gm.toggleQuality_High, gm.toggleQuality_Low, gm.dropDownLanguage, gm.textSettingNick);
 
 		gm.gameObject.AddComponent<N5SoundControl>();
 		foreach (Button b in new[] { gm.buttonContinue, gm.buttonPause, gm.buttonSettingClose })
@@ -21,8 +21,7 @@ public static class SceneUi
 		}
 
 		// the title's label over the start wave, from the string table in the language's font
-		GameObject label = new GameObject("Text_StartStage");
-		label.transform.SetParent(gm.startRoot.transform, false);
+		GameObject label = Make("Text_StartStage", gm.startRoot.transform);
 		label.AddComponent<Text>().text = "Start stage";
 		label.AddComponent<N5UITextFromTable>().tableId = 10011;
 		label.AddComponent<N5UISetFont>();

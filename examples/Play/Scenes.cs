@@ -11,12 +11,23 @@ public static class Scenes
 		StandIn.RegisterScene("S2_Play", Play);
 	}
 
-	static GameObject Make(string name, Transform parent = null)
+	// a new object, under parent if given
+	public static GameObject Make(string name, Transform parent = null)
 	{
 		GameObject g = new GameObject(name);
 		if (parent)
 			g.transform.SetParent(parent, false);
 		return g;
+	}
+
+	// the parts under a parent, on or off
+	public static void Under(Transform parent, bool active, params Component[] parts)
+	{
+		foreach (Component c in parts)
+		{
+			c.transform.SetParent(parent, false);
+			c.gameObject.SetActive(active);
+		}
 	}
 
 	// blank music and sounds, one for each id

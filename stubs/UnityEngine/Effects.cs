@@ -49,24 +49,13 @@ namespace UnityEngine
 	{
 		public float duration = 1f;
 		public bool loop;
-		bool playing;
-		float started;
-
-		// A non-looping system stops by itself after its duration.
-		public bool isPlaying
-		{
-			get { return playing && (loop || Time.time - started < duration); }
-		}
 
 		public void Play(bool withChildren)
 		{
-			playing = true;
-			started = Time.time;
 		}
 
 		public void Stop()
 		{
-			playing = false;
 		}
 
 		public void Clear()

@@ -46,11 +46,6 @@ namespace UnityEngine
 	{
 	}
 
-	public class SpriteRenderer : Renderer
-	{
-		public Sprite sprite;
-	}
-
 	public class LineRenderer : Renderer
 	{
 		Vector3[] positions = new Vector3[2];

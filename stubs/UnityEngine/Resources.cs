@@ -18,14 +18,11 @@ namespace UnityEngine
 	{
 		static readonly string[] extensions = { ".csv", ".txt", ".xml", ".bytes", ".json" };
 
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-		// registered object, text file, or a blank placeholder for art
+		// text file, or a blank placeholder for art
 		public static Object Load(string path, Type type)
 		{
-			if (StandIn.resources.TryGetValue(path, out Object o))
-				return type.IsInstanceOfType(o) ? o : null;
 			if (type == typeof(Object) || type == typeof(TextAsset))
 				foreach (string ext in extensions)
 				{
@@ -124,8 +121,6 @@ namespace UnityEngine.SceneManagement
 {
 	public static class SceneManager
 	{
-		public static void LoadScene(string sceneName) { StandIn.LoadScene(sceneName); }
-
 		// loads a few frames later, once allowSceneActivation is set
 		public static AsyncOperation LoadSceneAsync(string sceneName)
 		{

@@ -8,7 +8,7 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.Advertisements
 {
-	public enum ShowResult { Failed, Skipped, Finished }
+	public enum ShowResult { Failed, Finished }
 
 	public class ShowOptions
 	{
@@ -18,11 +18,6 @@ namespace UnityEngine.Advertisements
 	// One ad is always ready and plays to its end at once.
 	public static class Advertisement
 	{
-		public static bool IsReady()
-		{
-			return true;
-		}
-
 		public static bool IsReady(string placementId)
 		{
 			return true;

@@ -15,7 +15,6 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> routines = new List<Coroutine>();
 		internal static readonly List<Object> doomed = new List<Object>();
 		internal static readonly List<AsyncOperation> loads = new List<AsyncOperation>();
-		internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		internal static bool building;
 		static float fixedTime;
@@ -51,7 +50,6 @@ namespace UnityEngine
 			routines.Clear();
 			doomed.Clear();
 			loads.Clear();
-			resources.Clear();
 			scenes.Clear();
 			Input.next = null;
 			Input.pressed.Clear();
@@ -67,8 +65,6 @@ namespace UnityEngine
 		}
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
-
-		public static void AddResource(string path, Object obj) { resources[path] = obj; }
 
 		// a prefab: no messages, not found, survives loads; only its copies live
 		public static void MakePrefab(GameObject go)

@@ -1,5 +1,4 @@
 // The battle: a game started from the title screen, knights fired at the blocks, kills, the wall, wave clear, game over.
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -12,12 +11,10 @@ public class BattleTests : GameTest
 		gm = Host.StartGame(tutorial);
 	}
 
-	static List<N5UnitBlock> Monsters() { return Host.Monsters(); }
-
 	int TotalHealth()
 	{
 		int sum = 0;
-		foreach (N5UnitBlock b in Monsters())
+		foreach (N5UnitBlock b in Host.Monsters())
 			sum += b.GetHealth();
 		return sum;
 	}
@@ -34,7 +31,7 @@ public class BattleTests : GameTest
 		Assert.True(gm.gameRoot.activeSelf);
 		Assert.False(gm.startRoot.activeSelf);
 		Assert.Equal("1", gm.textWave.text);
-		Assert.NotEmpty(Monsters());
+		Assert.NotEmpty(Host.Monsters());
 	}
 
 	[Fact]
@@ -59,7 +56,7 @@ public class BattleTests : GameTest
 		StartGame();
 		int hp = gm.princessHP;
 
-		N5UnitBlock block = Monsters()[0];
+		N5UnitBlock block = Host.Monsters()[0];
 		block.Goto(N5UnitBlock.State.CRASH_WALL);
 		StandIn.Wait(1f);
 		Assert.Equal(hp - N5Config.Static.GetDamageMobNormal(), gm.princessHP);

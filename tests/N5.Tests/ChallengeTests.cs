@@ -10,6 +10,9 @@ public class ChallengeTests : GameTest
 
 	void Start()
 	{
+		// the free tries come back each minute of the real clock: keep the test clear of a minute's end
+		while (DateTime.Now.Second >= 45)
+			System.Threading.Thread.Sleep(250);
 		Host.StartToIdle();
 		gm = N5GameMaster.Static;
 		config = N5Config.Static;
@@ -29,13 +32,6 @@ public class ChallengeTests : GameTest
 	{
 		Program.Click("ON_CLICK_CONTINUE_CHALLENGE", null);
 		Program.Click("ON_CLICK_CONTINUE_QUICK", inSlot.ToString());
-	}
-
-	void UntilOnGame()
-	{
-		for (int i = 0; i < 3000 && gm.GetState() != N5GameMaster.cu.ON_GAME; i++)
-			StandIn.Step();
-		StandIn.Wait(1f);
 	}
 
 	void GameOver()
@@ -74,7 +70,7 @@ public class ChallengeTests : GameTest
 	{
 		Start();
 		Quick(1);
-		UntilOnGame();
+		Host.UntilOnGame();
 
 		Assert.Equal(GameMode.CHALLENGE, N5GameMaster.gameMode);
 		Assert.Equal(config.quickModeStartStage2, gm.quickModeStartStage);
@@ -93,7 +89,7 @@ public class ChallengeTests : GameTest
 		Start();
 		N5Inven.Static.waveRecent = 7;
 		Quick(0);
-		UntilOnGame();
+		Host.UntilOnGame();
 
 		gm.enemyForce.StopAllCoroutines();
 		gm.enemyForce.Goto(N5EnemyForce.Type.BREAK);
@@ -131,7 +127,7 @@ public class ChallengeTests : GameTest
 		Assert.Equal(3, N5Inven.Static.haveGem);
 		Assert.False(gm.rootChallengeCost.activeSelf);
 		Assert.Equal(2, Tries());
-		UntilOnGame();
+		Host.UntilOnGame();
 		Assert.Equal(GameMode.CHALLENGE, N5GameMaster.gameMode);
 	}
 
@@ -140,7 +136,7 @@ public class ChallengeTests : GameTest
 	{
 		Start();
 		Quick(0);
-		UntilOnGame();
+		Host.UntilOnGame();
 		GameOver();
 
 		int stage = int.Parse(gm.textStageQMode.text);
@@ -162,7 +158,7 @@ public class ChallengeTests : GameTest
 		N5Inven.Static.challengeRecent1 = 1000;
 		Tried(0, DateTime.Now);
 		Quick(0);
-		UntilOnGame();
+		Host.UntilOnGame();
 		GameOver();
 		Assert.Equal(1000, N5Inven.Static.challengeRecent1);
 		Assert.Equal("1000", gm.textClearBestScore.text);
@@ -227,7 +223,7 @@ public class ChallengeTests : GameTest
 			N5Inven.Static.AddUnitDirect(config.defaultKnightId);
 		config.quickModeMaxKnight1 = 2;
 		Quick(0);
-		UntilOnGame();
+		Host.UntilOnGame();
 
 		Program.Drag(new Vector2(360, 262), new Vector2(400, 562));
 		Assert.Equal(2, gm.playerScript.listUnitAll.Count);

@@ -1,4 +1,4 @@
-// Shared set-up: every test starts from an empty engine with its own PlayerPrefs file.
+// Shared set-up: every test starts from an empty engine with its own PlayerPrefs file and data folder.
 using System;
 using System.IO;
 using UnityEngine;
@@ -9,10 +9,13 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
 	readonly string prefs = Path.Combine(Path.GetTempPath(), "n5-test-prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+	// Application.persistentDataPath: the cloud folder, screenshots
+	readonly string data = Path.Combine(Path.GetTempPath(), "n5-test-data-" + Guid.NewGuid().ToString("N"));
 
 	protected GameTest()
 	{
 		StandIn.PrefsFile = prefs;
+		StandIn.DataFolder = data;
 		StandIn.Reset();
 	}
 
@@ -20,6 +23,24 @@ public abstract class GameTest : IDisposable
 	{
 		StandIn.Reset();
 		File.Delete(prefs);
+		if (Directory.Exists(data))
+			Directory.Delete(data, true);
+	}
+
+	protected static N5GameMaster Gm { get { return N5GameMaster.Static; } }
+
+	// a new run of the game on the same saved PlayerPrefs
+	protected static void Restart()
+	{
+		StandIn.Reset();
+		Host.StartToIdle();
+	}
+
+	protected static void Until(Func<bool> done)
+	{
+		for (int i = 0; i < 1200 && !done(); i++)
+			StandIn.Step();
+		Assert.True(done());
 	}
 }
 
@@ -42,10 +63,16 @@ public static class Host
 		if (!tutorial)
 			N5Application.Static.DoneTip();
 		Program.Click("ON_CLICK_CONTINUE", null);
-		for (int i = 0; i < 3000 && gm.GetState() != N5GameMaster.cu.ON_GAME; i++)
+		UntilOnGame();
+		return gm;
+	}
+
+	// until the game is on, then a second
+	public static void UntilOnGame()
+	{
+		for (int i = 0; i < 3000 && N5GameMaster.Static.GetState() != N5GameMaster.cu.ON_GAME; i++)
 			StandIn.Step();
 		StandIn.Wait(1f);
-		return gm;
 	}
 
 	// the monsters on the board

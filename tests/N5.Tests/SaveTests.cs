@@ -7,34 +7,10 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-public class SaveTests : GameTest, IDisposable
+public class SaveTests : GameTest
 {
-	// each test has its own cloud folder
-	readonly string dataFolder = Path.Combine(Path.GetTempPath(), "n5-test-data-" + Guid.NewGuid().ToString("N"));
-	readonly string dataFolderOld = StandIn.DataFolder;
-
-	public SaveTests()
-	{
-		StandIn.DataFolder = dataFolder;
-	}
-
-	public new void Dispose()
-	{
-		base.Dispose();
-		StandIn.DataFolder = dataFolderOld;
-		if (Directory.Exists(dataFolder))
-			Directory.Delete(dataFolder, true);
-	}
-
-	static N5GameMaster Gm { get { return N5GameMaster.Static; } }
 	static N5Inven Inv { get { return N5Inven.Static; } }
 	static N5Application App { get { return N5Application.Static; } }
-
-	static void Restart()
-	{
-		StandIn.Reset();
-		Host.StartToIdle();
-	}
 
 	static int[] Units()
 	{

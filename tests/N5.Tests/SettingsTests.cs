@@ -1,5 +1,4 @@
 // Settings, language, pause, exit to the title and the Escape key, through the game's own buttons.
-using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,22 +6,6 @@ using Xunit;
 
 public class SettingsTests : GameTest
 {
-	static N5GameMaster Gm { get { return N5GameMaster.Static; } }
-
-	static void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 1200 && !done(); i++)
-			StandIn.Step();
-		Assert.True(done());
-	}
-
-	// a new run of the game on the same saved PlayerPrefs
-	static void Restart()
-	{
-		StandIn.Reset();
-		Host.StartToIdle();
-	}
-
 	static AudioSource Source(AudioClip clip)
 	{
 		return N5SoundManager.Static.GetComponents<AudioSource>().First(a => a.clip == clip);

@@ -6,15 +6,13 @@ using Xunit;
 
 public class SocialTests : GameTest, IDisposable
 {
-	// each test has its own server and data folders
+	// each test has its own server folder
 	readonly string server = Path.Combine(Path.GetTempPath(), "n5-test-server-" + Guid.NewGuid().ToString("N"));
-	readonly string dataFolderOld = StandIn.DataFolder;
 	readonly TextWriter consoleOld = Console.Out;
 	readonly StringWriter console = new StringWriter();
 
 	public SocialTests()
 	{
-		StandIn.DataFolder = Path.Combine(server, "data");
 		Console.SetOut(console);
 		Social.Reports.Clear();
 	}
@@ -23,12 +21,9 @@ public class SocialTests : GameTest, IDisposable
 	{
 		base.Dispose();
 		Console.SetOut(consoleOld);
-		StandIn.DataFolder = dataFolderOld;
 		if (Directory.Exists(server))
 			Directory.Delete(server, true);
 	}
-
-	static N5GameMaster Gm { get { return N5GameMaster.Static; } }
 
 	// the studio's data.xml with these elements, on the server stand-in
 	void Serve(string elements)
@@ -38,19 +33,6 @@ public class SocialTests : GameTest, IDisposable
 		File.WriteAllText(Path.Combine(dir, "data.xml"), "<DATA>" + elements + "</DATA>");
 		File.WriteAllText(Path.Combine(dir, "applink.jpg"), "");
 		StandIn.ServerFolder = server;
-	}
-
-	static void StepUntil(Func<bool> done)
-	{
-		for (int i = 0; i < 1200 && !done(); i++)
-			StandIn.Step();
-		Assert.True(done());
-	}
-
-	static void Restart()
-	{
-		StandIn.Reset();
-		Host.StartToIdle();
 	}
 
 	// a game from the title screen to the clear screen of its first wave
@@ -64,10 +46,10 @@ public class SocialTests : GameTest, IDisposable
 	// the enemy force's end of wave, once the play is on
 	static void ClearWave(int inNextWave)
 	{
-		StepUntil(() => Gm.GetState() == N5GameMaster.cu.ON_GAME);
+		Until(() => Gm.GetState() == N5GameMaster.cu.ON_GAME);
 		StandIn.Wait(3);
 		LsEventListener.Broadcast("EVENT_NEXT_WAVE", inNextWave, false);
-		StepUntil(() => Gm.clearRoot.activeSelf);
+		Until(() => Gm.clearRoot.activeSelf);
 		StandIn.Wait(1);
 	}
 
@@ -202,7 +184,7 @@ public class SocialTests : GameTest, IDisposable
 		Gm.arrayToggleNewArriveNoPopup[0].isOn = true;
 		Gm.ON_CLICK_NEW_ARRIVE_NO_POPUP24_01(true);
 		Gm.ON_CLICK_NEW_ARRIVE_CLOSE01();
-		StepUntil(() => Gm.GetState() == N5GameMaster.cu.IDLE);
+		Until(() => Gm.GetState() == N5GameMaster.cu.IDLE);
 
 		Assert.True(PlayerPrefs.HasKey("_APPLINK_NO_POPUP_24HOURS01"));
 		Assert.True(PlayerPrefs.HasKey("_NEW_ARRIVE_NO_POPUP_24HOURS01"));

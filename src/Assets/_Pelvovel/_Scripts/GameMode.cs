@@ -4,5 +4,4 @@ public enum GameMode
 	CHALLENGE,
 	CLASSIC,
 	FIELD,
-	WORLD,
 }

@@ -2,12 +2,10 @@ using System;
 using UnityEngine;
 using UnityEngine.Advertisements;
 
-// Ads: rewarded videos through Unity Ads (AdMob calls take the same path) and a banner flag.
+// Ads: rewarded videos through Unity Ads (AdMob calls take the same path); no banner here.
 public class LsAdHelper : MonoBehaviour
 {
 	public static LsAdHelper Static;
-
-	bool isBannerShown;
 
 	void Awake()
 	{
@@ -43,16 +41,13 @@ public class LsAdHelper : MonoBehaviour
 
 	public void ShowBanner()
 	{
-		isBannerShown = true;
 	}
 
 	public void HideBanner()
 	{
-		isBannerShown = false;
 	}
 
 	public void DestroyBanner()
 	{
-		isBannerShown = false;
 	}
 }

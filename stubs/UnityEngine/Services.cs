@@ -28,6 +28,13 @@ namespace UnityEngine.Advertisements
 			if (options != null && options.resultCallback != null)
 				options.resultCallback(ShowResult.Finished);
 		}
+
+		// a banner at the bottom of the screen: nothing is drawn, it says when it comes and goes
+		public static class Banner
+		{
+			public static void Show(string placementId) { Debug.Log("[Ads] banner shown"); }
+			public static void Hide(bool destroyBanner = false) { Debug.Log("[Ads] banner hidden"); }
+		}
 	}
 }
 

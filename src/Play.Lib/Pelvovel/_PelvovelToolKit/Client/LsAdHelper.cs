@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.Advertisements;
 
-// Ads: rewarded videos through Unity Ads (AdMob calls take the same path); no banner here.
+// Ads: rewarded videos and the banner through Unity Ads (AdMob calls take the same path).
 public class LsAdHelper : MonoBehaviour
 {
 	public static LsAdHelper Static;
@@ -41,13 +41,16 @@ public class LsAdHelper : MonoBehaviour
 
 	public void ShowBanner()
 	{
+		Advertisement.Banner.Show("banner");
 	}
 
 	public void HideBanner()
 	{
+		Advertisement.Banner.Hide();
 	}
 
 	public void DestroyBanner()
 	{
+		Advertisement.Banner.Hide(true);
 	}
 }

@@ -198,7 +198,7 @@ public class N5UIListItemCannonball : MonoBehaviour
         textPower.text = N5Config.Static.arrayCannonBallDamageFromLevel[level].ToString();
     }
 
-    // set by the knight manager (ON_CLICK_BUTTON_CANNON); nothing here calls it yet
+    // set by the knight manager (ON_CLICK_BUTTON_CANNON)
     public System.Action CallbackDisplay;
 
     // shows the cannon of a slot with its first ball

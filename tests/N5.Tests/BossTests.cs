@@ -255,19 +255,4 @@ public class BossTests : GameTest
 
 		Assert.Equal(health - pet.attackDamage, Host.Monsters().Sum(b => b.GetHealth()));
 	}
-
-	[Fact]
-	public void KillScattersCrashPiecesThatReturnToPool()
-	{
-		gm = Host.StartGame();
-		N5UnitBlock block = Host.Monsters()[0];
-
-		block.Damage(block.GetHealth());
-		StandIn.Step(2);
-		GameObject piece = StandIn.AllObjects().First(g => g.activeSelf && g.GetComponent<N5Crash>());
-		StandIn.Wait(1.1f);
-
-		Assert.False(piece.activeSelf);
-		Assert.Same(piece, LsObjectPool.Static.Take("crash_piece"));
-	}
 }

@@ -10,8 +10,9 @@ public class ChallengeTests : GameTest
 
 	void Start()
 	{
-		// the free tries come back each minute of the real clock: keep the test clear of a minute's end
-		while (DateTime.Now.Second >= 45)
+		// the free tries come back each minute of the real clock: keep the test clear of a minute's end, and of its first
+		// second, where a try saved (to the second) reads as one of the period before
+		while (DateTime.Now.Second >= 45 || DateTime.Now.Second < 1)
 			System.Threading.Thread.Sleep(250);
 		Host.StartToIdle();
 		gm = N5GameMaster.Static;

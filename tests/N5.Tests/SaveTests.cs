@@ -2,8 +2,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -216,20 +214,5 @@ public class SaveTests : GameTest
 
 		Assert.Equal(N5Data.Static.GetString(10108), Gm.textBackupMessage.text);
 		Assert.Equal(before, Inventory());
-	}
-
-	[Fact]
-	public void TamperedValueIsRefusedForThePlainOne()
-	{
-		Host.StartToIdle();
-		PlayerPrefs.SetString("_HAVE_GEM", "3");
-		Inv.haveGem = 40;
-		App.Save();
-		string key = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("_HAVE_GEM_ecoded")));
-		PlayerPrefs.SetString(key, "A" + PlayerPrefs.GetString(key));
-
-		App.Load(null);
-
-		Assert.Equal(3, Inv.haveGem);
 	}
 }

@@ -1,4 +1,4 @@
-// Spells: meteor, spear trap, heal and fireball from their buttons; a spell at a time, the gem store, once a wave.
+// Spells: meteor, spear trap, and heal from their buttons; a spell at a time, the gem store, once a wave.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -87,24 +87,6 @@ public class SpellTests : GameTest
 		Assert.Equal(gm.princessHP.ToString(), gm.textPricessHP.text);
 		Assert.Equal(10, N5Inven.Static.haveGold);
 		Assert.False(gm.buttonSkill3.interactable);
-	}
-
-	[Fact]
-	public void FireballMarksPlayersLaneThroughItsStates()
-	{
-		StartGame(0);
-		N5Spell fireball = gm.enemyForce.GetComponent<N5SpellFireball>();
-
-		gm.SpellFireball();
-		StandIn.Wait(0.2f);
-		Assert.True(gm.onFireballMark);
-		Assert.NotEmpty(gm.listFireballMarkTemp);
-		Assert.True(gm.listFireballMarkTemp[0].activeSelf);
-		StandIn.Wait(0.5f);
-
-		Assert.Equal(N5Spell.SpellState.DEACTIVE, fireball.GetState());
-		Assert.False(gm.onFireballMark);
-		Assert.False(gm.listFireballMarkTemp[0].activeSelf);
 	}
 
 	[Fact]

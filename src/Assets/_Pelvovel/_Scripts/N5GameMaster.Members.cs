@@ -783,10 +783,6 @@ public partial class N5GameMaster
 	}
 
 	//=============================================================================
-	// Stores
-	//=============================================================================
-
-	//=============================================================================
 	// Settings, pause and exit
 	//=============================================================================
 
@@ -800,10 +796,6 @@ public partial class N5GameMaster
 			SetNextState(cu.GOTO_IDLE);
 		}
 	}
-
-	//=============================================================================
-	// Save, backup and restore
-	//=============================================================================
 
 	//=============================================================================
 	// Social, review, share and start-up popups
@@ -864,25 +856,6 @@ public partial class N5GameMaster
 		N5Inven.Static.haveGold -= lostHp * N5Inven.Static.GetSpellCostHeal();
 		StartCoroutine(CoroutineAddPrincessHP(lostHp));
 		EVENT_REFRESH_UI();
-	}
-
-	// The fireball: no first-commit line calls it (public, as for a scene button); the player's lane is marked while the
-	// spell passes its states on that lane (its ACTIVE state does nothing in the first commit).
-	public void SpellFireball()
-	{
-		if (spellManager.CanSpell(N5Spell.Type.FIREBALL))
-			StartCoroutine(CoroutineSpellFireball());
-	}
-
-	IEnumerator CoroutineSpellFireball()
-	{
-		StartCoroutine(CoroutineFireballMark());
-		yield return new WaitForSeconds(0.3f);
-		N5Spell fireball = spellManager.GetComponent<N5SpellFireball>();
-		spellManager.Spell_Fireball(Mathf.FloorToInt((playerScript.transform.position.x - enemyForce.leftTop.position.x) / 4f));
-		while (fireball.GetState() != N5Spell.SpellState.DEACTIVE)
-			yield return null;
-		onFireballMark = false;
 	}
 
 	//=============================================================================

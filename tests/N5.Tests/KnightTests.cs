@@ -77,6 +77,11 @@ public class KnightTests : GameTest
 		Assert.Equal(100000 - 800 + 80, inven.haveGold);
 		Assert.Equal(0, gm.dicKnightHaveID[10003] + gm.dicKnightHaveIDReserve[10003]);
 		Assert.Equal("1", gm.textKnightNumber.text);
+		Assert.Equal(0, Owned(10003));
+		// a tab change lists the inventory again: the sold knight stays gone
+		Tab(gm.toggleKnightDisplaySpecial);
+		Tab(gm.toggleKnightDisplayNormal);
+		Assert.Equal("0", gm.dicListItemKnight[10003].textHave.text);
 		gm.ON_CLICK_KNIGHT_CONFIRM();
 		Assert.Equal(0, Owned(10003));
 	}
@@ -204,6 +209,7 @@ public class KnightTests : GameTest
 		Assert.Equal(new[] { 1, 0 }, inven.GetCannonFromSlot(0).GetBallList().Select(b => b.level));
 		Assert.Equal((damage[1] + damage[0]).ToString(), gm.textKnightPower.text);
 		Assert.Equal((damage[1] + damage[0]).ToString(), gm.arrayButtonCannonSlot[0].GetComponentInChildren<Text>().text);
+		Assert.Equal("98.9K", gm.textKnightManageGoldHave.text);
 	}
 
 	[Fact]

@@ -615,6 +615,8 @@ public partial class N5GameMaster
 		SetDigitWithScaling(N5Inven.Static.haveGold, textHaveGoldInGame);
 		SetDigitWithScaling(N5Inven.Static.haveGem, textHaveGem);
 		SetDigitWithScaling(N5Inven.Static.haveGem, textHaveGemInGame);
+		SetDigitWithScaling(N5Inven.Static.haveGold, textKnightManageGoldHave);
+		SetDigitWithScaling(N5Inven.Static.haveGem, textKnightManageGemHave);
 		textPrincessLevel.text = level.ToString();
 		textHaveMax.text = N5Data.Static.GetMaxKnightLevelTable(level).ToString();
 		textWave.text = currentWave.ToString();

@@ -624,7 +624,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
                             break;
                         }
                     }
-                    var list = N5Inven.Static.GetUnitList();
+                    var list = N5Inven.Static.GetUnitList().Exists(unit => unit.tableID == inId) ? N5Inven.Static.GetUnitList() : N5Inven.Static.GetUnitListReserve();
                     foreach (var unitData in list)
                     {
                         if (unitData.tableID == inId)

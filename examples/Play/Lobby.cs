@@ -22,12 +22,6 @@ public static class Lobby
 		lobby.canvasPromotion.SetActive(false);
 		lobby.bestRecord = Make("bestRecord", g.transform);
 		lobby.textMaxStage = Make("textMaxStage", lobby.bestRecord.transform).AddComponent<Text>();
-
-		// the play dialog
-		GameObject play = new GameObject("CanvasPlay");
-		play.AddComponent<N5UIDialogPlay>();
-		StandIn.FillReferences(play);
-		StandIn.MakePrefab(play);
-		lobby.prefabCanvasPlay = play;
+		lobby.prefabCanvasPlay = PlayDialog();
 	}
 }

@@ -1,6 +1,6 @@
 // Host: what the play scene carries for the battle's extras in place of Unity's scene file: the cannon slots, the
 // electric pet, the rampart, the knight on the HUD, the score manager, the spine FX over buttons and screens, and the
-// boss alert, good/nice messages and knight arrival tip (labels stand in for their art).
+// boss alert, good/nice messages, knight arrival and recall tips (labels stand in for their art).
 using UnityEngine;
 using UnityEngine.UI;
 using static Scenes;
@@ -37,6 +37,7 @@ public static class SceneFx
 		Label(gm.imageMsgNice, "NICE").gameObject.SetActive(false);
 		gm.knightArriveTip.AddComponent<TweenPosition>();
 		Under(gm.knightArriveTip.transform, true, gm.knightArriveIcon, gm.knightArrivePower);
+		StandIn.FillReferences(gm.tipRecall.AddComponent<N5UITipRecall>().gameObject);
 	}
 
 	// a spine animation over the object, played on its event

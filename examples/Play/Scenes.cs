@@ -57,6 +57,16 @@ public static class Scenes
 		return g;
 	}
 
+	// the play dialog that the lobby's and the title's start buttons open
+	public static GameObject PlayDialog()
+	{
+		GameObject play = Make("CanvasPlay");
+		play.AddComponent<N5UIDialogPlay>();
+		StandIn.FillReferences(play);
+		StandIn.MakePrefab(play);
+		return play;
+	}
+
 	// first scene: the starter and the loading screen
 	static void Starter()
 	{
@@ -104,6 +114,7 @@ public static class Scenes
 		gm.transformSpawnPlayer.position = new Vector3(0, 0, -10);
 		gm.pauseRoot = Make("pauseRoot", master.transform);
 		gm.pauseRoot.AddComponent<N5UIPopupPause>();
+		gm.prefabCanvasPlay = PlayDialog();
 		Arrays(gm, 5);
 		StandIn.FillReferences(master);
 		foreach (System.Reflection.FieldInfo f in typeof(N5GameMaster).GetFields())

@@ -520,7 +520,7 @@ public partial class N5GameMaster
 	void EVENT_NEXT_STAGE(int inStage)
 	{
 		currentStage = inStage;
-		currentLine = inStage - N5Data.Static.GetStartStageFromWave(currentWave) + 1;
+		currentLine = Mathf.Min(inStage - N5Data.Static.GetStartStageFromWave(currentWave) + 1, N5Data.Static.GetWaveLength(currentWave));
 		textLine.text = currentLine.ToString();
 		textWaveLineCurrent.text = currentLine.ToString();
 		textStageQMode.text = currentStage.ToString();

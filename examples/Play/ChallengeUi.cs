@@ -12,7 +12,8 @@ public static class ChallengeUi
 			gm.buttonQuickChallenge4, gm.buttonQuickChallenge5, gm.textQuickReqRevel1, gm.textQuickReqRevel2, gm.textQuickReqRevel3,
 			gm.textQuickReqRevel4, gm.textQuickReqRevel5, gm.textQuickKnightMax1, gm.textQuickKnightMax2, gm.textQuickKnightMax3,
 			gm.textQuickKnightMax4, gm.textQuickKnightMax5);
-		Button[] slots = { gm.buttonQuickChallenge1, gm.buttonQuickChallenge2, gm.buttonQuickChallenge3, gm.buttonQuickChallenge4, gm.buttonQuickChallenge5 };
+		Button[] slots = { gm.buttonQuickChallenge1, gm.buttonQuickChallenge2, gm.buttonQuickChallenge3, gm.buttonQuickChallenge4,
+			gm.buttonQuickChallenge5 };
 		for (int i = 0; i < slots.Length; i++)
 		{
 			int slot = i;

@@ -1,4 +1,4 @@
-// Spells: meteor, spear trap, and heal from their buttons; a spell at a time, the gem store, once a wave.
+// Spells: meteor, spear trap and heal from their buttons; a spell at a time, the gem store, once a wave.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;

@@ -66,6 +66,24 @@ public class BossTests : GameTest
 	}
 
 	[Fact]
+	public void BossFallsWithMonsterOnLastRowWaveStillEnds()
+	{
+		N5UnitBlock boss = BossBattle(3);
+		// a summon that a boss move has just brought onto the wall row
+		N5UnitBlock mob = Host.Monsters().First(b => b != boss);
+		N5UnitBlock[,] board = gm.enemyForce.GetEnemyForceArray();
+		board[mob.tileX, mob.tileZ] = null;
+		mob.tileZ = N5EnemyForce.constTileNumberDepth - 1;
+		board[mob.tileX, mob.tileZ] = mob;
+
+		boss.Damage(boss.GetHealth());
+		WaitUntil(() => gm.enemyForce.GetState() == N5EnemyForce.Type.B_END, 10f);
+		Assert.Equal(N5EnemyForce.Type.B_END, gm.enemyForce.GetState());
+		WaitUntil(() => gm.GetState() == N5GameMaster.cu.BREAK, 30f);
+		Assert.Equal(N5GameMaster.cu.BREAK, gm.GetState());
+	}
+
+	[Fact]
 	public void BossSummonsWithinTableMinMax()
 	{
 		N5UnitBlock boss = BossBattle(6);

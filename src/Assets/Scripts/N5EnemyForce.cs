@@ -1071,7 +1071,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 
     IEnumerator MOVE_STATE()
     {
-		for (int tileZ = constTileNumberDepth-1; tileZ >= 0; --tileZ)
+		for (int tileZ = constTileNumberDepth-2; tileZ >= 0; --tileZ)
 		{
 			for (int indexX = 0; indexX < N5EnemyForce.constTileNumberWidth; ++indexX)
 			{
@@ -1389,7 +1389,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 
 	IEnumerator B_SUMMON_MOVE_STATE()
 	{
-		for (int tileZ = constTileNumberDepth-1; tileZ >= 0; --tileZ)
+		for (int tileZ = constTileNumberDepth-2; tileZ >= 0; --tileZ)
 		{
 			for (int indexX = 0; indexX < N5EnemyForce.constTileNumberWidth; ++indexX)
 			{
@@ -1448,7 +1448,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 		// 보스 소환 턴 회복
 		currentSummonTurn = bossStageData.summon_turn;
 
-		for (int tileZ = constTileNumberDepth-1; tileZ >= 0; --tileZ)
+		for (int tileZ = constTileNumberDepth-2; tileZ >= 0; --tileZ)
 		{
 			for (int indexX = 0; indexX < N5EnemyForce.constTileNumberWidth; ++indexX)
 			{

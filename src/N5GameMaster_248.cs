@@ -577,7 +577,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_APPLINK_NO_POPUP24_01");
 		if (toggleApplinkPopup.isOn)
 		{
-			PlayerPrefs.SetString("_APPLINK_NO_POPUP_24HOURS01", DateTime.Now.ToString());
+			PlayerPrefs.SetString("_APPLINK_NO_POPUP_24HOURS01", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		}
 		else
 		{
@@ -606,7 +606,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_NEW_ARRIVE_NO_POPUP24_01");
 		if (arrayToggleNewArriveNoPopup[0].isOn)
 		{
-			PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS01", DateTime.Now.ToString());
+			PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS01", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		}
 		else
 		{
@@ -619,7 +619,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_NEW_ARRIVE_NO_POPUP24_02");
 		if (arrayToggleNewArriveNoPopup[1].isOn)
 		{
-			PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS02", DateTime.Now.ToString());
+			PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS02", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		}
 		else
 		{
@@ -632,7 +632,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_NEW_ARRIVE_NO_POPUP24_03");
 		if (arrayToggleNewArriveNoPopup[2].isOn)
 		{
-			PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS03", DateTime.Now.ToString());
+			PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS03", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		}
 		else
 		{

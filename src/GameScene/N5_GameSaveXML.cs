@@ -153,7 +153,7 @@ public static class N5GameSaveXML {
     }
 
     public static string Utf8ToUtf16(string utf8String) {
-        byte[] utf16Bytes = System.Text.Encoding.Default.GetBytes(utf8String);
+        byte[] utf16Bytes = System.Text.Encoding.UTF8.GetBytes(utf8String);
 
         byte[] bytesInUtf8 = System.Text.Encoding.Convert(System.Text.Encoding.UTF8, System.Text.Encoding.Unicode, utf16Bytes);
 
@@ -170,7 +170,7 @@ public static class N5GameSaveXML {
         FileInfo file;
         StreamWriter sw;
 
-        file = new FileInfo(Application.dataPath + "/save_game_xml.xml");
+        file = new FileInfo(Application.persistentDataPath + "/save_game_xml.xml");
 
         if (!file.Exists) {
             sw = file.CreateText();
@@ -189,5 +189,6 @@ public static class N5GameSaveXML {
     
     public static void Clear() {
         EncryptedPlayerPrefs.DeleteKey(saveKey);        
+        File.Delete(Application.persistentDataPath + "/save_game_xml.xml");
     }
 }

@@ -47,7 +47,7 @@ public class N5DataConfig : XMLParserIf
 	public Texture2D textureAppLink = null;
 
 	// the studio's server
-	const String serverURL = "http://www.studio.example/root/p007/";
+	const String serverURL = "https://www.studio.example/root/p007/";
 
 	// data.xml: server version and game data; without it the defaults stay
 	public IEnumerator Load()
@@ -72,8 +72,8 @@ public class N5DataConfig : XMLParserIf
 			String imageURL = crossImageURL;
 			float fromTime = Time.realtimeSinceStartup;
 			WWW www = new WWW(imageURL);
-			if ((Time.realtimeSinceStartup - fromTime) > 5.0f) yield break;
-			yield return www;
+			while (!www.isDone && (Time.realtimeSinceStartup - fromTime) <= 5.0f) yield return null;
+			if (!www.isDone) yield break;
 			if (String.IsNullOrEmpty(www.error))
 				textureCross = www.texture;
 		}
@@ -110,8 +110,8 @@ public class N5DataConfig : XMLParserIf
 		String url = imageURL;
 		float fromTime = Time.realtimeSinceStartup;
 		WWW www = new WWW(url);
-		if ((Time.realtimeSinceStartup - fromTime) > 5.0f) yield break;
-		yield return www;
+		while (!www.isDone && (Time.realtimeSinceStartup - fromTime) <= 5.0f) yield return null;
+		if (!www.isDone) yield break;
 		if (String.IsNullOrEmpty(www.error))
 			textureAppLink = www.texture;
 	}

@@ -138,6 +138,9 @@ namespace UnityEngine
 			texture = new Texture2D(0, 0, TextureFormat.RGB24, false) { name = url };
 		}
 
+		public bool isDone { get { return true; } }
+		public void Dispose() { }
+
 		public object Current { get { return null; } }
 		public bool MoveNext() { return false; }
 		public void Reset() { }
@@ -225,5 +228,7 @@ namespace UnityEngine.Experimental.Networking
 			error = "Cannot connect to " + url + ": no network";
 			return new AsyncOperation { done = true, progress = 1f };
 		}
+
+		public void Dispose() { }
 	}
 }

@@ -94,6 +94,13 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
+	public void StageGoldPastTheTableIsTheLastStagesGold()
+	{
+		Host.StartToIdle();
+		Assert.Equal(N5Data.Static.GetStageDataFrom(40).jump_gold, N5Data.Static.CalculateGold(41));
+	}
+
+	[Fact]
 	public void LevelUpAtExactExpThreshold()
 	{
 		StartGame();

@@ -1,5 +1,6 @@
 // Save, load, backup and restore, clear, the XML save and the AS data, then the rules of the save formats.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -67,6 +68,30 @@ public class SaveTests : GameTest
 
 		Assert.Equal(saved, Inventory());
 		Assert.Equal(9, App.saveData.maxWave);
+	}
+
+	[Fact]
+	public void SaveOfOneLocaleLoadsInAnother()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("ko-KR");
+			Host.StartToIdle();
+			Change();
+			App.Save();
+			App.SaveGameRecent();
+			string saved = Inventory();
+
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			Restart();
+
+			Assert.Equal(saved, Inventory());
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]
@@ -140,7 +165,7 @@ public class SaveTests : GameTest
 	{
 		Host.StartToIdle();
 		Change();
-		string file = Application.dataPath + "/save_game_xml.xml";
+		string file = Application.persistentDataPath + "/save_game_xml.xml";
 
 		N5GameSaveXML.Save();
 		string xml = File.ReadAllText(file);

@@ -1,5 +1,6 @@
 // Sign-in, reports, share, invite and review, the start-up popups of data.xml and the lobby; then their rules.
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -206,6 +207,34 @@ public class SocialTests : GameTest, IDisposable
 		Assert.Equal(N5GameMaster.cu.PREFARE, Gm.GetState());
 		Assert.True(Gm.arrayArrivePopup[0].activeSelf);
 		Assert.False(Gm.rootApplinkPopup.activeSelf);
+	}
+
+	[Fact]
+	public void DayKeysOfOneLocaleReadInAnother()
+	{
+		Serve(popups);
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("ko-KR");
+			Host.StartToIdle();
+			Gm.toggleApplinkPopup.isOn = true;
+			Gm.ON_CLICK_APPLINK_NO_POPUP24_01(true);
+			Gm.arrayToggleNewArriveNoPopup[0].isOn = true;
+			Gm.ON_CLICK_NEW_ARRIVE_NO_POPUP24_01(true);
+
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			StandIn.Reset();
+			StandIn.ServerFolder = server;
+			Host.StartToIdle();
+			Gm.ON_CLICK_GOTO_EVENT_PAGE();
+			Until(() => Gm.GetState() == N5GameMaster.cu.IDLE);
+			Assert.False(Gm.rootApplinkPopup.activeSelf);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	// the prompt holds the loading screen until it is answered

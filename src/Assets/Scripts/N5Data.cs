@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine.UI;
 
 public class N5Data: MonoBehaviour
@@ -90,7 +91,7 @@ public class N5Data: MonoBehaviour
         string sTime = PlayerPrefs.GetString("_APPLINK_NO_POPUP_24HOURS01", null);
         if (!string.IsNullOrEmpty(sTime))
         {
-            DateTime curTime = DateTime.Parse(sTime);
+            DateTime curTime = DateTime.Parse(sTime, CultureInfo.InvariantCulture);
             TimeSpan tTime = DateTime.Now - curTime;
             isValidApplink = isValidApplink && (tTime.TotalSeconds > 60 * 60 * 24);
             Debug.Log("_APPLINK_NO_POPUP_24HOURS01 - " + tTime.TotalSeconds + "(86400) - " + curTime);
@@ -120,7 +121,7 @@ public class N5Data: MonoBehaviour
             sTime = PlayerPrefs.GetString("_NEW_ARRIVE_NO_POPUP_24HOURS03", null);
             if (!string.IsNullOrEmpty(sTime))
             {
-                DateTime curTime = DateTime.Parse(sTime);
+                DateTime curTime = DateTime.Parse(sTime, CultureInfo.InvariantCulture);
                 TimeSpan tTime = DateTime.Now - curTime;
                 isValidNewArrive = isValidNewArrive && (tTime.TotalSeconds > 60 * 60 * 24);
                 Debug.Log("_NEW_ARRIVE_NO_POPUP_24HOURS03 - " + tTime.TotalSeconds + "(86400) - " + curTime);                
@@ -143,7 +144,7 @@ public class N5Data: MonoBehaviour
             sTime = PlayerPrefs.GetString("_NEW_ARRIVE_NO_POPUP_24HOURS02", null);
             if (!string.IsNullOrEmpty(sTime))
             {
-                DateTime curTime = DateTime.Parse(sTime);
+                DateTime curTime = DateTime.Parse(sTime, CultureInfo.InvariantCulture);
                 TimeSpan tTime = DateTime.Now - curTime;
                 isValidNewArrive = isValidNewArrive && (tTime.TotalSeconds > 60 * 60 * 24);
                 Debug.Log("_NEW_ARRIVE_NO_POPUP_24HOURS02 - " + tTime.TotalSeconds + "(86400) - " + curTime);
@@ -166,7 +167,7 @@ public class N5Data: MonoBehaviour
             sTime = PlayerPrefs.GetString("_NEW_ARRIVE_NO_POPUP_24HOURS01", null);
             if (!string.IsNullOrEmpty(sTime))
             {
-                DateTime curTime = DateTime.Parse(sTime);
+                DateTime curTime = DateTime.Parse(sTime, CultureInfo.InvariantCulture);
                 TimeSpan tTime = DateTime.Now - curTime;
                 isValidNewArrive = isValidNewArrive && (tTime.TotalSeconds > 60 * 60 * 24);
                 Debug.Log("_NEW_ARRIVE_NO_POPUP_24HOURS01 - " + tTime.TotalSeconds + "(86400) - " + curTime);
@@ -191,10 +192,10 @@ public class N5Data: MonoBehaviour
 
         float realtime_start = Time.realtimeSinceStartup;
         WWW www = new WWW(path);
-        if (Time.realtimeSinceStartup - realtime_start <= 5f)
+        while (!www.isDone && Time.realtimeSinceStartup - realtime_start <= 5f)
+            yield return null;
+        if (www.isDone)
         {
-            yield return www;
-
             if (string.IsNullOrEmpty(www.error))
             {
                 targetImage.texture = www.texture;
@@ -203,6 +204,7 @@ public class N5Data: MonoBehaviour
                     N5GameMaster.Static.ON_CLICK_GOTO_EVENT_PAGE_CLOSE);
             }
         }
+        www.Dispose();
         yield break;
     }
 
@@ -248,6 +250,7 @@ public class N5Data: MonoBehaviour
         {
             AndroidJavaObject info = infos.Call<AndroidJavaObject>("get", i);
             string pname = info.Get<string>("packageName");
+            info.Dispose();
 
             if (pname.CompareTo(package) == 0)
             {
@@ -941,7 +944,8 @@ public class N5Data: MonoBehaviour
         while (jump_gold < 1 && toStage >= 1)
         {
             N5CSVParserStage.Data data = dataStageTable.GetData(toStage);
-            jump_gold = data.jump_gold;
+            if (data != null)
+                jump_gold = data.jump_gold;
             toStage--;
         }
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 public class GameSaveData
@@ -53,7 +54,7 @@ public class GameSaveData
 		str += doneReview.ToString(); 		str += seperator;
 		str += prevReviewPopup.ToString();	str += seperator;
 		str += doneTip.ToString(); 			str += seperator;
-		str += DateTime.Now.ToString(); 	str += seperator;
+		str += DateTime.Now.ToString(CultureInfo.InvariantCulture); 	str += seperator;
 		str += clearWaveTimes.ToString();	str += seperator;
 		str += prevSharePopup.ToString(); 	str += seperator;
 
@@ -92,7 +93,7 @@ public class GameSaveData
 		if(dArr.Length >= 5)
 			doneTip = int.Parse(dArr[ci++]);
 		if(dArr.Length >= 6)
-			saveTime = DateTime.Parse(dArr[ci++]);
+			saveTime = DateTime.Parse(dArr[ci++], CultureInfo.InvariantCulture);
 		if(dArr.Length >= 7)
 			clearWaveTimes = int.Parse(dArr[ci++]);
 		if(dArr.Length >= 8)
@@ -169,6 +170,7 @@ public class GameSaveData
 				if(cnt < dArr.Length-1)
 					tokenReturn += seperator;
 			}
+			cnt++;
 		}
 
 
@@ -221,6 +223,9 @@ public class GameSaveData
 					unitList.Clear();
 					foreach(string unitIdString in unitIdArr)
 					{
+						// an empty list is written as an empty token
+						if(unitIdString.Length == 0)
+							continue;
 						try 
 						{                                  
 							int	id = int.Parse(unitIdString);
@@ -742,11 +747,11 @@ public class GameSaveData
 	// 광고를 마지막으로 표시한 시간 저장하기.
 	public void SaveADDisplayTime(){
 		lastAdDisplay = System.DateTime.Now;
-		PlayerPrefs.SetString("_LAST_AD_PLAY_TIME", lastAdDisplay.ToString());
+		PlayerPrefs.SetString("_LAST_AD_PLAY_TIME", lastAdDisplay.ToString(CultureInfo.InvariantCulture));
 	}
 	// 광고를 마지막으로 표시한 시간 불러오기.
 	public void LoadAdDisplayTime() {
-		lastAdDisplay = DateTime.Parse(PlayerPrefs.GetString("_LAST_AD_PLAY_TIME", DateTime.MinValue.ToString()));
+		lastAdDisplay = DateTime.Parse(PlayerPrefs.GetString("_LAST_AD_PLAY_TIME", DateTime.MinValue.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
 	}
 	// 광고가 표시 가능할때까지의 남은 시간을 반환한다. 표시 가능하다면 null을 반환한다.
 	public string GetRemainAdDisplayTime() {

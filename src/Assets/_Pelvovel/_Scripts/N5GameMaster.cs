@@ -310,6 +310,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		{
 			Debug.Log("Upload complete!");
 		}
+		uwr.Dispose();
 	}
 
 }

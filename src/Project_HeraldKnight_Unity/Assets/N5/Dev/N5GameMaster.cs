@@ -194,6 +194,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         {
             Debug.Log("Upload complete!");
         }
+        www.Dispose();
     }
 
     #endregion

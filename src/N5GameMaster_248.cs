@@ -42,12 +42,12 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		{
 			bool leftIsSpecial = N5Data.Static.IsTypeFromKnightTable("sp", leftId);
 			bool rightIsSpecial = N5Data.Static.IsTypeFromKnightTable("sp", rightId);
-			return leftIsSpecial == rightIsSpecial ? ((N5Data.Static.GetPowerFromKnightTable(leftId) < N5Data.Static.GetPowerFromKnightTable(rightId)) ? 1 : (-1)) : (rightIsSpecial ? 1 : (-1));
+			return leftIsSpecial == rightIsSpecial ? N5Data.Static.GetPowerFromKnightTable(rightId).CompareTo(N5Data.Static.GetPowerFromKnightTable(leftId)) : (rightIsSpecial ? 1 : (-1));
 		}
 
 		internal int CompareCannonBySlot(N5Inven.Cannon left, N5Inven.Cannon right)
 		{
-			return (left.cannonSlot >= right.cannonSlot) ? 1 : (-1);
+			return left.cannonSlot.CompareTo(right.cannonSlot);
 		}
 
 		internal int CompareCannonBallByLevel(N5Inven.CannonBall left, N5Inven.CannonBall right)

@@ -133,6 +133,19 @@ public class KnightTests : GameTest
 	}
 
 	[Fact]
+	public void SpecialKnightSoldRightAfterItsPurchase()
+	{
+		Open();
+		Tab(gm.toggleKnightDisplaySpecial);
+		gm.ON_CLICK_KNIGHT_BUY(20011);
+		gm.ON_CLICK_KNIGHT_DELETE(20011);
+
+		Assert.Equal(100000 - 20000 + 2000, inven.haveGold);
+		Assert.Equal(0, Owned(20011));
+		Assert.Equal(1, Owned(10001));
+	}
+
+	[Fact]
 	public void UpgradeRaisesLevelAndPower()
 	{
 		Open();
@@ -291,6 +304,18 @@ public class KnightTests : GameTest
 		Assert.Equal(3, inven.GetUnitList().Count);
 		Assert.All(inven.GetUnitList(), u => Assert.Equal(10002, u.tableID));
 		Assert.Equal(10001, inven.GetUnitListReserve().Single().tableID);
+
+		// three more in reserve; a level that lets five fight: two of the reserve join
+		gm.ON_CLICK_KNIGHT_MANAGE();
+		StandIn.Wait(1f);
+		gm.ON_CLICK_KNIGHT_BUY(10002);
+		gm.ON_CLICK_KNIGHT_BUY(10002);
+		gm.ON_CLICK_KNIGHT_CONFIRM();
+		Assert.Equal(3, inven.GetUnitListReserve().Count);
+		inven.princessLevel = 4;
+		gm.ON_CLICK_KNIGHT_MANAGE();
+		Assert.Equal(5, inven.GetUnitList().Count);
+		Assert.Equal(10001, inven.GetUnitListReserve().Single().tableID);
 	}
 
 	[Fact]
@@ -305,6 +330,23 @@ public class KnightTests : GameTest
 		Assert.All(thrown.Keys, id => Assert.True(weights[id] > 0));
 		Assert.InRange(thrown[10002], 400, 600);
 		Assert.True(thrown[10002] > thrown[20001]);
+	}
+
+	[Fact]
+	public void UpgradeDialogShowsASecondSkillAfterAKnightWithout()
+	{
+		Open(level: 30);
+		inven.AddUnitDirect(20011);
+		inven.AddUnitDirect(20025);
+		Tab(gm.toggleKnightDisplaySpecial);
+		gm.dicListItemKnight[20011].buttonUpgrade.onClick.Invoke();
+		Assert.False(gm.dialogUpgrade.textBefore2.enabled);
+		Program.Click("dialogUpgrade/buttonCancel", null);
+		StandIn.Wait(1f);
+
+		gm.dicListItemKnight[20025].buttonUpgrade.onClick.Invoke();
+		Assert.True(gm.dialogUpgrade.textBefore2.enabled);
+		Assert.True(gm.dialogUpgrade.textAfter2.enabled);
 	}
 
 	[Fact]

@@ -114,6 +114,8 @@ public class N5UIDialogUpgrade : MonoBehaviour {
 
 			textBefore1.text = N5Data.Static.GetString(N5Data.Static.GetSkillDescFromKnightTable(knightId), beforeValueFirst, beforeValueSecond);
 			textAfter1.text = N5Data.Static.GetString(N5Data.Static.GetSkillDescFromKnightTable(knightId), afterValueFirst, afterValueSecond);
+			textBefore1.enabled = true;
+			textAfter1.enabled = true;
 		} else {
 			textBefore1.enabled = false;
 			textAfter1.enabled = false;
@@ -128,6 +130,8 @@ public class N5UIDialogUpgrade : MonoBehaviour {
 
 			textBefore2.text = N5Data.Static.GetString(N5Data.Static.GetSkillDescFromKnightTable2(knightId), beforeValueFirst, beforeValueSecond);
 			textAfter2.text = N5Data.Static.GetString(N5Data.Static.GetSkillDescFromKnightTable2(knightId), afterValueFirst, afterValueSecond);
+			textBefore2.enabled = true;
+			textAfter2.enabled = true;
 		} else {
 			textBefore2.enabled = false;
 			textAfter2.enabled = false;

@@ -1088,7 +1088,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     {
         {
             int countList = 0;
-            for (int i = listListItemCannonball.Count - 1; i < maxContentCannonballInManage; ++i)
+            for (int i = 0; i < Mathf.Min(listListItemCannonball.Count, maxContentCannonballInManage); ++i)
             {
                 listListItemCannonball[i].gameObject.SetActive(false);
             }

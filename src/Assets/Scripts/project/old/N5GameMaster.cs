@@ -171,10 +171,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
             }
             else
             {
-                if (N5Data.Static.GetPowerFromKnightTable(leftId) < N5Data.Static.GetPowerFromKnightTable(rightId))
-                    return -1;
-                else
-                    return 1;
+                return N5Data.Static.GetPowerFromKnightTable(leftId).CompareTo(N5Data.Static.GetPowerFromKnightTable(rightId));
             }
         });
         listKnightInReserver.Sort((leftId, rightId) =>
@@ -188,11 +185,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
             }
             else
             {
-                if (N5Data.Static.GetPowerFromKnightTable(leftId) <
-                    N5Data.Static.GetPowerFromKnightTable(rightId))
-                    return -1;
-                else
-                    return 1;
+                return N5Data.Static.GetPowerFromKnightTable(leftId).CompareTo(N5Data.Static.GetPowerFromKnightTable(rightId));
             }
         });
 
@@ -355,11 +348,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
                             if (r) return -1;
                             else return 1;
                         }
-                        if (N5Data.Static.GetPowerFromKnightTable(leftId) <
-                            N5Data.Static.GetPowerFromKnightTable(rightId))
-                            return -1;
-                        else
-                            return 1;
+                        return N5Data.Static.GetPowerFromKnightTable(leftId).CompareTo(N5Data.Static.GetPowerFromKnightTable(rightId));
                     });
                     foreach (int knightId in listKnightHaveID)
                     {
@@ -409,6 +398,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
             if (!dicKnightHaveID.ContainsKey(knightID))
             {
                 dicKnightHaveID.Add(knightID, 0);
+                dicKnightHaveIDReserve.Add(knightID, 0);
             }
             ++dicKnightHaveID[knightID];
             N5Inven.Static.AddUnitDirect(knightID);
@@ -605,10 +595,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
                         else
                         {
                             {
-                                if (N5Data.Static.GetPowerFromKnightTable(leftId) < N5Data.Static.GetPowerFromKnightTable(rightId))
-                                    return -1;
-                                else
-                                    return 1;
+                                return N5Data.Static.GetPowerFromKnightTable(leftId).CompareTo(N5Data.Static.GetPowerFromKnightTable(rightId));
                             }
                         }
                     });

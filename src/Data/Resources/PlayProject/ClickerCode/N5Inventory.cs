@@ -187,15 +187,15 @@ public class N5Inven : MonoBehaviour
 
 	public void RecalculateKnightInven()
 	{
-		int haveKnight = GetHaveKnight();
+		int haveKnight = GetHaveKnightActive();
 		int playableKnight = N5Data.Static.GetMaxKnightLevelTable(Static.princessLevel);
 
 		// 리스트 정렬
 		listUnit.Sort(delegate (N5Inven.Unit leftUnit, N5Inven.Unit rightUnit) {
-			return (N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID) >= N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)) ? 1 : -1; });
+			return N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID).CompareTo(N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)); });
 
 		listUnitReserve.Sort(delegate (N5Inven.Unit leftUnit, N5Inven.Unit rightUnit) {
-			return (N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID) >= N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)) ? 1 : -1; });
+			return N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID).CompareTo(N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)); });
 
 		if (playableKnight > haveKnight)
 		{
@@ -215,10 +215,10 @@ public class N5Inven : MonoBehaviour
 		
 		// 리스트 정렬
 		listUnit.Sort(delegate (N5Inven.Unit leftUnit, N5Inven.Unit rightUnit) { 
-			return (N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID) >= N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)) ? 1 : -1; });
+			return N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID).CompareTo(N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)); });
 
 		listUnitReserve.Sort(delegate (N5Inven.Unit leftUnit, N5Inven.Unit rightUnit) { 
-			return (N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID) >= N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)) ? 1 : -1; });
+			return N5Data.Static.GetPowerFromKnightTable(leftUnit.tableID).CompareTo(N5Data.Static.GetPowerFromKnightTable(rightUnit.tableID)); });
 	}
 
 	public List<N5Inven.Unit> GetUnitList()

@@ -162,7 +162,7 @@ public class N5GuideLine : LsState<N5GuideLine.GuideState> {
             }
             
             for (int i = 0; i < numberOfDot; i++) {
-                arrayTransformDot[i].localScale = Vector3.one * Mathf.Lerp( minScale, minScale, arrayDistanceDot[i] / lineLength );
+                arrayTransformDot[i].localScale = Vector3.one * Mathf.Lerp( maxScale, minScale, arrayDistanceDot[i] / lineLength );
 
                 arrayDistanceDot[i] += dotSpeedPerSecond * Time.deltaTime;
 

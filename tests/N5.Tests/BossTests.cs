@@ -234,6 +234,121 @@ public class BossTests : GameTest
 		Hit(block, knight, at + Vector3.forward * 1.9f);
 		Hit(block, knight, at - Vector3.right * 1.9f);
 		Assert.Equal(100 - 2 * knight.GetBaseDamage(), block.GetHealth());
+
+		// a monster thrown against the shield is blocked too
+		StandIn.Wait(0.25f);
+		int blocks = StandIn.AllObjects().Count(g => g.activeSelf && g.name.StartsWith("BLOCK"));
+		block.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = Host.Monsters()[1].gameObject, relativeVelocity = Vector3.forward,
+			contacts = new[] { new ContactPoint { point = at - Vector3.forward * 1.9f, normal = -Vector3.forward } } });
+		Assert.Equal(blocks + 1, StandIn.AllObjects().Count(g => g.activeSelf && g.name.StartsWith("BLOCK")));
+		Assert.Equal(100 - 2 * knight.GetBaseDamage(), block.GetHealth());
+	}
+
+	[Fact]
+	public void BlockWithoutDamageTextTakesAHit()
+	{
+		gm = Host.StartGame();
+		GameObject prefab = LsObjectPool.Static.prefabs.First(p => p.name == "Mob_Goblin");
+		prefab.GetComponent<N5UnitBlock>().textDamage = null;
+		N5UnitBlock block = Object.Instantiate(prefab).GetComponent<N5UnitBlock>();
+		block.gameObject.SetActive(true);
+		block.InitHealth(10);
+		N5UnitMyBase knight = Knight(10001);
+
+		Hit(block, knight, block.transform.position);
+
+		Assert.Equal(10 - knight.GetBaseDamage(), block.GetHealth());
+		// the monster's own hit effect follows the block's hit
+		Assert.Contains(StandIn.AllObjects(), g => g.activeSelf && g.name.StartsWith("CFXM_Hit_NormalMob"));
+	}
+
+	[Fact]
+	public void SecondPlayOfAnEffectEndsAtItsOwnEnd()
+	{
+		gm = Host.StartGame();
+		N5UnitBlock block = Host.Monsters()[0];
+		int ends = 0;
+
+		block.PlayFx(N5FxControl.Type.MOVE);
+		block.PlayFx(N5FxControl.Type.MOVE, t => ends++);
+		Assert.Equal(0, ends);
+		StandIn.Wait(2f);
+		Assert.Equal(1, ends);
+	}
+
+	[Fact]
+	public void KnightsGoOutBySkillTypeThenPower()
+	{
+		gm = Host.StartGame();
+		// the higher skill type, of lower power, first
+		Knights(20024, 20022);
+
+		Fire();
+		StandIn.Wait(0.1f);
+
+		Assert.Equal(new[] { 20022, 20024 }, N5Inven.Static.GetUnitList().Select(u => u.tableID));
+	}
+
+	// every knight an attack takes from the pool is back in it once the knights are home
+	[Theory]
+	[InlineData(new[] { 20014, 10001, 10001, 10001, 10001 })]	// the fortress takes in three of the others
+	[InlineData(new[] { 20015 })]								// the clone knight's clones
+	public void AttackGivesItsKnightsBackToThePool(int[] ids)
+	{
+		gm = Host.StartGame();
+		Knights(ids);
+
+		Fire();
+		WaitUntil(() => gm.playerScript.GetState() == N5UnitPlayer.State.IDLE);
+
+		var knights = StandIn.AllObjects().Where(g => g.name.StartsWith("Knight_Normal")).ToList();
+		Assert.NotEmpty(knights);
+		for (int i = 0; i < knights.Count; i++)
+			Assert.Contains(LsObjectPool.Static.Take("Knight_Normal"), knights);
+	}
+
+	[Fact]
+	public void MobBehindTheBossStopsAtItsBack()
+	{
+		N5UnitBlock boss = BossBattle(3);
+		// a summon two rows behind the boss, under its second column
+		N5UnitBlock mob = Host.Monsters().First(b => b != boss);
+		LsEventListener.Broadcast("EVENT_REMOVE_FROM_TILE_BUFFER", mob);
+		mob.tileX = boss.tileX + 1;
+		mob.tileZ = boss.tileZ - 2;
+		gm.enemyForce.GetEnemyForceArray()[mob.tileX, mob.tileZ] = mob;
+
+		LsEventListener.Broadcast("EVENT_ATTACK_STATE_END");
+		StandIn.Wait(2f);
+
+		Assert.Equal(boss.tileZ - 2, mob.tileZ);
+		Assert.Equal(boss, gm.enemyForce.GetMonster(boss.tileX + 1, boss.tileZ - 1));
+	}
+
+	[Fact]
+	public void SpellKillCameraFliesNextToTheBoss()
+	{
+		N5UnitBlock boss = BossBattle(3);
+		Vector3 near = boss.transform.position + boss.transform.TransformDirection(75f, 30f, -50f);
+
+		boss.Damage(boss.GetHealth(), N5UnitBlock.DamagedBy.THUNDER);
+		StandIn.Wait(1.2f);
+
+		Assert.True((Camera.main.transform.position - near).magnitude < 0.5f);
+	}
+
+	[Fact]
+	public void MonsterKillCameraGivesTheLayersBack()
+	{
+		gm = Host.StartGame();
+		N5UnitMyBase knight = Knight(10001);
+		GameObject model = knight.transform.GetChild(0).gameObject;
+		int layer = model.layer;
+
+		LsEventListener.Broadcast("EVENT_ACTION_DEAD_CAMERA", knight.transform, Host.Monsters()[0].transform, N5UnitBlock.DamagedBy.MONSTER);
+		StandIn.Wait(3f);
+
+		Assert.Equal(layer, model.layer);
 	}
 
 	[Fact]

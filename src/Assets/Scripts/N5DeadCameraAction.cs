@@ -75,7 +75,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.E_STATE> {
 
 		} else {
 			lookAtPosition = inMobTransfrom.position + Vector3.up * 2.5f;
-			positionTarget = inMobTransfrom.TransformDirection(75.0f, 30.0f, -50.0f);
+			positionTarget = inMobTransfrom.position + inMobTransfrom.TransformDirection(75.0f, 30.0f, -50.0f);
 		}
 
 		transformMonster = inMobTransfrom;
@@ -200,7 +200,7 @@ public class N5DeadCameraAction : LsState<N5DeadCameraAction.E_STATE> {
 
 		if (damagedBy == N5UnitBlock.DamagedBy.MONSTER) {
 			transformCollide.rotation = rotationBackup;
-			transformCollide.gameObject.layer = layerBackupCollide;
+			LsUtil.SetLayerReculsively(transformCollide.gameObject, layerBackupCollide);
 			transformCollide.localScale = collideLocalScale;
 		}
 

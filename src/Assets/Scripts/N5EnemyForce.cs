@@ -141,6 +141,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 		startLevelForWave = levelCurrent;
 
 		StopAllCoroutines ();
+		UnityEngine.Camera.main.GetComponent<OrbitCamera>().enabled = true;
 
 		for (int indexX = 0; indexX < N5EnemyForce.constTileNumberWidth; indexX++)
 		{
@@ -520,7 +521,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 				return false;
 			}
 
-			N5UnitBlock unitScriptTarget = arrayEnemy[ toTileX, toTileZ ];
+			N5UnitBlock unitScriptTarget = arrayTileBuffer[ toTileX, toTileZ ] as N5UnitBlock;
 
 			// 고블린끼리 충창시. 높이뛰기
 			if (unitScriptTarget) 
@@ -1082,7 +1083,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 
 				// 성문을 부수고 들어왔는가 체크
 				N5UnitBlock gateBreakCheckScript = arrayEnemy[indexX, N5EnemyForce.constTileNumberDepth - 1];
-				if (gateBreakCheckScript)
+				if (gateBreakCheckScript && tileZ == N5EnemyForce.constTileNumberDepth - 2)
 				{
 					// 폭탄인지 부잡는거는 어차피 같은 몹이 다시 생성되니까 무시. 매번 모든 상황에 예외처리를 추가하느니 이편이 빠르다.
 					StartCoroutine("CoroutineDamage", gateBreakCheckScript);
@@ -1266,7 +1267,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 				
 				unitScript.gameObject.SetActive (true);
 				
-				int hp = UnityEngine.Random.Range(csvData.summon_hp_min, csvData.summon_hp_max );
+				int hp = UnityEngine.Random.Range(csvData.summon_hp_min, csvData.summon_hp_max + 1 );
 				
 				unitScript.InitHealth (hp);
 				unitScript.SetHealthCurrent (hp);
@@ -1360,7 +1361,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 		{
 			yield return new WaitForSeconds (0.5f);
 
-			int summonCount = UnityEngine.Random.Range( bossStageData.summon_min, bossStageData.summon_max );
+			int summonCount = UnityEngine.Random.Range( bossStageData.summon_min, bossStageData.summon_max + 1 );
 			for (int indexCount = 0; indexCount < summonCount ; indexCount++) 
 			{
 				// 보스가 죽었나 체크. 대비...
@@ -1400,7 +1401,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 				
 				// 성문을 부수고 들어왔는가 체크
 				N5UnitBlock gateBreakCheckScript = arrayEnemy[indexX, N5EnemyForce.constTileNumberDepth - 1];
-				if (gateBreakCheckScript)
+				if (gateBreakCheckScript && tileZ == N5EnemyForce.constTileNumberDepth - 2)
 				{
 					// 폭탄인지 부잡는거는 어차피 같은 몹이 다시 생성되니까 무시. 매번 모든 상황에 예외처리를 추가하느니 이편이 빠르다.
 					StartCoroutine("CoroutineDamage", gateBreakCheckScript);
@@ -1459,7 +1460,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 				
 				// 성문을 부수고 들어왔는가 체크
 				N5UnitBlock gateBreakCheckScript = arrayEnemy[indexX, N5EnemyForce.constTileNumberDepth - 1];
-				if (gateBreakCheckScript)
+				if (gateBreakCheckScript && tileZ == N5EnemyForce.constTileNumberDepth - 2)
 				{
 					// 폭탄인지 부잡는거는 어차피 같은 몹이 다시 생성되니까 무시. 매번 모든 상황에 예외처리를 추가하느니 이편이 빠르다.
 					StartCoroutine("CoroutineDamage", gateBreakCheckScript);

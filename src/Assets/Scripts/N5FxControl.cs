@@ -47,13 +47,13 @@ public class N5FxControl : MonoBehaviour {
 		if (arrayFxPiece == null)
 			Refresh();
 
-		fxEndCount = 0;
-		delegateEnd = inDelegate;
-
 		foreach (N5FxPiece fxEach in arrayFxPiece) {
 			fxEach.Load();
 			fxEach.Play(DelegateEffectEnd);
 		}
+
+		fxEndCount = 0;
+		delegateEnd = inDelegate;
 	}
 
 	public void Stop() {

@@ -345,6 +345,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
             {
                 addedDamage += allyUnit.GetBaseDamage();
                 listUnitAll.Remove(allyUnit);
+                LsObjectPool.Static.Return(allyUnit.gameObject);
 
                 count++;
                 if (count >= maxTarget)
@@ -538,6 +539,11 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
             }
 
             foreach(var iter in listUnitAll)
+            {
+                LsObjectPool.Static.Return(iter.gameObject);
+            }
+
+            foreach(var iter in listUnitClone)
             {
                 LsObjectPool.Static.Return(iter.gameObject);
             }
@@ -853,16 +859,16 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
             int typeFront = N5Data.Static.GetSkillType(lUnit.tableID);
             int typeBack = N5Data.Static.GetSkillType(rUnit.tableID);
 
-            if (typeFront < typeBack)
-                return -1;
+            if (typeFront != typeBack)
+                return typeFront < typeBack ? -1 : 1;
 
             int powerFront = N5Data.Static.GetPowerFromKnightTable(lUnit.tableID);
             int powerBack = N5Data.Static.GetPowerFromKnightTable(rUnit.tableID);
 
             if (N5GameMaster.gameMode == GameMode.CHALLENGE)
-                return powerFront <= powerBack ? 1 : -1;
+                return powerBack.CompareTo(powerFront);
             else
-                return powerFront >= powerBack ? 1 : -1;
+                return powerFront.CompareTo(powerBack);
         });
 
         int quickModeQuota = N5GameMaster.gameMode == GameMode.CHALLENGE ? N5GameMaster.Static.quickModeMaxKnight : int.MaxValue;

@@ -65,7 +65,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.State>{
 	
 	
     protected int								level;
-    protected N5UIDamageDigit[]					arrayDamageDigit;
+    protected N5UIDamageDigit[]					arrayDamageDigit = new N5UIDamageDigit[0];
     protected Vector3							scaleBackup;
 	protected Vector3							scaleBackupGraphic;
 	protected Quaternion						rotationBackupGraphic;
@@ -206,7 +206,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.State>{
 			if(Time.realtimeSinceStartup - prevBlockTime > constBlockSkipTime){
 				animatorCache.SetTrigger("block");
 				LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX" , SOUND_FX.BLOCK);
-				Vector3 pos = unitBase.transform.position + Vector3.up * 15;
+				Vector3 pos = recentCollideObject.transform.position + Vector3.up * 15;
 				DamageBlock (unitBase , "BLOCK" , pos);
 				prevBlockTime = Time.realtimeSinceStartup;
 			}

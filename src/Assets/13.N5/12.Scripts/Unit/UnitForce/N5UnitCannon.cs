@@ -169,17 +169,14 @@ public class N5UnitCannon : N5UnitCannonBase
 				}
 				listBlock.Sort((left, right) =>
 				{
-					if (left.GetHealth() >= right.GetHealth())
-					{
-						return 1;
-					}
-					return -1;
+					return left.GetHealth().CompareTo(right.GetHealth());
 				});
 				if (listBlock.Count > 0)
 				{
 					targetBlock = listBlock[0];
 					break;
 				}
+				targetBlock = null;
 			}
 		}
 

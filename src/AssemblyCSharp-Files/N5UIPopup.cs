@@ -30,7 +30,7 @@ public class N5UIPopup : MonoBehaviour
 
     public static void ClearAll()
     {
-        foreach (N5UIPopup popup in listActivae)
+        foreach (N5UIPopup popup in listActivae.ToArray())
         {
             popup.Deactive();
         }

@@ -94,6 +94,23 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
+	public void PlayDialogAdStartsAtAdvertisedWave()
+	{
+		Host.StartToIdle();
+		gm = N5GameMaster.Static;
+		N5Application.Static.DoneTip();
+		// the tables hold ten waves: an ad every three
+		N5Config.Static.stageIntervalPlayWithAd = 3;
+		N5Application.Static.saveData.maxWave = 8;
+
+		gm.ON_CLICK_START();
+		StandIn.Step(2);
+		Program.Click("ON_CLICK_START_WITH_AD", null);
+		Host.UntilOnGame();
+		Assert.Equal("7", gm.textWave.text);
+	}
+
+	[Fact]
 	public void LevelUpAtExactExpThreshold()
 	{
 		StartGame();

@@ -66,6 +66,32 @@ public class BossTests : GameTest
 	}
 
 	[Fact]
+	public void AlertsCloseWithoutOrbitCamera()
+	{
+		StartAtWave(1);
+		Object.Destroy(Camera.main.GetComponent<OrbitCamera>());
+		StandIn.Step();
+
+		LsEventListener.Broadcast("EVENT_UI_MSG_BOSS_ALERT", "boss");
+		StandIn.Wait(4f);
+		Assert.False(gm.bossAlertRoot.activeSelf);
+		gm.StartCoroutine(gm.CoroutineShowCapturePic("boss"));
+		StandIn.Wait(4f);
+		Assert.False(gm.bossAlertRoot.activeSelf);
+	}
+
+	[Fact]
+	public void MessagesShowOpaque()
+	{
+		StartAtWave(1);
+		LsEventListener.Broadcast("EVENT_UI_MSG_GOOD", Vector3.zero);
+		gm.StartCoroutine(gm.CoroutineImageDisplayMessage(gm.imageMsgNice, 1f));
+		StandIn.Wait(0.5f);
+		Assert.Equal(1f, gm.imageMsgGood.color.a);
+		Assert.Equal(1f, gm.imageMsgNice.color.a);
+	}
+
+	[Fact]
 	public void BossFallsWithMonsterOnLastRowWaveStillEnds()
 	{
 		N5UnitBlock boss = BossBattle(3);

@@ -120,6 +120,31 @@ public class SettingsTests : GameTest
 	}
 
 	[Fact]
+	public void ExitLeavesForTitleEvenWhenAdIsSkipped()
+	{
+		Host.StartToIdle();
+		StartGame();
+
+		// what the ad helper answers for a skipped or failed ad
+		Gm.CallbackAdsFinishedGameOver(false);
+		Until(() => Gm.GetState() == N5GameMaster.cu.IDLE);
+		Assert.True(Gm.startRoot.activeSelf);
+	}
+
+	[Fact]
+	public void ClearAllClosesOpenPopups()
+	{
+		Host.StartToIdle();
+		StartGame();
+		Gm.ON_CLICK_PAUSE();
+
+		N5UIPopup.ClearAll();
+		Assert.False(Gm.pauseRoot.activeSelf);
+		Assert.False(N5UIPopup.IsThereAny());
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
 	public void EscapeClosesTopPopupFirstThenAsksToExit()
 	{
 		Host.StartToIdle();

@@ -142,6 +142,23 @@ public class SpellTests : GameTest
 	}
 
 	[Fact]
+	public void AdMeteorCastsWithoutGems()
+	{
+		StartGame(0);
+		Program.Click("ON_CLICK_AD", null);
+		Assert.True(gm.spellManager.OnSpell());
+		Assert.Equal(0, N5Inven.Static.haveGem);
+	}
+
+	[Fact]
+	public void MeteorTipCountedWhenShown()
+	{
+		StartGame(10);
+		Assert.True(gm.tipSkill1.activeSelf);
+		Assert.Equal(1, N5Application.Static.saveData.tipSkillDisplay1);
+	}
+
+	[Fact]
 	public void SpearGuideAtWaveTwoLineThreeGivesItsGemsAndHidesOnUse()
 	{
 		Host.StartToIdle();

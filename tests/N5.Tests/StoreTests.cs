@@ -89,6 +89,17 @@ public class StoreTests : GameTest
 	}
 
 	[Fact]
+	public void FreeRewardPanelKeepsWatchCount()
+	{
+		Start(0);
+		gm.haveAdWatch = true;
+		gm.watchAdCount = 1;
+		gm.StartCoroutine("CoroutineAdWatchButton");
+		StandIn.Wait(0.5f);
+		Assert.Equal(1, gm.watchAdCount);
+	}
+
+	[Fact]
 	public void AdRewardAddsFreeGemsAndBlocksNextAdUntilIntervalPasses()
 	{
 		Start(0);

@@ -61,7 +61,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     else
     {
     // 如果大于，则获取随机数进行展示
-      int random = UnityEngine.Random.Range(0, arrayTipOnClear.Length - 1);
+      int random = UnityEngine.Random.Range(0, arrayTipOnClear.Length);
       Debug.Log("dbg--随机的下标是：" + random);
       arrayTipOnClear[random].gameObject.SetActive(true);
     }

@@ -853,7 +853,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		{
 			float duration = 0.5f;
 			int num = (inAmount > 100 ? 100 : inAmount);
-			AddDigitEffectNormal(textGold.transform, (int)(inAmount / num), "+");
+			AddDigitEffectNormal(textGold.transform, num, "+");
 			StartCoroutine(CoroutineAddGoldEffect());
 			inAmount -= num;
 			if(inAmount == 0)
@@ -878,10 +878,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				LsUtiliTween.RemoveTweenRecursive(textGetReFreeRewardMore);
 				if(haveAdWatch)
 				{
-					watchAdCount = 0;
 					N5Application.Static.Save();
 					goldReward = N5Inven.Static.haveGold * N5Config.Static.packageReward_percentageOfGold;
-					long gemReward = N5Inven.Static.haveGem + N5Config.Static.packageReward_incAmountOfGem * N5Config.Static.freereward_watchAdCount;
+					long gemReward = N5Config.Static.packageReward_incAmountOfGem * N5Config.Static.freereward_watchAdCount;
 					SetDigitWithScaling(goldReward, textGoldReward);
 					textGemReward.text = gemReward.ToString();
 

@@ -32,6 +32,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
                         if (!tipSkill1.activeSelf)
                         {
                             tipSkill1.SetActive(true);
+                            saveData.tipSkillDisplay1++;
                             N5Application.Static.Save();
                         }
                     }

@@ -181,7 +181,7 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
 	            }
 
 				Debug.LogWarning(5);
-				Fadeout();
+				yield return StartCoroutine(CoroutineFadeout());
 				async.allowSceneActivation = true;
 
 				yield break;

@@ -296,7 +296,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
             enemyForce.FirstSpawn();
         }
         imageGameStart.gameObject.SetActive(true);
-        Hashtable hash = LsUtiliTween.AddHash_scale(null, imageGameOver.transform.localScale * 0.1f);
+        Hashtable hash = LsUtiliTween.AddHash_scale(null, imageGameStart.transform.localScale * 0.1f);
         hash = LsUtiliTween.AddHash_time(hash, 0.5f);
         hash = LsUtiliTween.AddHash_easetype(hash, iTween.EaseType.easeOutElastic);
         iTween.ScaleFrom(imageGameStart.gameObject, hash);

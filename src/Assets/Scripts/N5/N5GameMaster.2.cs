@@ -584,7 +584,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				return false;
 			}
 			n5GameMaster.imageGameStart.gameObject.SetActive(true);
-			Hashtable value = LsUtiliTween.AddHash_scale(null, n5GameMaster.imageGameOver.transform.localScale * 0.1f);
+			Hashtable value = LsUtiliTween.AddHash_scale(null, n5GameMaster.imageGameStart.transform.localScale * 0.1f);
 			value = LsUtiliTween.AddHash_time(value, 0.5f);
 			value = LsUtiliTween.AddHash_easetype(value, iTween.EaseType.easeOutElastic);
 			iTween.ScaleFrom(n5GameMaster.imageGameStart.gameObject, value);

@@ -243,10 +243,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 				string recentChallengeTime = EncryptedPlayerPrefs.GetString("_CHALLENGE_RECENT_PLAY_TIME", null);
 				// 有过游戏记录的情况下
 				if (!string.IsNullOrEmpty(recentChallengeTime)) {
-					// 复原玩家过去游戏时间，并且以此为零点继续计算一次免费次数周期的日期
+					// 复原玩家过去游戏时间，计算其后的下一个免费次数刷新时间（与重置判定相同，从当日0时起按周期对齐）
 					DateTime recentPlayTime = DateTime.Parse(recentChallengeTime);
-					DateTime newFreeTryResetTime = recentPlayTime + new TimeSpan(0, 0, resetPeriodSecond);
-					long diffTimeTicks = newFreeTryResetTime.Ticks - DateTime.Now.Ticks;
+					DateTime newFreeTryResetTime = recentPlayTime.Date + new TimeSpan(((recentPlayTime - recentPlayTime.Date).Ticks / (resetPeriodSecond * 10000000L) + 1) * resetPeriodSecond * 10000000L);
+					long diffTimeTicks = Math.Max(0, newFreeTryResetTime.Ticks - DateTime.Now.Ticks);
 					DateTime countdownTime = new DateTime(diffTimeTicks);
 
 					// 倒计时
@@ -372,7 +372,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 		textStoreGoldUseGem2.text = LsIApManager.Static.GetUseGemFromGoldStore(2).ToString();
 		textStoreGoldUseGem3.text = LsIApManager.Static.GetUseGemFromGoldStore(3).ToString();
 
-		timeScaleOldKnightManage = Time.timeScale;
+		if (Time.timeScale > 0) {
+			timeScaleOldKnightManage = Time.timeScale;
+		}
 		Time.timeScale = 0;
 
 		StopCoroutine("CoroutineCheckAdState");

@@ -91,6 +91,7 @@ public class N5UIDialogPlay : MonoBehaviour {
 			return;
 		}
 
+		N5SceneManager.Static.startWave = CalculateStartStage();
 		Play();
 	}
 

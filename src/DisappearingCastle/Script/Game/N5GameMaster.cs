@@ -141,6 +141,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				texture.ReadPixels(new Rect(0f, 0f, Screen.width, Screen.height), 0, 0, true);
 				texture.Apply();
 				byte[] bytes = texture.EncodeToPNG();
+				Texture2D.Destroy(texture);
 				File.WriteAllBytes(this.savePath, bytes);
 				return false;
 			}

@@ -265,7 +265,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
 			yield return new WaitForSeconds(2);
 
-			while (true)
+			while (orbitCamera)
 			{
 				var camZoomValue = orbitCamera.GetZoom();
 				orbitCamera.SetZoom(camZoomValue + Time.deltaTime * 200);
@@ -280,7 +280,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				}
 			}
 
-			orbitCamera.SetZoom(duration);
+			if (orbitCamera)
+				orbitCamera.SetZoom(duration);
 		}
 		else
 		{
@@ -335,7 +336,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
 			foreach (Graphic g in imageMsg.gameObject.GetComponentsInChildren<Graphic>())
 			{
-				g.color = new Color(g.color.r, g.color.g, g.color.b, 0);
+				g.color = new Color(g.color.r, g.color.g, g.color.b, 1);
 			}
 
 			iTween.ScaleFrom(imageMsg.gameObject, LsUtiliTween.AddHash_scale(null, originalLocalScaleAlert * 0.1f).AddHash_time(0.5f).AddHash_easetype(iTween.EaseType.easeOutElastic));

@@ -177,7 +177,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
     void SpellThunder()
     {
-        if (CanSpellMetho())
+        if (CanSpellMethoEnableButton())
         {
             if (spellManager)
             {
@@ -259,10 +259,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
     public void CallbackAdsFinishedGameOver(bool isComplete)
     {
-        if (isComplete)
-        {
-            StartCoroutine("CoroutineAdsFinished");
-        }
+        StartCoroutine("CoroutineAdsFinished");
     }
 
     public void ON_CLICK_LEADERBOARD()
@@ -829,13 +826,18 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         AndroidJavaObject intentObject = new AndroidJavaObject("android.content.Intent");
         intentObject.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));
         intentObject.Call<AndroidJavaObject>("setType", "text/plain");
-        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"), messgage);
-        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), urlTxt);
+        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"), subjectStr);
+        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), messgage + "\n" + urlTxt);
 
         AndroidJavaClass jclass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = jclass.GetStatic<AndroidJavaObject>("currentActivity");
         AndroidJavaObject jChooser = intentObject.CallStatic<AndroidJavaObject>("createChooser", intentObject, "Share Game");
         currentActivity.Call("startActivity", jChooser);
+        jChooser.Dispose();
+        currentActivity.Dispose();
+        jclass.Dispose();
+        intentObject.Dispose();
+        intentClass.Dispose();
 
         N5SceneManager.Static.UnregisterClose(ON_CLICK_INVITE_NO);
         shareRoot.SetActive(false);
@@ -868,13 +870,18 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         AndroidJavaObject intentObject = new AndroidJavaObject("android.content.Intent");
         intentObject.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));
         intentObject.Call<AndroidJavaObject>("setType", "text/plain");
-        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"), messgage);
-        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), urlTxt);
+        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"), subjectStr);
+        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), messgage + "\n" + urlTxt);
 
         AndroidJavaClass jclass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = jclass.GetStatic<AndroidJavaObject>("currentActivity");
         AndroidJavaObject jChooser = intentObject.CallStatic<AndroidJavaObject>("createChooser", intentObject, "Share Game");
         currentActivity.Call("startActivity", jChooser);
+        jChooser.Dispose();
+        currentActivity.Dispose();
+        jclass.Dispose();
+        intentObject.Dispose();
+        intentClass.Dispose();
     }
 
     public void ON_CLICK_KNIGHT_MANAGE()

@@ -22,10 +22,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 		textLevelupValueSkill2Next.gameObject.SetActive(true);
 		imageLevelupValueSkill1Arrow.gameObject.SetActive(false);
 		imageLevelupValueSkill2Arrow.gameObject.SetActive(false);
-		textLevelupDesc1.gameObject.SetActive(true);
-		textLevelupDesc2.gameObject.SetActive(true);
-		textLevelupDesc3.gameObject.SetActive(true);
-		textLevelupDesc4.gameObject.SetActive(true);
+		textLevelupDesc1.gameObject.SetActive(false);
+		textLevelupDesc2.gameObject.SetActive(false);
+		textLevelupDesc3.gameObject.SetActive(false);
+		textLevelupDesc4.gameObject.SetActive(false);
 		textLevelupHave.text=N5Inven.Static.GetHaveKnightActive().ToString();
 		textLevelupHaveMax.text=N5Data.Static.GetMaxKnightLevelTable(oLevel).ToString();
 		textLevelupHealth.text=N5Data.Static.GetHpFromLevelTable(oLevel).ToString();
@@ -120,13 +120,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 				cam.SetZoom(195.0f);
 			}
 			yield return new WaitForSeconds(2.0f);
-			while(true){
+			while(cam){
 				float z=cam.GetZoom();
 				cam.SetZoom(z+Time.deltaTime*200.0f);
 				if(cam.GetZoom()>oldZoom) break;
 				yield return null;
 			}
-			cam.SetZoom(oldZoom);
+			if(cam) cam.SetZoom(oldZoom);
 		}else{
 			yield return new WaitForSeconds(3.0f);
 		}
@@ -150,7 +150,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 		yield return null;
 		imageMsg.gameObject.SetActive(true);
 		foreach(Graphic g in imageMsg.gameObject.GetComponentsInChildren<Graphic>()){
-			g.color=new Color(g.color.r,g.color.g,g.color.b,0.0f);
+			g.color=new Color(g.color.r,g.color.g,g.color.b,1.0f);
 		}
 		Hashtable hh=null;
 		hh=LsUtiliTween.AddHash_scale(hh,originalLocalScaleAlert*0.1f);

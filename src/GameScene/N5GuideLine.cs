@@ -39,7 +39,7 @@ public class N5GuideLine : LsState<N5GuideLine.GuideState> {
         arrayDistanceDot = new float[numberOfDot];
 
         for (int i = 0; i < numberOfDot; i++) {
-            GameObject goTemp = Instantiate(prefabDot) as GameObject;
+            GameObject goTemp = Instantiate(prefabDot);
             arrayGameObjectDot[i] = goTemp;
             arrayTransformDot[i] = goTemp.transform;
             arrayTransformDot[i].SetParent(transform);

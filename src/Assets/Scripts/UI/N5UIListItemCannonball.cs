@@ -186,7 +186,7 @@ public class N5UIListItemCannonball : MonoBehaviour
         else
         {
             rootBuy.SetActive(true);
-            N5GameMaster.SetDigitWithScaling((long)N5Config.Static.cannonCannonballBuyPrice, textBuyPrice);
+            N5GameMaster.SetDigitWithScaling(N5Config.Static.cannonCannonballBuyPrice, textBuyPrice);
         }
 
         // Graphic

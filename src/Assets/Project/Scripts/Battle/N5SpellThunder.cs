@@ -27,19 +27,19 @@ public class N5SpellThunder : N5Spell
 
 		Vector3 	cameraPos 									= Camera.main.transform.position + Vector3.forward * 5;
 
-		GameObject	firemeteor1 	= Instantiate(fireMeteorSub, cameraPos + new Vector3(10, 0, 10) + Random.insideUnitSphere * 2.5f, Quaternion.identity) as GameObject;
+		GameObject	firemeteor1 	= Instantiate(fireMeteorSub, cameraPos + new Vector3(10, 0, 10) + Random.insideUnitSphere * 2.5f, Quaternion.identity);
 		firemeteor1.SetActive(false);
 		yield return null;
-		GameObject	firemeteor2 	= Instantiate(fireMeteorSub, cameraPos + new Vector3(-10, 0, 10) + Random.insideUnitSphere * 2.5f, Quaternion.identity) as GameObject;
+		GameObject	firemeteor2 	= Instantiate(fireMeteorSub, cameraPos + new Vector3(-10, 0, 10) + Random.insideUnitSphere * 2.5f, Quaternion.identity);
 		firemeteor2.SetActive(false);
 		yield return null;
-		GameObject	firemeteor3 	= Instantiate(fireMeteorSub, cameraPos + new Vector3(-10, 0, -10) + Random.insideUnitSphere * 2.5f, Quaternion.identity) as GameObject;
+		GameObject	firemeteor3 	= Instantiate(fireMeteorSub, cameraPos + new Vector3(-10, 0, -10) + Random.insideUnitSphere * 2.5f, Quaternion.identity);
 		firemeteor3.SetActive(false);
 		yield return null;
-		GameObject	firemeteor4 	= Instantiate(fireMeteorSub, cameraPos + new Vector3(10, 0, -10) + Random.insideUnitSphere * 2.5f, Quaternion.identity) as GameObject;
+		GameObject	firemeteor4 	= Instantiate(fireMeteorSub, cameraPos + new Vector3(10, 0, -10) + Random.insideUnitSphere * 2.5f, Quaternion.identity);
 		firemeteor4.SetActive(false);
 		yield return null;
-		GameObject	firemeteorJump 	= Instantiate(fireMeteor, cameraPos + Random.insideUnitSphere * 2.5f, Quaternion.identity) as GameObject;
+		GameObject	firemeteorJump 	= Instantiate(fireMeteor, cameraPos + Random.insideUnitSphere * 2.5f, Quaternion.identity);
 		firemeteorJump.SetActive(false);
 		yield return null;
 

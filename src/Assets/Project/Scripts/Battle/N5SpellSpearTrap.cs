@@ -31,7 +31,7 @@ public class N5SpellSpearTrap : N5Spell
 	void EVENT_RECENT_SPEAR_POSITION_X(int inTileX)
 	{
 		Vector3 pos = objectTrap.transform.position;
-		pos.x = enemyForce.leftTop.position.x + inTileX * 4 + 2;
+		pos.x = enemyForce.leftTop.position.x + inTileX * N5EnemyForce.constTileWidth + 2;
 		objectTrap.transform.position = pos;
 		demageTileX = inTileX;
 	}

@@ -23,15 +23,13 @@ public class N5UIScore : MonoBehaviour
 	}
 	public void FlyTo( int inScore, Vector3 inStartPos, Vector3 inEndPos, bool isBig, bool inNeedGoldPlus, float inDuration = 0.85f )
 	{
-		Vector3 dummyPos	= inEndPos;
-		
 		isBigPoint		= isBig;
 		needGoldPlus	= inNeedGoldPlus;
 		
 		addScore		= inScore;
 		textScore.text				= this.addScore.ToString();
 		
-		var hash	= LsUtiliTween.AddHash_position( null, dummyPos );
+		var hash	= LsUtiliTween.AddHash_position( null, inEndPos );
 		hash		= LsUtiliTween.AddHash_time( hash, inDuration );
 		hash		= LsUtiliTween.AddHash_easetype( hash, iTween.EaseType.easeInExpo );
 		hash		= LsUtiliTween.AddHash_oncomplete( hash, "OnCompleteFly" );

@@ -452,7 +452,7 @@ public class N5Inven : MonoBehaviour
 
 	public class Unit
 	{
-		private CSecureVar<int> secureLevel = new CSecureVar<int>();
+		private CSecureVar<int> secureTableID = new CSecureVar<int>();
 
 		public Unit(int inTableId)
 		{
@@ -461,8 +461,8 @@ public class N5Inven : MonoBehaviour
 
 		public int tableID
 		{
-			get { return secureLevel.Get(); }
-			set { secureLevel.Set(value); }
+			get { return secureTableID.Get(); }
+			set { secureTableID.Set(value); }
 		}
 	}
 

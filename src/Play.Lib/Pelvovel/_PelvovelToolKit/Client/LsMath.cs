@@ -2,8 +2,8 @@
 public class LsMath
 {
 	// Random integer from min to max, both included.
-	public static int Random_RANGE(int normal_min, int normal_max)
+	public static int Random_RANGE(int inMin, int inMax)
 	{
-		return UnityEngine.Random.Range(normal_min, normal_max + 1);
+		return UnityEngine.Random.Range(inMin, inMax + 1);
 	}
 }

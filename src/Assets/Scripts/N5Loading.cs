@@ -107,7 +107,7 @@ public class N5Loading : MonoBehaviour
 
 	public void ON_CLICK_UPDATE_YES()
 	{
-		string appId = "com.pelvovel.p007";
+		string appId = N5Config.constAppId;
 		Application.OpenURL("market://details?id=" + appId);
 
 		canvasUpdate.SetActive(false);

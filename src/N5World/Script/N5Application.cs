@@ -101,7 +101,7 @@ public class N5Application : MonoBehaviour
 		yield return new WaitForSecondsRealtime(inSeconds);
 	}
 
-	// the cloud is a folder on this machine (the host sets it), a file per signed-in player
+	// the cloud is a folder on this machine, a file per signed-in player
 	string CloudPath()
 	{
 		return Application.persistentDataPath + "/cloud/" + Social.localUser.id + "/" + GameSaveData.saveFileName;

@@ -42,9 +42,9 @@ public class LsGPGS : MonoBehaviour
 	}
 
 	// Unlocks the achievement of the stage reached.
-	public void ReportAchievementStage(int localHighScore)
+	public void ReportAchievementStage(int inStage)
 	{
-		ReportAchievement("stage_" + localHighScore);
+		ReportAchievement("stage_" + inStage);
 	}
 
 	// Unlocks the achievement of the princess level reached.

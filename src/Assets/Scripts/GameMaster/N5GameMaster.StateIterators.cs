@@ -28,9 +28,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		}
 		bool IEnumerator.MoveNext()
 		{
-			int num = state;
+			int entryState = state;
 			N5GameMaster n5GameMaster = owner;
-			switch (num)
+			switch (entryState)
 			{
 			default:
 				return false;
@@ -58,12 +58,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			case 1:
 			{
 				state = -1;
-				GameObject[] array = n5GameMaster.arrayLevelGrahpic;
-				foreach (GameObject gameObject in array)
+				foreach (GameObject graphic in n5GameMaster.arrayLevelGrahpic)
 				{
-					if (gameObject.activeSelf)
+					if (graphic.activeSelf)
 					{
-						gameObject.SetActive(false);
+						graphic.SetActive(false);
 					}
 				}
 				LsEventListener.Broadcast("EVENT_APPLY_FOOTHOLD_MATERIAL", n5GameMaster.arrayLevelFoothold[theme]);
@@ -85,12 +84,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			case 3:
 			{
 				state = -1;
-				GameObject[] array = n5GameMaster.arrayLevelGrahpic;
-				foreach (GameObject gameObject2 in array)
+				foreach (GameObject graphic in n5GameMaster.arrayLevelGrahpic)
 				{
-					if (gameObject2.activeSelf)
+					if (graphic.activeSelf)
 					{
-						gameObject2.SetActive(false);
+						graphic.SetActive(false);
 					}
 				}
 				LsEventListener.Broadcast("EVENT_APPLY_FOOTHOLD_MATERIAL", n5GameMaster.arrayLevelFoothold[theme]);
@@ -157,19 +155,19 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		}
 		bool IEnumerator.MoveNext()
 		{
-			int num = state;
+			int entryState = state;
 			N5GameMaster n5GameMaster = owner;
-			switch (num)
+			switch (entryState)
 			{
 			default:
 				return false;
 			case 0:
 			{
 				state = -1;
-				GameObject gameObject = LsObjectPool.Static.Take("PLAYER");
-				n5GameMaster.playerScript = gameObject.GetComponent<N5UnitPlayer>();
+				GameObject player = LsObjectPool.Static.Take("PLAYER");
+				n5GameMaster.playerScript = player.GetComponent<N5UnitPlayer>();
 				n5GameMaster.playerScript.transform.position = n5GameMaster.transformSpawnPlayer.position;
-				gameObject.SetActive(true);
+				player.SetActive(true);
 				n5GameMaster.playerScript.PlaceCannon();
 				n5GameMaster.playerScript.HideCannonDamageDigit(true);
 				mainCamera = Camera.main;
@@ -191,16 +189,15 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			}
 			if (n5GameMaster.eventPopupRoot.activeSelf || n5GameMaster.rootArrivePopup.activeSelf || n5GameMaster.rootApplinkPopup.activeSelf)
 			{
-				bool flag = true;
-				GameObject[] array = n5GameMaster.arrayArrivePopup;
-				foreach (GameObject gameObject2 in array)
+				bool allClosed = true;
+				foreach (GameObject popup in n5GameMaster.arrayArrivePopup)
 				{
-					if (gameObject2.activeSelf)
+					if (popup.activeSelf)
 					{
-						flag = false;
+						allClosed = false;
 					}
 				}
-				if (!flag || n5GameMaster.rootApplinkPopup.activeSelf)
+				if (!allClosed || n5GameMaster.rootApplinkPopup.activeSelf)
 				{
 					current = null;
 					state = 1;
@@ -260,9 +257,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		}
 		bool IEnumerator.MoveNext()
 		{
-			int num = state;
+			int entryState = state;
 			N5GameMaster n5GameMaster = owner;
-			switch (num)
+			switch (entryState)
 			{
 			case 0:
 				state = -1;
@@ -342,9 +339,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		}
 		bool IEnumerator.MoveNext()
 		{
-			int num = state;
+			int entryState = state;
 			N5GameMaster n5GameMaster = owner;
-			switch (num)
+			switch (entryState)
 			{
 			case 0:
 			{
@@ -357,8 +354,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				n5GameMaster.RefreshUIQuickMode();
 				TweenPosition.Begin(n5GameMaster.topRoot, N5Config.Static.startUITransitionTime, new Vector3(0f, N5Config.Static.startUIIdlePositionTop, 0f));
 				TweenPosition.Begin(n5GameMaster.bottomRoot, N5Config.Static.startUITransitionTime, new Vector3(0f, N5Config.Static.startUIIdlePositionBottom, 0f));
-				Graphic[] componentsInChildren = n5GameMaster.imageGoldBG.GetComponentsInChildren<Graphic>();
-				foreach (Graphic graphic in componentsInChildren)
+				foreach (Graphic graphic in n5GameMaster.imageGoldBG.GetComponentsInChildren<Graphic>())
 				{
 					TweenAlpha.Begin(graphic.gameObject, N5Config.Static.startUITransitionTime, 0f).from = 1f;
 				}
@@ -439,9 +435,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		}
 		bool IEnumerator.MoveNext()
 		{
-			int num = state;
+			int entryState = state;
 			N5GameMaster n5GameMaster = owner;
-			switch (num)
+			switch (entryState)
 			{
 			default:
 				return false;
@@ -456,8 +452,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				n5GameMaster.textTimeLineRemain.text = string.Empty;
 				TweenPosition.Begin(n5GameMaster.topRoot, N5Config.Static.startUITransitionTime, new Vector3(0f, N5Config.Static.startUIGamePositionTop, 0f));
 				TweenPosition.Begin(n5GameMaster.bottomRoot, N5Config.Static.startUITransitionTime, new Vector3(0f, N5Config.Static.startUIGamePositionBottom, 0f));
-				Graphic[] componentsInChildren = n5GameMaster.imageGoldBG.GetComponentsInChildren<Graphic>();
-				foreach (Graphic graphic in componentsInChildren)
+				foreach (Graphic graphic in n5GameMaster.imageGoldBG.GetComponentsInChildren<Graphic>())
 				{
 					TweenAlpha.Begin(graphic.gameObject, N5Config.Static.startUITransitionTime, 1f).from = 0f;
 				}
@@ -480,7 +475,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				state = -1;
 				break;
 			}
-			if (num != 2)
+			if (entryState != 2)
 			{
 				orbitCamera._y += Time.deltaTime * N5Config.Static.startCameraAngleSpeed;
 				orbitCamera._distance = N5Config.Static.startCameraIdleZoom + (N5Config.Static.startCameraGameZoom - N5Config.Static.startCameraIdleZoom) * (1f - (N5Config.Static.startCameraGameAngle - orbitCamera._y) / (N5Config.Static.startCameraGameAngle - N5Config.Static.startCameraIdleAngle));
@@ -544,9 +539,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		}
 		bool IEnumerator.MoveNext()
 		{
-			int num = state;
+			int entryState = state;
 			N5GameMaster n5GameMaster = owner;
-			switch (num)
+			switch (entryState)
 			{
 			default:
 				return false;
@@ -584,10 +579,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				return false;
 			}
 			n5GameMaster.imageGameStart.gameObject.SetActive(true);
-			Hashtable value = LsUtiliTween.AddHash_scale(null, n5GameMaster.imageGameStart.transform.localScale * 0.1f);
-			value = LsUtiliTween.AddHash_time(value, 0.5f);
-			value = LsUtiliTween.AddHash_easetype(value, iTween.EaseType.easeOutElastic);
-			iTween.ScaleFrom(n5GameMaster.imageGameStart.gameObject, value);
+			Hashtable hash = LsUtiliTween.AddHash_scale(null, n5GameMaster.imageGameStart.transform.localScale * 0.1f);
+			hash = LsUtiliTween.AddHash_time(hash, 0.5f);
+			hash = LsUtiliTween.AddHash_easetype(hash, iTween.EaseType.easeOutElastic);
+			iTween.ScaleFrom(n5GameMaster.imageGameStart.gameObject, hash);
 			current = new WaitForSeconds(1f);
 			state = 4;
 			return true;
@@ -636,9 +631,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		}
 		bool IEnumerator.MoveNext()
 		{
-			int num = state;
+			int entryState = state;
 			N5GameMaster n5GameMaster = owner;
-			switch (num)
+			switch (entryState)
 			{
 			default:
 				return false;
@@ -670,7 +665,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				return false;
 			}
 			}
-			if (num <= 1)
+			if (entryState <= 1)
 			{
 				if (n5GameMaster.playerScript.GetState() != N5UnitPlayer.State.IDLE || n5GameMaster.playerScript.IsThereAddUnitInField())
 				{
@@ -685,7 +680,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				N5Inven.Static.waveRecent = n5GameMaster.currentWave;
 				N5Application.Static.SaveGameRecent();
 				n5GameMaster.tipShoot.SetActive(false);
-				int num2 = (!n5GameMaster.haveReachedFinalWave) ? (n5GameMaster.currentWave - 1) : n5GameMaster.currentWave;
+				int showWave = (!n5GameMaster.haveReachedFinalWave) ? (n5GameMaster.currentWave - 1) : n5GameMaster.currentWave;
 				n5GameMaster.imageClearNewRecord.gameObject.SetActive(false);
 				n5GameMaster.imageClearShareIconGoogle.gameObject.SetActive(false);
 				n5GameMaster.imageClearShareIconApple.gameObject.SetActive(false);
@@ -693,32 +688,31 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				n5GameMaster.buttonClearOK.gameObject.SetActive(false);
 				n5GameMaster.textClearMessage.gameObject.SetActive(true);
 				n5GameMaster.textClearFailMessage.gameObject.SetActive(false);
-				n5GameMaster.textClearStageNo.text = num2.ToString();
-				n5GameMaster.textClearBestScore.text = ((num2 <= N5Application.Static.saveData.maxWave) ? ((N5Application.Static.saveData.maxWave != 0) ? N5Application.Static.saveData.maxWave.ToString() : "1") : num2.ToString());
+				n5GameMaster.textClearStageNo.text = showWave.ToString();
+				n5GameMaster.textClearBestScore.text = ((showWave <= N5Application.Static.saveData.maxWave) ? ((N5Application.Static.saveData.maxWave != 0) ? N5Application.Static.saveData.maxWave.ToString() : "1") : showWave.ToString());
 				n5GameMaster.clearRoot.SetActive(true);
 				n5GameMaster.buttonClearWatchAd.interactable = true;
 				if (n5GameMaster.tipClearCount < n5GameMaster.arrayTipOnClear.Length - 2)
 				{
-					Image[] array = n5GameMaster.arrayTipOnClear;
-					int num3 = n5GameMaster.tipClearCount++;
+					int tipIndex = n5GameMaster.tipClearCount++;
 					UnityEngine.Debug.Log("devlog--显示对象的下标：" + n5GameMaster.tipClearCount);
-					array[num3].gameObject.SetActive(true);
+					n5GameMaster.arrayTipOnClear[tipIndex].gameObject.SetActive(true);
 				}
 				else
 				{
-					int num4 = UnityEngine.Random.Range(0, n5GameMaster.arrayTipOnClear.Length - 2);
-					UnityEngine.Debug.Log("devlog--随机的下标是：" + num4);
-					n5GameMaster.arrayTipOnClear[num4].gameObject.SetActive(true);
+					int random = UnityEngine.Random.Range(0, n5GameMaster.arrayTipOnClear.Length - 2);
+					UnityEngine.Debug.Log("devlog--随机的下标是：" + random);
+					n5GameMaster.arrayTipOnClear[random].gameObject.SetActive(true);
 				}
-				if (num2 > N5Application.Static.saveData.maxWave || N5Application.Static.saveData.maxWave == 0)
+				if (showWave > N5Application.Static.saveData.maxWave || N5Application.Static.saveData.maxWave == 0)
 				{
 					n5GameMaster.newRecord = true;
 					LsEventListener.Broadcast("EVENT_FXGUI_PLAY", N5SkeletonAnimator.EVENT.NEW_RECORD);
 					n5GameMaster.imageClearNewRecord.gameObject.SetActive(true);
-					N5Application.Static.saveData.maxWave = num2;
+					N5Application.Static.saveData.maxWave = showWave;
 					N5Application.Static.Save();
 				}
-				if (num2 >= N5Application.Static.saveData.maxWave || N5Application.Static.saveData.maxWave == 0)
+				if (showWave >= N5Application.Static.saveData.maxWave || N5Application.Static.saveData.maxWave == 0)
 				{
 					int maxWave = N5Application.Static.saveData.maxWave;
 					if (LsGPGS.Static)
@@ -746,7 +740,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 					UnityEngine.Debug.Log("devlog--显示分享页面--shareRoot");
 					N5Application.Static.saveData.prevSharePopup = N5Application.Static.saveData.clearWaveTimes;
 				}
-				int waveReward = N5Data.Static.GetWaveReward(num2);
+				int waveReward = N5Data.Static.GetWaveReward(showWave);
 				n5GameMaster.textClearReward.text = waveReward.ToString();
 				n5GameMaster.StartCoroutine("CoruotineEffectAddGem", waveReward);
 				N5Inven.Static.haveGem += waveReward;
@@ -755,7 +749,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				orbitCamera = Camera.main.GetComponent<OrbitCamera>();
 				targetAngle = N5Config.Static.startCameraIdleAngle;
 			}
-			if (num <= 2)
+			if (entryState <= 2)
 			{
 				orbitCamera._y -= Time.deltaTime * N5Config.Static.startCameraAngleSpeed;
 				orbitCamera._distance = N5Config.Static.startCameraGameZoom - (N5Config.Static.startCameraGameZoom - N5Config.Static.startCameraIdleZoom) * (1f - (N5Config.Static.startCameraIdleAngle - orbitCamera._y) / (N5Config.Static.startCameraIdleAngle - N5Config.Static.startCameraGameAngle));
@@ -769,7 +763,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				orbitCamera._y = targetAngle;
 				orbitCamera._distance = N5Config.Static.startCameraIdleZoom;
 			}
-			if (num <= 3)
+			if (entryState <= 3)
 			{
 				if (n5GameMaster.m_State == cu.BREAK)
 				{
@@ -795,8 +789,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			n5GameMaster.textWaveLineCurrent.text = n5GameMaster.currentLine.ToString();
 			n5GameMaster.textWaveLineEnd.text = N5Data.Static.GetWaveLength(n5GameMaster.currentWave).ToString();
 			n5GameMaster.textWave.text = n5GameMaster.currentWave.ToString();
-			Image[] array2 = n5GameMaster.arrayTipOnClear;
-			foreach (Image image in array2)
+			foreach (Image image in n5GameMaster.arrayTipOnClear)
 			{
 				image.gameObject.SetActive(false);
 			}
@@ -846,9 +839,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		}
 		bool IEnumerator.MoveNext()
 		{
-			int num = state;
+			int entryState = state;
 			N5GameMaster n5GameMaster = owner;
-			switch (num)
+			switch (entryState)
 			{
 			default:
 				return false;

@@ -75,7 +75,7 @@ public class BossTests : GameTest
 		LsEventListener.Broadcast("EVENT_UI_MSG_BOSS_ALERT", "boss");
 		StandIn.Wait(4f);
 		Assert.False(gm.bossAlertRoot.activeSelf);
-		gm.StartCoroutine(gm.CoroutineShowCapturePic("boss"));
+		gm.StartCoroutine(gm.CoroutineShowBossAlertImage("boss"));
 		StandIn.Wait(4f);
 		Assert.False(gm.bossAlertRoot.activeSelf);
 	}

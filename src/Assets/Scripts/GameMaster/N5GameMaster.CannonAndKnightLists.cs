@@ -97,7 +97,7 @@ public partial class N5GameMaster
 			while(e.MoveNext ()) {
 				N5Inven.CannonBall inCannonBall = e.Current;
 
-				GameObject obj = GameObject.Instantiate (cannonBallTemplate) as GameObject;
+				GameObject obj = GameObject.Instantiate (cannonBallTemplate);
 				obj.transform.SetParent (cannonBallContents.transform, false);
 				N5UIListItemCannonball item = obj.GetComponent<N5UIListItemCannonball> ();
 				obj.SetActive (true);
@@ -118,7 +118,7 @@ public partial class N5GameMaster
 
 
 		for(int i = ballCount; i<N5Config.Static.cannonCannonballHaveMax; ++i) {
-			GameObject obj = GameObject.Instantiate (cannonBallTemplate) as GameObject;
+			GameObject obj = GameObject.Instantiate (cannonBallTemplate);
 			obj.transform.SetParent (cannonBallContents.transform, false);
 			N5UIListItemCannonball item = obj.GetComponent<N5UIListItemCannonball> ();
 			obj.SetActive (true);
@@ -166,7 +166,7 @@ public partial class N5GameMaster
 		int listItemCountForScroll = 0;
 		
 		
-		bool isIsDisplayFlashTipNoti = false;
+		bool isFlashTipNotiDisplayed = false;
 		
 		
 		int numHaveKnight = N5Inven.Static.GetHaveKnight ();
@@ -232,22 +232,22 @@ public partial class N5GameMaster
 				   && !isHaveKnight
 				   && (N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn) <= N5Inven.Static.princessLevel) ) {
 					
-					GameObject obj = GameObject.Instantiate (knightTemplateSpecial) as GameObject;
+					GameObject obj = GameObject.Instantiate (knightTemplateSpecial);
 					obj.transform.SetParent (knightContents.transform, false);
 					N5UIListItemKnight item = obj.GetComponent<N5UIListItemKnight>();
 					{
 						bool isValidLevelUpLevel = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn);
 						bool isValidSKPriceLevelUpLevel = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable2(knightKeyColumn);
 						int priceType = N5Data.Static.GetPriceTypeGoldFromKnightTable(knightKeyColumn);
-						long priceLong = isValidSKPriceLevelUpLevel ? (long)N5Data.Static.GetPriceGoldFromKnightTable(knightKeyColumn) : (long)N5Data.Static.GetPriceGemFromKnightTable(knightKeyColumn);
-						string knighBuytPrice = null;
-						SetDigitWithScaling(priceLong, out knighBuytPrice);
+						long priceLong = isValidSKPriceLevelUpLevel ? N5Data.Static.GetPriceGoldFromKnightTable(knightKeyColumn) : N5Data.Static.GetPriceGemFromKnightTable(knightKeyColumn);
+						string knightBuyPrice = null;
+						SetDigitWithScaling(priceLong, out knightBuyPrice);
 						
 						string knightSellPrice = null;
-						SetDigitWithScaling((long)N5Data.Static.GetSellPriceGoldFromKnightTable(knightKeyColumn), out knightSellPrice);
+						SetDigitWithScaling(N5Data.Static.GetSellPriceGoldFromKnightTable(knightKeyColumn), out knightSellPrice);
 
-						knighBuytPrice = isValidLevelUpLevel ? knighBuytPrice : "等级." + N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn);
-						item.Initialize(knightKeyColumn, this, false, isValidLevelUpLevel, isValidSKPriceLevelUpLevel, knighBuytPrice, knightSellPrice);
+						knightBuyPrice = isValidLevelUpLevel ? knightBuyPrice : "等级." + N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn);
+						item.Initialize(knightKeyColumn, this, false, isValidLevelUpLevel, isValidSKPriceLevelUpLevel, knightBuyPrice, knightSellPrice);
 						{
 							item.SetEnableBuy(isValidLevelUpLevel);
 							
@@ -316,9 +316,9 @@ public partial class N5GameMaster
 				
 				GameObject obj = null;
 				if (isTypeFromKnightTable) {
-					obj = GameObject.Instantiate (knightTemplateSpecial) as GameObject;
+					obj = GameObject.Instantiate (knightTemplateSpecial);
 				} else {
-					obj = GameObject.Instantiate (knightTemplate) as GameObject;
+					obj = GameObject.Instantiate (knightTemplate);
 				}
 				
 				obj.transform.SetParent (knightContents.transform, false);
@@ -330,20 +330,20 @@ public partial class N5GameMaster
 					bool isValidLevelUpLevel = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn);
 					bool isValidSKPriceLevelUpLevel = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable2(knightKeyColumn);
 					int priceType = N5Data.Static.GetPriceTypeGoldFromKnightTable(knightKeyColumn);
-					long priceLong = isValidSKPriceLevelUpLevel ? (long)N5Data.Static.GetPriceGoldFromKnightTable(knightKeyColumn) : (long)N5Data.Static.GetPriceGemFromKnightTable(knightKeyColumn);
-					string knighBuytPrice = null;
-					SetDigitWithScaling(priceLong, out knighBuytPrice);
+					long priceLong = isValidSKPriceLevelUpLevel ? N5Data.Static.GetPriceGoldFromKnightTable(knightKeyColumn) : N5Data.Static.GetPriceGemFromKnightTable(knightKeyColumn);
+					string knightBuyPrice = null;
+					SetDigitWithScaling(priceLong, out knightBuyPrice);
 					
 					string knightSellPrice = null;
-					SetDigitWithScaling((long)N5Data.Static.GetSellPriceGoldFromKnightTable(knightKeyColumn), out knightSellPrice);
+					SetDigitWithScaling(N5Data.Static.GetSellPriceGoldFromKnightTable(knightKeyColumn), out knightSellPrice);
 
-					knighBuytPrice = isValidLevelUpLevel ? knighBuytPrice : "等级." + N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn);
+					knightBuyPrice = isValidLevelUpLevel ? knightBuyPrice : "等级." + N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn);
 					
-					item.Initialize(knightKeyColumn, this, isNewArrive, isValidLevelUpLevel, isValidSKPriceLevelUpLevel, knighBuytPrice, knightSellPrice);
+					item.Initialize(knightKeyColumn, this, isNewArrive, isValidLevelUpLevel, isValidSKPriceLevelUpLevel, knightBuyPrice, knightSellPrice);
 					
-					int inReserveCount = dicKnightHaveID.ContainsKey(knightKeyColumn) ? dicKnightHaveID[knightKeyColumn] : 0;
-					int onReserveCount = dicKnightHaveIDReserve.ContainsKey(knightKeyColumn) ? dicKnightHaveIDReserve[knightKeyColumn] : 0;
-					item.SetHave(inReserveCount, onReserveCount, isIgnoreHaveCheck);
+					int haveCount = dicKnightHaveID.ContainsKey(knightKeyColumn) ? dicKnightHaveID[knightKeyColumn] : 0;
+					int reserveCount = dicKnightHaveIDReserve.ContainsKey(knightKeyColumn) ? dicKnightHaveIDReserve[knightKeyColumn] : 0;
+					item.SetHave(haveCount, reserveCount, isIgnoreHaveCheck);
 					item.SetEnableBuy(isValidLevelUpLevel);
 					
 					// 특수 기사의 경우, 업그레이드 버튼 활성, 구매 버튼 비활성
@@ -357,11 +357,11 @@ public partial class N5GameMaster
 					
 					
 					bool isDisplayFlashTipNoti = (N5Application.Static.saveData.tipKnightManageDisplay < 1) ? (listNewKnightId.Count>0) : false;
-					if( !isIsDisplayFlashTipNoti )
+					if( !isFlashTipNotiDisplayed )
 					{
 						if( isDisplayFlashTipNoti || (numHaveKnight > numMaxKnightOfPrincess) )
 						{
-							isIsDisplayFlashTipNoti = true;
+							isFlashTipNotiDisplayed = true;
 							N5Application.Static.Save();
 							tipKnightManageRemove.SetActive (true);
 						}
@@ -395,8 +395,8 @@ public partial class N5GameMaster
 				bool isDisplayByType = IsDisplayByType(knightDisplay, knightKeyColumn);
 				bool isDicContainsListItemKnight = dicListItemKnight.ContainsKey (knightKeyColumn);
 				bool isReqLevelLarge = N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn) > N5Inven.Static.princessLevel;
-				bool isReqLevelToHaveSeveneteenLevelDiff = N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn) < (N5Inven.Static.princessLevel + 16);
-				bool isLeastLevelUnderLimit = isReqLevelLarge && isReqLevelToHaveSeveneteenLevelDiff;
+				bool isReqLevelWithinSixteen = N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn) < (N5Inven.Static.princessLevel + 16);
+				bool isLeastLevelUnderLimit = isReqLevelLarge && isReqLevelWithinSixteen;
 				bool isNewArrive = N5Data.Static.IsNewArriveKnight( knightKeyColumn );
 				bool isHaveKnight = listKnightHaveID.Contains (knightKeyColumn);
 				
@@ -416,22 +416,22 @@ public partial class N5GameMaster
 				   && (isLeastLevelUnderLimit || isNewArrive) )
 				{
 					
-					GameObject obj = GameObject.Instantiate (knightTemplateSpecial) as GameObject;
+					GameObject obj = GameObject.Instantiate (knightTemplateSpecial);
 					obj.transform.SetParent (knightContents.transform, false);
 					N5UIListItemKnight item = obj.GetComponent<N5UIListItemKnight>();
 					
 					bool isValidLevelUpLevel = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn);
 					bool isValidSKPriceLevelUpLevel = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable2(knightKeyColumn);
 					int priceType = N5Data.Static.GetPriceTypeGoldFromKnightTable(knightKeyColumn);
-					long priceLong = isValidSKPriceLevelUpLevel ? (long)N5Data.Static.GetPriceGoldFromKnightTable(knightKeyColumn) : (long)N5Data.Static.GetPriceGemFromKnightTable(knightKeyColumn);
-					string knighBuytPrice = null;
-					SetDigitWithScaling(priceLong, out knighBuytPrice);
+					long priceLong = isValidSKPriceLevelUpLevel ? N5Data.Static.GetPriceGoldFromKnightTable(knightKeyColumn) : N5Data.Static.GetPriceGemFromKnightTable(knightKeyColumn);
+					string knightBuyPrice = null;
+					SetDigitWithScaling(priceLong, out knightBuyPrice);
 					
 					string knightSellPrice = null;
-					SetDigitWithScaling((long)N5Data.Static.GetSellPriceGoldFromKnightTable(knightKeyColumn), out knightSellPrice);
+					SetDigitWithScaling(N5Data.Static.GetSellPriceGoldFromKnightTable(knightKeyColumn), out knightSellPrice);
 					
-					knighBuytPrice = isValidLevelUpLevel ? knighBuytPrice : "等级." + N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn);
-					item.Initialize(knightKeyColumn, this, false, isValidLevelUpLevel, isValidSKPriceLevelUpLevel, knighBuytPrice, knightSellPrice);
+					knightBuyPrice = isValidLevelUpLevel ? knightBuyPrice : "等级." + N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn);
+					item.Initialize(knightKeyColumn, this, false, isValidLevelUpLevel, isValidSKPriceLevelUpLevel, knightBuyPrice, knightSellPrice);
 					{
 						item.SetEnableBuy(isValidLevelUpLevel);
 						
@@ -490,24 +490,24 @@ public partial class N5GameMaster
 				   && !listKnightHaveID.Contains(knightKeyColumn)
 				   && !N5Data.Static.IsTypeFromKnightTable("sp", knightKeyColumn) ) {
 					
-					GameObject obj = GameObject.Instantiate (knightTemplate) as GameObject;
+					GameObject obj = GameObject.Instantiate (knightTemplate);
 					obj.transform.SetParent (knightContents.transform, false);
 					N5UIListItemKnight item = obj.GetComponent<N5UIListItemKnight>();
 					
 					bool isValidLevelUpLevel = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn);
 					bool isValidSKPriceLevelUpLevel = N5Inven.Static.princessLevel >= N5Data.Static.GetReqLevelFromKnightTable2(knightKeyColumn);
 					int priceType = N5Data.Static.GetPriceTypeGoldFromKnightTable(knightKeyColumn);
-					long priceLong = isValidSKPriceLevelUpLevel ? (long)N5Data.Static.GetPriceGoldFromKnightTable(knightKeyColumn) : (long)N5Data.Static.GetPriceGemFromKnightTable(knightKeyColumn);
-					string knighBuytPrice = null;
-					SetDigitWithScaling(priceLong, out knighBuytPrice);
+					long priceLong = isValidSKPriceLevelUpLevel ? N5Data.Static.GetPriceGoldFromKnightTable(knightKeyColumn) : N5Data.Static.GetPriceGemFromKnightTable(knightKeyColumn);
+					string knightBuyPrice = null;
+					SetDigitWithScaling(priceLong, out knightBuyPrice);
 					
 					string knightSellPrice = null;
-					SetDigitWithScaling((long)N5Data.Static.GetSellPriceGoldFromKnightTable(knightKeyColumn), out knightSellPrice);
+					SetDigitWithScaling(N5Data.Static.GetSellPriceGoldFromKnightTable(knightKeyColumn), out knightSellPrice);
 					
-					knighBuytPrice = isValidLevelUpLevel ? knighBuytPrice : "等级." + N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn);
+					knightBuyPrice = isValidLevelUpLevel ? knightBuyPrice : "等级." + N5Data.Static.GetReqLevelFromKnightTable(knightKeyColumn);
 
 					if (item != null) {
-						item.Initialize (knightKeyColumn, this, false, isValidLevelUpLevel, isValidSKPriceLevelUpLevel, knighBuytPrice, knightSellPrice);
+						item.Initialize (knightKeyColumn, this, false, isValidLevelUpLevel, isValidSKPriceLevelUpLevel, knightBuyPrice, knightSellPrice);
 						item.SetHave (0, 0, false);
 						item.SetEnableBuy (isValidLevelUpLevel);
 						

@@ -152,19 +152,19 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 		foreach(Graphic g in imageMsg.gameObject.GetComponentsInChildren<Graphic>()){
 			g.color=new Color(g.color.r,g.color.g,g.color.b,1.0f);
 		}
-		Hashtable hh=null;
-		hh=LsUtiliTween.AddHash_scale(hh,originalLocalScaleAlert*0.1f);
-		hh=LsUtiliTween.AddHash_time(hh,0.5f);
-		hh=LsUtiliTween.AddHash_easetype(hh,iTween.EaseType.easeOutElastic);
-		iTween.ScaleFrom(imageMsg.gameObject,hh);
+		Hashtable hash=null;
+		hash=LsUtiliTween.AddHash_scale(hash,originalLocalScaleAlert*0.1f);
+		hash=LsUtiliTween.AddHash_time(hash,0.5f);
+		hash=LsUtiliTween.AddHash_easetype(hash,iTween.EaseType.easeOutElastic);
+		iTween.ScaleFrom(imageMsg.gameObject,hash);
 
 		yield return new WaitForSeconds(inDuration);
 
-		hh=null;
-		hh=LsUtiliTween.AddHash_alpha(hh,0.0f);
-		hh=LsUtiliTween.AddHash_time(hh,0.1f);
-		hh=LsUtiliTween.AddHash_looptype(hh,iTween.LoopType.none);
-		iTween.FadeTo(imageMsg.gameObject,hh);
+		hash=null;
+		hash=LsUtiliTween.AddHash_alpha(hash,0.0f);
+		hash=LsUtiliTween.AddHash_time(hash,0.1f);
+		hash=LsUtiliTween.AddHash_looptype(hash,iTween.LoopType.none);
+		iTween.FadeTo(imageMsg.gameObject,hash);
 		yield return new WaitForSeconds(0.1f);
 
 		LsUtiliTween.RemoveTweenRecursive(imageMsg.gameObject);
@@ -193,7 +193,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 		onMessage=false;
 	}
 
-	IEnumerator CoroutineUi(){
+	IEnumerator CoroutineUpdateSkillButtons(){
 		GameSaveData ud=N5Application.Static.saveData;
 		while(true){
 			needUpdateSkillButton=false;
@@ -232,10 +232,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 				if(enable && objectSpearMark.activeSelf==false){
 					objectSpearMark.SetActive(true);
 					Vector3 placePos=objectSpearMark.transform.position;
-					int xs=Mathf.FloorToInt((playerScript.transform.position.x-enemyForce.leftTop.position.x)/N5ColumnRow.column);
-					placePos.x=enemyForce.leftTop.position.x+xs*N5ColumnRow.column+N5ColumnRow.column*0.5f;
+					int column=Mathf.FloorToInt((playerScript.transform.position.x-enemyForce.leftTop.position.x)/N5ColumnRow.column);
+					placePos.x=enemyForce.leftTop.position.x+column*N5ColumnRow.column+N5ColumnRow.column*0.5f;
 					objectSpearMark.transform.position=placePos;
-					LsEventListener.Broadcast("EVENT_RECENT_SPEAR_POSITION_X",xs);
+					LsEventListener.Broadcast("EVENT_RECENT_SPEAR_POSITION_X",column);
 				}
 
 				if(CanSpellSpearTrap()){
@@ -280,9 +280,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 				buttonKnightManage.interactable=enable;
 				TweenEnableButton(buttonKnightManage.gameObject,enable);
 				if(enable){
-					int ha=N5Inven.Static.GetHaveKnightActive();
-					int hm=N5Data.Static.GetMaxKnightLevelTable(N5Inven.Static.princessLevel);
-					if(ha>hm){
+					int haveActive=N5Inven.Static.GetHaveKnightActive();
+					int haveMax=N5Data.Static.GetMaxKnightLevelTable(N5Inven.Static.princessLevel);
+					if(haveActive>haveMax){
 						if(!tipKnightManage.activeSelf) tipKnightManage.SetActive(true);
 					}
 					
@@ -334,19 +334,19 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 
 			GameObject disableImage;
 			GameObject enableImage;
-			GameObject wait;
+			GameObject disableImageOther;
 			if(per<N5Config.Static.percentKnightManageImage0){
 				enableImage=imageKnightManage0.gameObject;
 				disableImage=imageKnightManage1.gameObject;
-				wait=imageKnightManage2.gameObject;
+				disableImageOther=imageKnightManage2.gameObject;
 			}else if(per<N5Config.Static.percentKnightManageImage1){
 				enableImage=imageKnightManage1.gameObject;
 				disableImage=imageKnightManage0.gameObject;
-				wait=imageKnightManage2.gameObject;
+				disableImageOther=imageKnightManage2.gameObject;
 			}else{
 				enableImage=imageKnightManage2.gameObject;
 				disableImage=imageKnightManage0.gameObject;
-				wait=imageKnightManage1.gameObject;
+				disableImageOther=imageKnightManage1.gameObject;
 			}
 
 			if(enableImage && enableImage.activeSelf==false){
@@ -359,8 +359,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 			if(disableImage && disableImage.activeSelf){
 				disableImage.SetActive(false);
 			}
-			if(wait && wait.activeSelf){
-				wait.SetActive(false);
+			if(disableImageOther && disableImageOther.activeSelf){
+				disableImageOther.SetActive(false);
 			}
 
 			yield return new WaitForSeconds(1.0f);
@@ -369,24 +369,24 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 
 	public IEnumerator CoroutineFireballMark(){
 		onFireballMark=true;
-		int placeX=Mathf.FloorToInt((playerScript.transform.position.x-enemyForce.leftTop.position.x)/4.0f);
+		int placeX=Mathf.FloorToInt((playerScript.transform.position.x-enemyForce.leftTop.position.x)/N5EnemyForce.constTileWidth);
 		Vector3 posOffset=new Vector3(0,0.1f,0);
 
 		listFireballMarkTemp.Clear();
 		for(int i=10;i>=0;--i){
-			GameObject oo=LsObjectPool.Static.Take("tile_over");
-			Vector3 placePos=new Vector3(placeX*4.0f+2.0f,0,-(float)i*4.0f+2.0f);
-			oo.transform.position=enemyForce.leftTop.position+placePos+posOffset;
-			oo.SetActive(true);
-			listFireballMarkTemp.Add(oo);
+			GameObject tile=LsObjectPool.Static.Take("tile_over");
+			Vector3 placePos=new Vector3(placeX*N5EnemyForce.constTileWidth+2.0f,0,-i*N5EnemyForce.constTileDepth+2.0f);
+			tile.transform.position=enemyForce.leftTop.position+placePos+posOffset;
+			tile.SetActive(true);
+			listFireballMarkTemp.Add(tile);
 
 			yield return new WaitForSeconds(0.025f);
 		}
 
 		while(onFireballMark)yield return null;
 
-		foreach(GameObject oo in listFireballMarkTemp){
-			LsObjectPool.Static.Return(oo);
+		foreach(GameObject tile in listFireballMarkTemp){
+			LsObjectPool.Static.Return(tile);
 		}
 	}
 }

@@ -8,7 +8,7 @@ using System.Linq;
 
 public partial class N5GameMaster : LsState<N5GameMaster.cu>
 {
-	public IEnumerator CoroutineOpenStoreEvent(int inAmount)
+	public IEnumerator CoroutineStoreGoldDigitEffect(int inAmount)
 	{
 		float time = Time.realtimeSinceStartup;
 
@@ -243,7 +243,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		yield return null;
 	}
 
-	public IEnumerator CoroutineShowCapturePic(string imagePath)
+	public IEnumerator CoroutineShowBossAlertImage(string imagePath)
 	{
 		onMessage = true;
 		bossAlertRoot.SetActive(true);
@@ -254,12 +254,12 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
 		if (GetState() == cu.ON_GAME)
 		{
-			float duration = 0;
+			float oldZoom = 0;
 
 			var orbitCamera = Camera.main.GetComponent<OrbitCamera>();
 			if (orbitCamera)
 			{
-				duration = orbitCamera.GetZoom();
+				oldZoom = orbitCamera.GetZoom();
 				orbitCamera.SetZoom(195);
 			}
 
@@ -270,7 +270,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				var camZoomValue = orbitCamera.GetZoom();
 				orbitCamera.SetZoom(camZoomValue + Time.deltaTime * 200);
 
-				if (orbitCamera.GetZoom() > duration)
+				if (orbitCamera.GetZoom() > oldZoom)
 				{
 					break;
 				}
@@ -281,7 +281,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			}
 
 			if (orbitCamera)
-				orbitCamera.SetZoom(duration);
+				orbitCamera.SetZoom(oldZoom);
 		}
 		else
 		{
@@ -308,10 +308,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		onMessage = true;
 		imageWarningMobApproach.gameObject.SetActive(true);
 
-		foreach (UITweener texture in imageWarningMobApproach.gameObject.GetComponents<UITweener>())
+		foreach (UITweener tweener in imageWarningMobApproach.gameObject.GetComponents<UITweener>())
 		{
-			texture.ResetToBeginning();
-			texture.PlayForward();
+			tweener.ResetToBeginning();
+			tweener.PlayForward();
 		}
 
 		//SET TIMER

@@ -64,8 +64,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
                     var markPos = objectSpearMark.transform.position;
 
-                    var lane = Mathf.FloorToInt((playerScript.transform.position.x - enemyForce.leftTop.position.x) / 4.0f);
-                    markPos.x = enemyForce.leftTop.position.x + lane * 4.0f + 2.0f;
+                    var lane = Mathf.FloorToInt((playerScript.transform.position.x - enemyForce.leftTop.position.x) / N5EnemyForce.constTileWidth);
+                    markPos.x = enemyForce.leftTop.position.x + lane * N5EnemyForce.constTileWidth + 2.0f;
 
                     objectSpearMark.transform.position = markPos;
 
@@ -198,7 +198,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
             int percent = (int)(currentStage / (float)atk * 100.0f) - 100;
             if (percent < 0)
                 percent = 0;
-            float percentRatio = (percent - 0) / (float)(N5Config.Static.percentKnightManageImage2 - N5Config.Static.percentKnightManageImage0);
+            float percentRatio = percent / (float)(N5Config.Static.percentKnightManageImage2 - N5Config.Static.percentKnightManageImage0);
             percentRatio = Mathf.Clamp01(percentRatio);
 
             Color tweenColor = Color.white;
@@ -249,7 +249,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     {
         onFireballMark = true;
 
-        int enemyLane = Mathf.FloorToInt((playerScript.transform.position.x - enemyForce.leftTop.position.x) / 4.0f);
+        int enemyLane = Mathf.FloorToInt((playerScript.transform.position.x - enemyForce.leftTop.position.x) / N5EnemyForce.constTileWidth);
         Vector3 offsetYPos = new Vector3(0.0f, 0.1f, 0.0f);
 
         listFireballMarkTemp.Clear();
@@ -258,7 +258,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         {
             var objTile = LsObjectPool.Static.Take("tile_over");
 
-            Vector3 offsetPos = new Vector3(enemyLane * 4.0f + 2.0f, 0.0f, -i * 4.0f + 2.0f);
+            Vector3 offsetPos = new Vector3(enemyLane * N5EnemyForce.constTileWidth + 2.0f, 0.0f, -i * N5EnemyForce.constTileDepth + 2.0f);
             objTile.transform.position = enemyForce.leftTop.position + offsetPos + offsetYPos;
             objTile.SetActive(true);
 
@@ -274,7 +274,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
             LsObjectPool.Static.Return(obj);
     }
 
-    private IEnumerator CoroutineSceenshotSocial()
+    private IEnumerator CoroutineScreenshotSocial()
     {
         const string linkToShare = "https://www.facebook.com/EvdaVan";
         const string shareMessage = "";

@@ -230,10 +230,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     imagetipTouch.gameObject.SetActive(true);
     imagetipDrag.gameObject.SetActive(false);
     imagetipFire.gameObject.SetActive(false);
-    TweenScale components = TweenScale.Begin(imagetipFinger.gameObject, 1f, Vector3.one);
+    TweenScale tweenFinger = TweenScale.Begin(imagetipFinger.gameObject, 1f, Vector3.one);
 
-    components.from = Vector3.one * 2.5f;
-    components.method = UITweener.Method.EaseOut;
+    tweenFinger.from = Vector3.one * 2.5f;
+    tweenFinger.method = UITweener.Method.EaseOut;
 
     float wait = 0f;
     while(wait <= 2f) {
@@ -352,9 +352,9 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
   //==================================================
   IEnumerator CoruotineEffectAddGem(int inAmount) {
-    float kd = Time.realtimeSinceStartup;
+    float startTime = Time.realtimeSinceStartup;
 
-    while(Time.realtimeSinceStartup - kd < 0.25f) {
+    while(Time.realtimeSinceStartup - startTime < 0.25f) {
       yield return null;
     }
 

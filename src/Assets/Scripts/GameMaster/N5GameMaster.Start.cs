@@ -52,7 +52,6 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
             imageClearTitleKor.gameObject.SetActive(false);
             imageAppLinkKorean.gameObject.SetActive(false);
             imageAppLink.gameObject.SetActive(false);
-            RuntimePlatform runtimePlatform = Application.platform;
             imageBackupIOS.gameObject.SetActive(true);
             imageBackupAndroid.gameObject.SetActive(false);
             imageRestoreIOS.gameObject.SetActive(true);
@@ -407,10 +406,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
             princessHP = lastHP;
 
             {
-                long resultIce = (long)(N5Data.Static.GetHpFromLevelTable(N5Inven.Static.princessLevel) - princessHP);
+                long lostHp = N5Data.Static.GetHpFromLevelTable(N5Inven.Static.princessLevel) - princessHP;
 
-                N5GameMaster.SetDigitWithScaling(resultIce, textSkillPower3);
-                N5GameMaster.SetDigitWithScaling(N5Inven.Static.GetSpellCostHeal() * resultIce, textSkill3);
+                N5GameMaster.SetDigitWithScaling(lostHp, textSkillPower3);
+                N5GameMaster.SetDigitWithScaling(N5Inven.Static.GetSpellCostHeal() * lostHp, textSkill3);
             }
 
             while (true)
@@ -441,7 +440,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
     //-----------------
     // Method
-    public IEnumerator BlinkSpearBtn_Coroutine()
+    public IEnumerator ShowSpearGuide_Coroutine()
     {
         float cTime = Time.time;
         while (true)
@@ -473,7 +472,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     //-----------------
     // Method
 
-    private IEnumerator TextAlarmOfRebootStore()
+    private IEnumerator HideStoreGemFrontLayerAfterWhile()
     {
         float startTime = Time.realtimeSinceStartup;
 

@@ -103,8 +103,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			Vector3 targetScreenPos = Camera.main.WorldToScreenPoint(targetPos);
 			Vector3 playerPos = playerScript.transform.position;
 			Vector3 playerScreenPos = Camera.main.WorldToScreenPoint(playerPos);
-			Vector3 gotoTarget = (targetScreenPos - playerScreenPos).normalized;
-			Vector3 aimTarget = gotoTarget;
+			Vector3 aimTarget = (targetScreenPos - playerScreenPos).normalized;
 			
 			while(true) {
 				turnValue -= Time.deltaTime * 45f;

@@ -103,7 +103,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		}
 		if(knightIDIndex >= 0)
 		{
-			Vector3 pos = (Vector3) scrollRectKnightManage.content.anchoredPosition;
+			Vector3 pos = scrollRectKnightManage.content.anchoredPosition;
 			float destY = (108f * (knightIDIndex - 1)) - 400f;
 			destY = Mathf.Clamp(destY, 0f, float.MaxValue);
 			
@@ -334,7 +334,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
       	long ticksForPeriodInCurrentDay = tsCurrent.Ticks % ((long)resetPeriodSecond * System.TimeSpan.TicksPerSecond);
       	System.TimeSpan tsForPeriodInCurrentDay = new System.TimeSpan(ticksForPeriodInCurrentDay);
 
-		System.TimeSpan challengeCostTime = new System.TimeSpan((long) (resetPeriodSecond * System.TimeSpan.TicksPerSecond)) - tsForPeriodInCurrentDay;
+		System.TimeSpan challengeCostTime = new System.TimeSpan(resetPeriodSecond * System.TimeSpan.TicksPerSecond) - tsForPeriodInCurrentDay;
 		float challengeLeftCostTime = (float) challengeCostTime.TotalSeconds;
 		while(challengeLeftCostTime > 0f)
 		{

@@ -31,8 +31,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         float goalHp = targetHp;
         princessHP = targetHp;
         int lostHp = N5Data.Static.GetHpFromLevelTable(N5Inven.Static.princessLevel) - princessHP;
-        SetDigitWithScaling((long)lostHp, textSkillPower3);
-        SetDigitWithScaling((long)N5Inven.Static.GetSpellCostHeal() * (long)lostHp, textSkill3);
+        SetDigitWithScaling(lostHp, textSkillPower3);
+        SetDigitWithScaling((long)N5Inven.Static.GetSpellCostHeal() * lostHp, textSkill3);
         while (true)
         {
             displayHp = Mathf.Lerp(displayHp, goalHp, Time.deltaTime * 10f);
@@ -45,7 +45,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
             yield return null;
         }
         textPricessHP.text = princessHP.ToString();
-        imagePricessHP.fillAmount = (float)princessHP / (float)N5Data.Static.GetHpFromLevelTable(N5Inven.Static.princessLevel);
+        imagePricessHP.fillAmount = (float)princessHP / N5Data.Static.GetHpFromLevelTable(N5Inven.Static.princessLevel);
     }
 
     private IEnumerator CoroutineGuideSpear()

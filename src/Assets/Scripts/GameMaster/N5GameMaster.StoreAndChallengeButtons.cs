@@ -188,7 +188,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 			DateTime recentPlayTime = System.DateTime.Parse(recentChallengeTime);
 			// 今日凌晨0时0分
 			long ticksOfToday = (DateTime.Now - new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day)).Ticks;
-			long challengeResetPeriodSecondToTicks = N5Config.Static.quickModeFreeChallengeResetPeriodSecond * 10000000L;   // 次数刷新周期(周期转化为tick单位)
+			long challengeResetPeriodSecondToTicks = N5Config.Static.quickModeFreeChallengeResetPeriodSecond * TimeSpan.TicksPerSecond;   // 次数刷新周期(周期转化为tick单位)
 			challengeResetPeriodSecondToTicks = ticksOfToday % challengeResetPeriodSecondToTicks;
 			// 免费次数刷新基准时间 = 当前时间 - 免费次数刷新周期
 			// 12时<3时(刷新周期) 0时外也可跳过刷新
@@ -245,7 +245,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 				if (!string.IsNullOrEmpty(recentChallengeTime)) {
 					// 复原玩家过去游戏时间，计算其后的下一个免费次数刷新时间（与重置判定相同，从当日0时起按周期对齐）
 					DateTime recentPlayTime = DateTime.Parse(recentChallengeTime);
-					DateTime newFreeTryResetTime = recentPlayTime.Date + new TimeSpan(((recentPlayTime - recentPlayTime.Date).Ticks / (resetPeriodSecond * 10000000L) + 1) * resetPeriodSecond * 10000000L);
+					DateTime newFreeTryResetTime = recentPlayTime.Date + new TimeSpan(((recentPlayTime - recentPlayTime.Date).Ticks / (resetPeriodSecond * TimeSpan.TicksPerSecond) + 1) * resetPeriodSecond * TimeSpan.TicksPerSecond);
 					long diffTimeTicks = Math.Max(0, newFreeTryResetTime.Ticks - DateTime.Now.Ticks);
 					DateTime countdownTime = new DateTime(diffTimeTicks);
 

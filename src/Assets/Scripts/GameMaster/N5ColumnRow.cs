@@ -1,4 +1,4 @@
-// Size of the enemy field's grid.
+// Width of one column of the enemy field's grid.
 public static class N5ColumnRow
 {
 	public static float column = N5EnemyForce.constTileWidth;

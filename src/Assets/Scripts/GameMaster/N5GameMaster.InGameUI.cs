@@ -232,10 +232,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 				if(enable && objectSpearMark.activeSelf==false){
 					objectSpearMark.SetActive(true);
 					Vector3 placePos=objectSpearMark.transform.position;
-					int column=Mathf.FloorToInt((playerScript.transform.position.x-enemyForce.leftTop.position.x)/N5ColumnRow.column);
-					placePos.x=enemyForce.leftTop.position.x+column*N5ColumnRow.column+N5ColumnRow.column*0.5f;
+					int tileX=Mathf.FloorToInt((playerScript.transform.position.x-enemyForce.leftTop.position.x)/N5ColumnRow.column);
+					placePos.x=enemyForce.leftTop.position.x+tileX*N5ColumnRow.column+N5ColumnRow.column*0.5f;
 					objectSpearMark.transform.position=placePos;
-					LsEventListener.Broadcast("EVENT_RECENT_SPEAR_POSITION_X",column);
+					LsEventListener.Broadcast("EVENT_RECENT_SPEAR_POSITION_X",tileX);
 				}
 
 				if(CanSpellSpearTrap()){

@@ -79,7 +79,7 @@ public class BattleTests : GameTest
 		N5Application.Static.saveData.maxWave = 5;
 
 		gm.enemyForce.StopAllCoroutines();
-		gm.enemyForce.Goto(N5EnemyForce.Type.BREAK);
+		gm.enemyForce.Goto(N5EnemyForce.State.BREAK);
 		StandIn.Wait(6f);
 
 		Assert.Equal(N5GameMaster.cu.BREAK, gm.GetState());

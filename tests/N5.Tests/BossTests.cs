@@ -27,8 +27,8 @@ public class BossTests : GameTest
 		gm.enemyForce.StopAllCoroutines();
 		foreach (N5UnitBlock mob in Host.Monsters())
 			LsEventListener.Broadcast("EVENT_REMOVE_ENEMY", mob, false);
-		gm.enemyForce.Goto(N5EnemyForce.Type.B_SPAWN);
-		WaitUntil(() => gm.enemyForce.GetState() == N5EnemyForce.Type.B_ATTACK);
+		gm.enemyForce.Goto(N5EnemyForce.State.B_SPAWN);
+		WaitUntil(() => gm.enemyForce.GetState() == N5EnemyForce.State.B_ATTACK);
 		return Host.Monsters().Single(b => b.typeMob == N5UnitBlock.Type.BOSS);
 	}
 
@@ -103,8 +103,8 @@ public class BossTests : GameTest
 		board[mob.tileX, mob.tileZ] = mob;
 
 		boss.Damage(boss.GetHealth());
-		WaitUntil(() => gm.enemyForce.GetState() == N5EnemyForce.Type.B_END, 10f);
-		Assert.Equal(N5EnemyForce.Type.B_END, gm.enemyForce.GetState());
+		WaitUntil(() => gm.enemyForce.GetState() == N5EnemyForce.State.B_END, 10f);
+		Assert.Equal(N5EnemyForce.State.B_END, gm.enemyForce.GetState());
 		WaitUntil(() => gm.GetState() == N5GameMaster.cu.BREAK, 30f);
 		Assert.Equal(N5GameMaster.cu.BREAK, gm.GetState());
 	}
@@ -132,7 +132,7 @@ public class BossTests : GameTest
 		N5GameMaster.gameMode = GameMode.CLASSIC;
 		for (int stage = 1; stage <= N5Data.Static.GetWaveLength(1); stage++)
 			N5Data.Static.GetStageDataFrom(stage).addKnightSpawnPercent = 100;
-		WaitUntil(() => gm.enemyForce.GetState() == N5EnemyForce.Type.ATTACK, 5f);
+		WaitUntil(() => gm.enemyForce.GetState() == N5EnemyForce.State.ATTACK, 5f);
 		LsEventListener.Broadcast("EVENT_ATTACK_STATE_END");
 		WaitUntil(() => Host.Monsters().Any(b => b is N5UnitKnightJail), 5f);
 		N5UnitBlock jail = Host.Monsters().First(b => b is N5UnitKnightJail);
@@ -162,7 +162,7 @@ public class BossTests : GameTest
 		for (int i = 0; i < 5 && !Host.Monsters().Any(b => b is N5UnitBomb && HasNeighbour(b)); i++)
 		{
 			LsEventListener.Broadcast("EVENT_ATTACK_STATE_END");
-			WaitUntil(() => gm.enemyForce.GetState() == N5EnemyForce.Type.ATTACK && Host.Monsters().All(b => b.gameObject.activeSelf), 5f);
+			WaitUntil(() => gm.enemyForce.GetState() == N5EnemyForce.State.ATTACK && Host.Monsters().All(b => b.gameObject.activeSelf), 5f);
 		}
 		N5UnitBlock bomb = Host.Monsters().First(b => b is N5UnitBomb && HasNeighbour(b));
 		var near = Host.Monsters().Where(o => o != bomb && Mathf.Abs(o.tileX - bomb.tileX) <= 1 && Mathf.Abs(o.tileZ - bomb.tileZ) <= 1).ToList();

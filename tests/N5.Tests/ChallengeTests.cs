@@ -93,7 +93,7 @@ public class ChallengeTests : GameTest
 		Host.UntilOnGame();
 
 		gm.enemyForce.StopAllCoroutines();
-		gm.enemyForce.Goto(N5EnemyForce.Type.BREAK);
+		gm.enemyForce.Goto(N5EnemyForce.State.BREAK);
 		StandIn.Step();
 		Assert.Equal(N5GameMaster.cu.BREAK_ONESHOT, gm.GetState());
 		StandIn.Wait(3f);

@@ -180,7 +180,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
     yield return new WaitForSeconds(0.5f);
     LsEventListener.Broadcast("EVENT_PLAY_SOUND_BGM", SOUND_BGM.BGM_1);
-    enemyForce.SetNextState(N5EnemyForce.Type.SPAWN);
+    enemyForce.SetNextState(N5EnemyForce.State.SPAWN);
     playerScript.SetNextState(N5UnitPlayer.State.IDLE);
     SetNextState(cu.ON_GAME);
     NextState();
@@ -204,7 +204,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
     yield return new WaitForSeconds(0.5f);
 
-    enemyForce.SetNextState(N5EnemyForce.Type.SPAWN);
+    enemyForce.SetNextState(N5EnemyForce.State.SPAWN);
     playerScript.SetNextState(N5UnitPlayer.State.IDLE);
     SetNextState(cu.ON_GAME);
     NextState();

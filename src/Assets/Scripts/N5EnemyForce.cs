@@ -3,7 +3,7 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 
-public class N5EnemyForce : LsState<N5EnemyForce.Type>
+public class N5EnemyForce : LsState<N5EnemyForce.State>
 {
 	public enum Tile
 	{
@@ -11,7 +11,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 		OCCUPIED,
 	}
 
-	public enum Type
+	public enum State
 	{
 		SPAWN,
 		ATTACK,
@@ -111,7 +111,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 		{
 			levelCurrent += 1;
 			
-			SetNextState(Type.MOVE);
+			SetNextState(State.MOVE);
 		}
     }
 	#endregion
@@ -123,7 +123,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 
 		currentMonMoveIntervalQuickMode = N5Config.Static.quickModeMonsterMoveIntervalMax;
 
-        Goto(Type.SPAWN);
+        Goto(State.SPAWN);
 	}
 	public void StartGame()
 	{
@@ -297,7 +297,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 	public bool CanControlAim()
 	{
 		// 공격 상태일때만 수직,수평,펀치를 한다.
-		return ( GetState() == Type.ATTACK ) || ( GetState() == Type.B_ATTACK );
+		return ( GetState() == State.ATTACK ) || ( GetState() == State.B_ATTACK );
 	}
 	public int CalculateTileX( float xPosition )
 	{
@@ -630,7 +630,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 	}
 	private void EVENT_END_OF_GAME()
 	{
-        SetNextState(Type.END);
+        SetNextState(State.END);
 	}
 	private void EVENT_SPELL_START( N5Spell.Type inType )
 	{
@@ -654,20 +654,20 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 	}
 	private void EVENT_ATTACK_STATE_END()
 	{
-		if (m_State == Type.ATTACK) 
+		if (m_State == State.ATTACK) 
 		{
-			SetNextState (Type.SPAWN);
+			SetNextState (State.SPAWN);
 		}
 		
-		if (m_State == Type.B_ATTACK) 
+		if (m_State == State.B_ATTACK) 
 		{
 			if( currentSummonTurn > 0 )
 			{
-				SetNextState (Type.B_SUMMON_MOVE);
+				SetNextState (State.B_SUMMON_MOVE);
 			}
 			else
 			{
-				SetNextState (Type.B_BOSS_MOVE);
+				SetNextState (State.B_BOSS_MOVE);
 			}
 		}
 	}
@@ -946,7 +946,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 
 		while (true) 
 		{
-			bool hideVar = (N5GameMaster.Static.playerScript.GetState () >= N5UnitPlayer.State.CHARGE_FIRE) || ((m_State != N5EnemyForce.Type.ATTACK) && (m_State != N5EnemyForce.Type.B_ATTACK));
+			bool hideVar = (N5GameMaster.Static.playerScript.GetState () >= N5UnitPlayer.State.CHARGE_FIRE) || ((m_State != N5EnemyForce.State.ATTACK) && (m_State != N5EnemyForce.State.B_ATTACK));
 			if( hideVar && (N5GameMaster.gameMode == GameMode.CLASSIC) )
 			{
 				spawnTimeAccum = 0.0f;
@@ -1051,18 +1051,18 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 		{
 			if( N5Data.Static.IsThereBossStage( wavelCurrent ) )
 			{
-				SetNextState (Type.B_SPAWN);
+				SetNextState (State.B_SPAWN);
 			}
 			else
 			{
-				SetNextState (Type.BREAK);
+				SetNextState (State.BREAK);
 			}
 		}
 		else
 		{
 			yield return new WaitForSeconds(0.5f);
 
-			SetNextState (Type.MOVE);
+			SetNextState (State.MOVE);
 		}
 
 
@@ -1089,7 +1089,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 					StartCoroutine("CoroutineDamage", gateBreakCheckScript);
 				}
 
-				if( (m_State != N5EnemyForce.Type.MOVE) )
+				if( (m_State != N5EnemyForce.State.MOVE) )
 				{
 					break;
 				}
@@ -1101,15 +1101,15 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 			}
 
 
-			if( (m_State != N5EnemyForce.Type.MOVE) )
+			if( (m_State != N5EnemyForce.State.MOVE) )
 			{
 				break;
 			}
 		}
 
-		if (m_State != N5EnemyForce.Type.END) 
+		if (m_State != N5EnemyForce.State.END) 
 		{
-			SetNextState(Type.ATTACK);
+			SetNextState(State.ATTACK);
 
 			LsEventListener.Broadcast("EVENT_MONSTER_APPROACH_WARNING", CheckEnemyAlert());
 		}
@@ -1155,7 +1155,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 
 		while (true) 
 		{
-			if( m_State != N5EnemyForce.Type.ATTACK )
+			if( m_State != N5EnemyForce.State.ATTACK )
 			{
 				break;
 			}
@@ -1163,7 +1163,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 			bool isThereAnyMonster = IsThereAnyMonster();
 			if( (isThereAnyMonster == false) && (N5GameMaster.Static.playerScript.GetState() == N5UnitPlayer.State.IDLE ) )
 			{
-				SetNextState(Type.SPAWN);
+				SetNextState(State.SPAWN);
 
 				break;
 			}
@@ -1207,7 +1207,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 
 		while (true) 
 		{
-			if( m_State != N5EnemyForce.Type.BREAK )
+			if( m_State != N5EnemyForce.State.BREAK )
 			{
 				break;
 			}
@@ -1222,7 +1222,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
     {
 		while (true) 
 		{
-			if( m_State != N5EnemyForce.Type.END )
+			if( m_State != N5EnemyForce.State.END )
 			{
 				break;
 			}
@@ -1342,7 +1342,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 
 		yield return new WaitForSeconds (1.0f);
 
-		SetNextState (Type.B_SUMMON);
+		SetNextState (State.B_SUMMON);
 		NextState ();
 	}
 
@@ -1355,7 +1355,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 		// 보스가 죽었나 체크. 대비...
 		if (IsBossBattleEnd ()) 
 		{
-			SetNextState (Type.B_END);
+			SetNextState (State.B_END);
 		}
 		else 
 		{
@@ -1367,7 +1367,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 				// 보스가 죽었나 체크. 대비...
 				if (IsBossBattleEnd ()) 
 				{
-					SetNextState (Type.B_END);
+					SetNextState (State.B_END);
 
 					break;
 				} 
@@ -1380,7 +1380,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 				}
 			}
 			
-			SetNextState (Type.B_ATTACK);
+			SetNextState (State.B_ATTACK);
 		}
 
 
@@ -1407,7 +1407,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 					StartCoroutine("CoroutineDamage", gateBreakCheckScript);
 				}
 				
-				if( (m_State != N5EnemyForce.Type.B_SUMMON_MOVE) )
+				if( (m_State != N5EnemyForce.State.B_SUMMON_MOVE) )
 				{
 					break;
 				}
@@ -1418,15 +1418,15 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 				}
 			}
 			
-			if( (m_State != N5EnemyForce.Type.B_SUMMON_MOVE) )
+			if( (m_State != N5EnemyForce.State.B_SUMMON_MOVE) )
 			{
 				break;
 			}
 		}
 		
-		if (m_State != N5EnemyForce.Type.B_END) 
+		if (m_State != N5EnemyForce.State.B_END) 
 		{
-			SetNextState (Type.B_SUMMON);
+			SetNextState (State.B_SUMMON);
 			LsEventListener.Broadcast("EVENT_MONSTER_APPROACH_WARNING", CheckEnemyAlert());
 		}
 		
@@ -1466,7 +1466,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 					StartCoroutine("CoroutineDamage", gateBreakCheckScript);
 				}
 				
-				if( (m_State != N5EnemyForce.Type.B_BOSS_MOVE) )
+				if( (m_State != N5EnemyForce.State.B_BOSS_MOVE) )
 				{
 					break;
 				}
@@ -1477,15 +1477,15 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 				}
 			}
 			
-			if( (m_State != N5EnemyForce.Type.B_BOSS_MOVE) )
+			if( (m_State != N5EnemyForce.State.B_BOSS_MOVE) )
 			{
 				break;
 			}
 		}
 		
-		if (m_State != N5EnemyForce.Type.B_END) 
+		if (m_State != N5EnemyForce.State.B_END) 
 		{
-			SetNextState (Type.B_ATTACK);
+			SetNextState (State.B_ATTACK);
 			LsEventListener.Broadcast("EVENT_MONSTER_APPROACH_WARNING", CheckEnemyAlert());
 		}
 		
@@ -1508,7 +1508,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 		
 		while (true) 
 		{
-			if( m_State != N5EnemyForce.Type.B_ATTACK )
+			if( m_State != N5EnemyForce.State.B_ATTACK )
 			{
 				break;
 			}
@@ -1518,11 +1518,11 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 			{				
 				if( currentSummonTurn > 0 )
 				{
-					SetNextState (Type.B_SUMMON_MOVE);
+					SetNextState (State.B_SUMMON_MOVE);
 				}
 				else
 				{
-					SetNextState (Type.B_BOSS_MOVE);
+					SetNextState (State.B_BOSS_MOVE);
 				}
 			}
 			
@@ -1555,7 +1555,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.Type>
 
 		yield return new WaitForSeconds (1.5f);
 
-		SetNextState (Type.BREAK);
+		SetNextState (State.BREAK);
 
 		NextState ();
 	}

@@ -663,7 +663,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			{
 				state = -1;
 				LsEventListener.Broadcast("EVENT_PLAY_SOUND_BGM", SOUND_BGM.BGM_1);
-				n5GameMaster.enemyForce.SetNextState(N5EnemyForce.Type.SPAWN);
+				n5GameMaster.enemyForce.SetNextState(N5EnemyForce.State.SPAWN);
 				n5GameMaster.playerScript.SetNextState(N5UnitPlayer.State.IDLE);
 				n5GameMaster.SetNextState(cu.ON_GAME);
 				n5GameMaster.NextState();
@@ -860,7 +860,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				break;
 			case 2:
 				state = -1;
-				n5GameMaster.enemyForce.SetNextState(N5EnemyForce.Type.SPAWN);
+				n5GameMaster.enemyForce.SetNextState(N5EnemyForce.State.SPAWN);
 				n5GameMaster.playerScript.SetNextState(N5UnitPlayer.State.IDLE);
 				n5GameMaster.SetNextState(cu.ON_GAME);
 				n5GameMaster.NextState();

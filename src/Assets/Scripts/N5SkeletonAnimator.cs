@@ -45,10 +45,9 @@ public class N5SkeletonAnimator : MonoBehaviour
     {
         yield return new WaitForSeconds(inDuration);
 
-        SkeletonAnimation[] list = arrayAnimation;
-        for (int cntIdx = 0; cntIdx < list.Length; ++cntIdx)
+        for (int cntIdx = 0; cntIdx < arrayAnimation.Length; ++cntIdx)
         {
-            SkeletonAnimation animation = list[cntIdx];
+            SkeletonAnimation animation = arrayAnimation[cntIdx];
             animation.gameObject.SetActive(false);
         }
     }
@@ -62,10 +61,9 @@ public class N5SkeletonAnimator : MonoBehaviour
             return;
 
         float duration = 0;
-        SkeletonAnimation[] list = arrayAnimation;
-        for (int cntIdx = 0; cntIdx < list.Length; ++cntIdx)
+        for (int cntIdx = 0; cntIdx < arrayAnimation.Length; ++cntIdx)
         {
-            SkeletonAnimation animation = list[cntIdx];
+            SkeletonAnimation animation = arrayAnimation[cntIdx];
             animation.Reset();
             if (!animation.gameObject.activeSelf)
                 animation.gameObject.SetActive(true);
@@ -110,10 +108,9 @@ public class N5SkeletonAnimator : MonoBehaviour
         if (inEvent != eventSelected)
             return;
 
-        SkeletonAnimation[] list = arrayAnimation;
-        for (int cntIdx = 0; cntIdx < list.Length; ++cntIdx)
+        for (int cntIdx = 0; cntIdx < arrayAnimation.Length; ++cntIdx)
         {
-            SkeletonAnimation animation = list[cntIdx];
+            SkeletonAnimation animation = arrayAnimation[cntIdx];
             animation.Reset();
             if (animation.gameObject.activeSelf)
                 animation.gameObject.SetActive(false);

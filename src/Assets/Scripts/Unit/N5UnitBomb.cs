@@ -84,13 +84,12 @@ public class N5UnitBomb : N5UnitBlock
 		LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.MOB_DEATH);
 		LsEventListener.Broadcast("EVENT_ADD_EXP", GetLevel(), transformCache.position);
 
-		int attackDamage = (int)((float)level * N5Config.Static.bombDamageRatio);
+		int attackDamage = (int)(level * N5Config.Static.bombDamageRatio);
 		LsEventListener.Broadcast("EVENT_DAMAGE_BY_BOMB", this, attackDamage);
 
-		N5FxControl[] fxArray = arrayFx;
-		for (int i = 0; i < (int)fxArray.Length; i++)
+		for (int i = 0; i < arrayFx.Length; i++)
 		{
-			N5FxControl fx = fxArray[i];
+			N5FxControl fx = arrayFx[i];
 			fx.Stop();
 		}
 

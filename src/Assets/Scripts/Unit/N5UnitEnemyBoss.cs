@@ -74,7 +74,6 @@ public class N5UnitEnemyBoss : N5UnitBlock {
 		}
 
         //!< Stop Skill effect
-        N5FxControl[]       arrayFx = this.arrayFx;
         for (int i = 0; i < arrayFx.Length; ++i) {
             N5FxControl control = arrayFx[i];
             control.Stop();
@@ -91,7 +90,7 @@ public class N5UnitEnemyBoss : N5UnitBlock {
     //!< CRASH_WALL_STATE -> {}
     private System.Collections.IEnumerator CRASH_WALL_STATE() {
         //
-        UnityEngine.Vector3         explodePos              = this.transformCache.position - this.transformCache.forward * (3.5f) + this.transformCache.up * (5.0f) - this.transformCache.right * (float)(this.sizeOfTileX - 1) * 0.5f;
+        UnityEngine.Vector3         explodePos              = this.transformCache.position - this.transformCache.forward * (3.5f) + this.transformCache.up * (5.0f) - this.transformCache.right * (this.sizeOfTileX - 1) * 0.5f;
 		N5FxControl.PlayOnce("CFXM_Explosion", explodePos, 0.5f);
 		//
         LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.MOB_DEATH);

@@ -70,8 +70,7 @@ public class N5UnitEnemyLeader : N5UnitBlock
         // gain exp
         LsEventListener.Broadcast("EVENT_ADD_EXP", GetLevel(), this.transformCache.position);
 
-        N5FxControl[] fxArr = arrayFx;
-        foreach (N5FxControl fxControl in fxArr)
+        foreach (N5FxControl fxControl in arrayFx)
         {
             fxControl.Stop();
         }

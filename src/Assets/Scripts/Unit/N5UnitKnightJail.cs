@@ -129,9 +129,7 @@ public class N5UnitKnightJail : N5UnitBlock
             LsEventListener.Broadcast("EVENT_SPAWN_KNIGHT_IN_FIELD", this.transformCache.position, newSapwnTileId);
         }
 
-        N5FxControl[] fxArr
-                = arrayFx;
-        foreach (N5FxControl fxControl in fxArr)
+        foreach (N5FxControl fxControl in arrayFx)
         {
             fxControl.Stop();
         }

@@ -165,11 +165,10 @@ public class N5UnitMyBase
 		return speedCurrent;
 	}
 
-	public void InitUnit(int inTableId, int inPower, int colodID)
+	public void InitUnit(int inTableId, int inPower, int colorId)
 	{
-		Texture[] _textures = arrayKnightTexture;
-		colodID = (colodID < _textures.Length) ? (colodID) : (_textures.Length - 1);
-		skMeshBody.material.mainTexture = _textures[colodID];
+		colorId = (colorId < arrayKnightTexture.Length) ? (colorId) : (arrayKnightTexture.Length - 1);
+		skMeshBody.material.mainTexture = arrayKnightTexture[colorId];
 
 		tableId = inTableId;
 		baseDamage = inPower;

@@ -352,7 +352,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
                     break;
             }
 
-            int totalDamage = Mathf.RoundToInt((float)addedDamage * (1.0f + buffValue) + 0.5f);
+            int totalDamage = Mathf.RoundToInt(addedDamage * (1.0f + buffValue) + 0.5f);
             buffUnit.SetBaseDamage(totalDamage);
         }
     }

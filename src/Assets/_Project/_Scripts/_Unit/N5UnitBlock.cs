@@ -120,11 +120,11 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.State>{
                 null,
                 null
             };
-            var temp = Instantiate(textDamage) as UnityEngine.UI.Text;
+            var temp = Instantiate(textDamage);
             temp.transform.SetParent( textDamage.transform.parent , false);
             temp.enabled = false;
             arrayDamageDigit[1] = temp.gameObject.AddComponent<N5UIDamageDigit>();
-            temp = Instantiate(textDamage) as UnityEngine.UI.Text;
+            temp = Instantiate(textDamage);
             temp.transform.SetParent(textDamage.transform.parent, false);
             temp.enabled = false;
             arrayDamageDigit[2] = temp.gameObject.AddComponent<N5UIDamageDigit>();

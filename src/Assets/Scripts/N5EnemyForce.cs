@@ -252,12 +252,12 @@ public class N5EnemyForce : LsState<N5EnemyForce.State>
 	
 	public N5UnitBlock GetMonster( int tileX, int tileZ )
 	{
-		if (tileX < 0 || tileX > 5) 
+		if (tileX < 0 || tileX >= N5EnemyForce.constTileNumberWidth) 
 		{
 			return null;
 		}
 
-		if (tileZ < 0 || tileZ > 9) 
+		if (tileZ < 0 || tileZ >= N5EnemyForce.constTileNumberDepth) 
 		{
 			return null;
 		}
@@ -379,12 +379,12 @@ public class N5EnemyForce : LsState<N5EnemyForce.State>
 	}
 	private bool IsEmptyTile( int tileX, int tileZ )
 	{
-		if( tileX < 0 || tileX > 5 )
+		if( tileX < 0 || tileX >= N5EnemyForce.constTileNumberWidth )
 		{
 			return false;
 		}
 
-		if( tileZ < 0 || tileZ > 9 )
+		if( tileZ < 0 || tileZ >= N5EnemyForce.constTileNumberDepth )
 		{
 			return false;
 		}

@@ -143,9 +143,9 @@ public class N5UnitCannon : N5UnitCannonBase
 
 		List<N5UnitBlock> listBlock = new List<N5UnitBlock>();
 
-		for (int i = 9; i >= 0; i--)
+		for (int i = N5EnemyForce.constTileNumberDepth - 1; i >= 0; i--)
 		{
-			for (int j = 0; j < 6; j++)
+			for (int j = 0; j < N5EnemyForce.constTileNumberWidth; j++)
 			{
 				if (arrayBlock[j, i])
 				{
@@ -159,7 +159,7 @@ public class N5UnitCannon : N5UnitCannonBase
 			if (targetBlock)
 			{
 				listBlock.Clear();
-				for (int j = 0; j < 6; j++)
+				for (int j = 0; j < N5EnemyForce.constTileNumberWidth; j++)
 				{
 					targetBlock = arrayBlock[j, i];
 					if(targetBlock && targetBlock.GetState() != N5UnitBlock.State.DEAD)

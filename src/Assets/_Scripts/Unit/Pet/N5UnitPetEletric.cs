@@ -84,11 +84,11 @@ public class N5UnitPetEletric : N5UnitPetBase
         N5UnitBlock[,] blockArray = enemyForce.GetEnemyForceArray();
 
         targetBlock = null;
-        for (int blockForce = 9; blockForce >= 0; blockForce--)
+        for (int tileZ = N5EnemyForce.constTileNumberDepth - 1; tileZ >= 0; tileZ--)
         {
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < N5EnemyForce.constTileNumberWidth; i++)
             {
-                if (blockArray[i, blockForce]) targetBlock = blockArray[i, blockForce];
+                if (blockArray[i, tileZ]) targetBlock = blockArray[i, tileZ];
                 if (targetBlock) break;
             }
 

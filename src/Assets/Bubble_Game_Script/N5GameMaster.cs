@@ -290,7 +290,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			LsEventListener.Broadcast("EVENT_UNIT_RETREAT");
 		}
 		
-		if(enemyForce.CanControlAim() && playerScript.CanConrolAim() && onPressed && aimStarted == false)
+		if(enemyForce.CanControlAim() && playerScript.CanControlAim() && onPressed && aimStarted == false)
 		{
 			if(bossAlertRoot.activeSelf == false)
 			{

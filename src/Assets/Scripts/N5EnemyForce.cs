@@ -867,9 +867,9 @@ public class N5EnemyForce : LsState<N5EnemyForce.State>
 				}
 
 				int level = (N5GameMaster.gameMode != GameMode.CHALLENGE) ? inLevel : AdjustLevelInChallengeMode ( inLevel );
-				int leveBossMini = (N5GameMaster.gameMode != GameMode.CHALLENGE) ? csvData.bossmini_level : AdjustLevelInChallengeMode ( csvData.bossmini_level );
+				int levelBossMini = (N5GameMaster.gameMode != GameMode.CHALLENGE) ? csvData.bossmini_level : AdjustLevelInChallengeMode ( csvData.bossmini_level );
 				int levelNormal = (N5GameMaster.gameMode != GameMode.CHALLENGE) ? csvData.normalHp : AdjustLevelInChallengeMode ( csvData.normalHp );
-				int hp = (isBossMini == false) ? ((csvData.normalHp <= 0) ? level : levelNormal) : leveBossMini;
+				int hp = (isBossMini == false) ? ((csvData.normalHp <= 0) ? level : levelNormal) : levelBossMini;
 
 				string prefabName = (isBossMini == false) ? csvData.prefab : csvData.prefabBossMini;
 				N5UnitBlock unitBlockScript = CreateMonster( prefabName );
@@ -946,8 +946,8 @@ public class N5EnemyForce : LsState<N5EnemyForce.State>
 
 		while (true) 
 		{
-			bool hideVar = (N5GameMaster.Static.playerScript.GetState () >= N5UnitPlayer.State.CHARGE_FIRE) || ((m_State != N5EnemyForce.State.ATTACK) && (m_State != N5EnemyForce.State.B_ATTACK));
-			if( hideVar && (N5GameMaster.gameMode == GameMode.CLASSIC) )
+			bool hideTimer = (N5GameMaster.Static.playerScript.GetState () >= N5UnitPlayer.State.CHARGE_FIRE) || ((m_State != N5EnemyForce.State.ATTACK) && (m_State != N5EnemyForce.State.B_ATTACK));
+			if( hideTimer && (N5GameMaster.gameMode == GameMode.CLASSIC) )
 			{
 				spawnTimeAccum = 0.0f;
 				
@@ -980,7 +980,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.State>
 		}
 	}
 
-	void PrefareBombStage()
+	void PrepareBombStage()
 	{
 		List<int> listStage = new List<int> ();
 
@@ -1000,9 +1000,9 @@ public class N5EnemyForce : LsState<N5EnemyForce.State>
 
 		for (int index = 0; index < countBombStage; index++) 
 		{
-			int num = UnityEngine.Random.Range( 0, listStage.Count );
-			listBombStage.Add( listStage[num] );
-			listStage.RemoveAt( num ); 
+			int pick = UnityEngine.Random.Range( 0, listStage.Count );
+			listBombStage.Add( listStage[pick] );
+			listStage.RemoveAt( pick ); 
 		}
 	}
 
@@ -1022,7 +1022,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.State>
 		{
 			if( startLevelForWave == levelCurrent )
 			{
-				PrefareBombStage();
+				PrepareBombStage();
 
 				int count = Mathf.Clamp( N5Data.Static.GetStartSpawnCount( wavelCurrent ), 1, int.MaxValue );
 				

@@ -68,11 +68,11 @@ public class N5SkeletonAnimator : MonoBehaviour
             if (!animation.gameObject.activeSelf)
                 animation.gameObject.SetActive(true);
 
-            float inDuration = 0;
+            float animationDuration = 0;
             Spine.SkeletonData data = animation.skeletonDataAsset.GetSkeletonData(true);
-            inDuration = data.FindAnimation(animation.AnimationName).duration;
-            if (inDuration > duration)
-                duration = inDuration;
+            animationDuration = data.FindAnimation(animation.AnimationName).duration;
+            if (animationDuration > duration)
+                duration = animationDuration;
         }
 
         if (playTime > 0)

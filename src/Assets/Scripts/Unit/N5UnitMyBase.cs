@@ -256,8 +256,8 @@ public class N5UnitMyBase
 	}
 	public void TryJumpOver(N5UnitBlock targetBlock)
 	{
-		int _ration = GetSkillValue_1(SkillType.JUMP_OVER);
-		if (Random.Range(0, 100) > _ration) return;
+		int _ratio = GetSkillValue_1(SkillType.JUMP_OVER);
+		if (Random.Range(0, 100) > _ratio) return;
 
 		N5EnemyForce _enemyForce = N5GameMaster.Static.enemyForce;
 		if (_enemyForce)

@@ -288,7 +288,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
         return listUnitField.Count > 0;
     }
 
-    public bool CanConrolAim()
+    public bool CanControlAim()
     {
         return GetState() == State.IDLE;
     }
@@ -648,8 +648,8 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
 
     IEnumerator CoroutineCloneKnight(N5UnitMyBase inUnit)
     {
-        Vector3 cashPos = inUnit.transform.position;
-        N5FxControl.PlayOnce("CFXM_Clone", cashPos + Vector3.up * 1.0f, 0.5f);
+        Vector3 clonePosition = inUnit.transform.position;
+        N5FxControl.PlayOnce("CFXM_Clone", clonePosition + Vector3.up * 1.0f, 0.5f);
 
         int tableID = inUnit.GetSkillValue_1(N5UnitMyBase.SkillType.CLONE);
         N5UnitMyBase cloneUnit = AddUnitFromTable(tableID);
@@ -660,7 +660,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
         float scaleFirst = 1.75f;
         float time = 0.25f;
 
-        cloneUnit.transform.position = cashPos;
+        cloneUnit.transform.position = clonePosition;
 
         Vector3 defaultScale = cloneUnit.transform.localScale;
         System.Collections.Hashtable tweenOptions = LsUtiliTween.AddHash_scale(null, defaultScale * scaleFirst);
@@ -774,8 +774,8 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
                 fireDirection = fireDirection.normalized;
 
                 float degreeOfZ = Vector3.Angle(Vector3.forward, fireDirection);
-                float valueFlag = Vector3.Dot(fireDirection, Vector3.right);
-                if (valueFlag <= 0)
+                float sideDot = Vector3.Dot(fireDirection, Vector3.right);
+                if (sideDot <= 0)
                     degreeOfZ = -degreeOfZ;
 
                 guideLine.UpdateAimDirection(degreeOfZ);
@@ -1034,7 +1034,7 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
     IEnumerator WAIT_STATE()
     {
         bool overTimeInterval = false;
-        bool overTimeInterval2 = false;
+        bool recallTipShown = false;
         float deltaTime = 0.0f;
 
         CheckAndMoveToNextPosition();
@@ -1056,9 +1056,9 @@ public class N5UnitPlayer : N5Unit<N5UnitPlayer.State>
                     iter.IncreaseSpeed(N5Config.Static.speedIncreaseRatio);
                 }
             }
-            if (!overTimeInterval2 && deltaTime > N5Config.Static.recallTipDisplayTime)
+            if (!recallTipShown && deltaTime > N5Config.Static.recallTipDisplayTime)
             {
-                overTimeInterval2 = true;
+                recallTipShown = true;
                 LsEventListener.Broadcast("EVENT_DISPLAY_RECALL_TIP", true);
             }
             deltaTime += Time.deltaTime;

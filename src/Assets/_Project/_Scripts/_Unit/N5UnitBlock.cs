@@ -400,12 +400,12 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.State>{
         int Off_Y       = 0; // 세로 방향
 
         N5EnemyForce    enemyForce      = N5GameMaster.Static.enemyForce;
-        Vector3         vTemp           = transformCache.position - unitBase.transform.position;
+        Vector3         toBlock         = transformCache.position - unitBase.transform.position;
 
-        Off_X           = (vTemp.x > 0) ? 1 : -1; // right 
-        Off_Y           = (vTemp.z > 0) ? 1 : -1; // up
+        Off_X           = (toBlock.x > 0) ? 1 : -1; // right 
+        Off_Y           = (toBlock.z > 0) ? 1 : -1; // up
 
-        if(Mathf.Abs(vTemp.x) > Mathf.Abs(vTemp.z))
+        if(Mathf.Abs(toBlock.x) > Mathf.Abs(toBlock.z))
         {
             Off_Y       = 0;
         }
@@ -413,7 +413,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.State>{
         {
             Off_X       = 0;
         }
-        float           fdamange        = unitBase.GetSkillValue_2(N5UnitMyBase.SkillType.TRANSFER) * 0.01f;
+        float           damageRatio     = unitBase.GetSkillValue_2(N5UnitMyBase.SkillType.TRANSFER) * 0.01f;
         int             nBaseDamage     = unitBase.GetBaseDamage();
         int             ncheckTileX     = tileX;
         int             ncheckTileZ     = tileZ;
@@ -430,7 +430,7 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.State>{
             {
                 break;
             }
-            nBaseDamage     = Mathf.CeilToInt(nBaseDamage * fdamange);
+            nBaseDamage     = Mathf.CeilToInt(nBaseDamage * damageRatio);
             if (nBaseDamage <= 0)
             {
                 break;
@@ -523,8 +523,8 @@ public class N5UnitBlock : N5Unit<N5UnitBlock.State>{
 	}
 	
 	protected IEnumerator DEAD_CAMERA_STATE(){
-        Transform inTarget = this.recentCollideObject == null ? null : this.recentCollideObject.transform;
-        LsEventListener.Broadcast ("EVENT_ACTION_DEAD_CAMERA" , inTarget , this.transform , damagedBy);
+        Transform target = this.recentCollideObject == null ? null : this.recentCollideObject.transform;
+        LsEventListener.Broadcast ("EVENT_ACTION_DEAD_CAMERA" , target , this.transform , damagedBy);
 
 		while (m_State == State.DEAD_CAMERA) {
 			yield return new WaitForEndOfFrame ();

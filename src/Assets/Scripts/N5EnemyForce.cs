@@ -346,19 +346,19 @@ public class N5EnemyForce : LsState<N5EnemyForce.State>
 			return Vector3.zero;
 		}
 
-		return GetPositionFromTileCoord (targetTileX, targetTileZ, 1, 1, positionUnit.y);;
+		return GetPositionFromTileCoord (targetTileX, targetTileZ, 1, 1, positionUnit.y);
 	}
 	private Vector3 GetPositionFromTileCoord( int tileX, int tileZ, int sizeOfTileX, int sizeOfTileY, float defaultY = 0.0f )
 	{
-		Vector3 tempV;
+		Vector3 tilePosition;
 		
-		Vector3 targetPosition = leftTop.position;
+		Vector3 leftTopPosition = leftTop.position;
 		
-		tempV.x = targetPosition.x + tileX * N5EnemyForce.constTileWidth + (2.0f * sizeOfTileX);
-		tempV.z = targetPosition.z - tileZ * N5EnemyForce.constTileDepth  - 2.0f + (2.0f * (sizeOfTileY-1));
-		tempV.y = defaultY;
+		tilePosition.x = leftTopPosition.x + tileX * N5EnemyForce.constTileWidth + (2.0f * sizeOfTileX);
+		tilePosition.z = leftTopPosition.z - tileZ * N5EnemyForce.constTileDepth  - 2.0f + (2.0f * (sizeOfTileY-1));
+		tilePosition.y = defaultY;
 		
-		return tempV;
+		return tilePosition;
 	}
 	#endregion
 
@@ -730,7 +730,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.State>
 			int tileX = 1;
 			N5UnitBlock unitScriptBoss = CreateMonster( csvData.prefabBoss );
 			
-			tileX = Mathf.FloorToInt(3.0f) - Mathf.CeilToInt(unitScriptBoss.sizeOfTileX/2.0f);
+			tileX = Mathf.FloorToInt(N5EnemyForce.constTileNumberWidth/2.0f) - Mathf.CeilToInt(unitScriptBoss.sizeOfTileX/2.0f);
 			PlaceBlock( unitScriptBoss, tileX, tileY );
 
 			int hp = (N5GameMaster.gameMode != GameMode.CHALLENGE) ? csvData.boss_level : AdjustLevelInChallengeMode(csvData.boss_level);
@@ -1326,7 +1326,7 @@ public class N5EnemyForce : LsState<N5EnemyForce.State>
 
 		unitBoss = CreateMonster( bossStageData.boss_prefab );
 		
-		int tileX = Mathf.FloorToInt(3.0f) - Mathf.CeilToInt(unitBoss.sizeOfTileX/2.0f);
+		int tileX = Mathf.FloorToInt(N5EnemyForce.constTileNumberWidth/2.0f) - Mathf.CeilToInt(unitBoss.sizeOfTileX/2.0f);
 		PlaceBlock (unitBoss, tileX, 3);
 
 		unitBoss.InitHealth (bossStageData.hp);

@@ -10,7 +10,7 @@ public class N5CollideWall : MonoBehaviour
     {
         LsEventListener.AddListener("EVENT_UNIT_SPEEDUP", this);
         checkValue = 3.25f;
-        checkValueSpeedup = 3.25f * N5Config.Static.speedIncreaseRatio;
+        checkValueSpeedup = checkValue * N5Config.Static.speedIncreaseRatio;
     }
 
     void OnDestroy()

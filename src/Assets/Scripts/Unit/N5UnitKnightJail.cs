@@ -123,10 +123,10 @@ public class N5UnitKnightJail : N5UnitBlock
 
         if(spawnKnight)
         {
-            int newSapwnTileId
+            int newSpawnKnightId
                 = DetermineKnightIdByChance();
             
-            LsEventListener.Broadcast("EVENT_SPAWN_KNIGHT_IN_FIELD", this.transformCache.position, newSapwnTileId);
+            LsEventListener.Broadcast("EVENT_SPAWN_KNIGHT_IN_FIELD", this.transformCache.position, newSpawnKnightId);
         }
 
         foreach (N5FxControl fxControl in arrayFx)

@@ -45,10 +45,9 @@ public class N5SkeletonAnimator : MonoBehaviour
     {
         yield return new WaitForSeconds(inDuration);
 
-        SkeletonAnimation[] list = arrayAnimation;
-        for (int cntIdx = 0; cntIdx < list.Length; ++cntIdx)
+        for (int cntIdx = 0; cntIdx < arrayAnimation.Length; ++cntIdx)
         {
-            SkeletonAnimation animation = list[cntIdx];
+            SkeletonAnimation animation = arrayAnimation[cntIdx];
             animation.gameObject.SetActive(false);
         }
     }
@@ -62,19 +61,18 @@ public class N5SkeletonAnimator : MonoBehaviour
             return;
 
         float duration = 0;
-        SkeletonAnimation[] list = arrayAnimation;
-        for (int cntIdx = 0; cntIdx < list.Length; ++cntIdx)
+        for (int cntIdx = 0; cntIdx < arrayAnimation.Length; ++cntIdx)
         {
-            SkeletonAnimation animation = list[cntIdx];
+            SkeletonAnimation animation = arrayAnimation[cntIdx];
             animation.Reset();
             if (!animation.gameObject.activeSelf)
                 animation.gameObject.SetActive(true);
 
-            float inDuration = 0;
+            float animationDuration = 0;
             Spine.SkeletonData data = animation.skeletonDataAsset.GetSkeletonData(true);
-            inDuration = data.FindAnimation(animation.AnimationName).duration;
-            if (inDuration > duration)
-                duration = inDuration;
+            animationDuration = data.FindAnimation(animation.AnimationName).duration;
+            if (animationDuration > duration)
+                duration = animationDuration;
         }
 
         if (playTime > 0)
@@ -110,10 +108,9 @@ public class N5SkeletonAnimator : MonoBehaviour
         if (inEvent != eventSelected)
             return;
 
-        SkeletonAnimation[] list = arrayAnimation;
-        for (int cntIdx = 0; cntIdx < list.Length; ++cntIdx)
+        for (int cntIdx = 0; cntIdx < arrayAnimation.Length; ++cntIdx)
         {
-            SkeletonAnimation animation = list[cntIdx];
+            SkeletonAnimation animation = arrayAnimation[cntIdx];
             animation.Reset();
             if (animation.gameObject.activeSelf)
                 animation.gameObject.SetActive(false);

@@ -123,15 +123,13 @@ public class N5UnitKnightJail : N5UnitBlock
 
         if(spawnKnight)
         {
-            int newSapwnTileId
+            int newSpawnKnightId
                 = DetermineKnightIdByChance();
             
-            LsEventListener.Broadcast("EVENT_SPAWN_KNIGHT_IN_FIELD", this.transformCache.position, newSapwnTileId);
+            LsEventListener.Broadcast("EVENT_SPAWN_KNIGHT_IN_FIELD", this.transformCache.position, newSpawnKnightId);
         }
 
-        N5FxControl[] fxArr
-                = arrayFx;
-        foreach (N5FxControl fxControl in fxArr)
+        foreach (N5FxControl fxControl in arrayFx)
         {
             fxControl.Stop();
         }

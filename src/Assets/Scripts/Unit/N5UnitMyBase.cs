@@ -165,11 +165,10 @@ public class N5UnitMyBase
 		return speedCurrent;
 	}
 
-	public void InitUnit(int inTableId, int inPower, int colodID)
+	public void InitUnit(int inTableId, int inPower, int colorId)
 	{
-		Texture[] _textures = arrayKnightTexture;
-		colodID = (colodID < _textures.Length) ? (colodID) : (_textures.Length - 1);
-		skMeshBody.material.mainTexture = _textures[colodID];
+		colorId = (colorId < arrayKnightTexture.Length) ? (colorId) : (arrayKnightTexture.Length - 1);
+		skMeshBody.material.mainTexture = arrayKnightTexture[colorId];
 
 		tableId = inTableId;
 		baseDamage = inPower;
@@ -257,8 +256,8 @@ public class N5UnitMyBase
 	}
 	public void TryJumpOver(N5UnitBlock targetBlock)
 	{
-		int _ration = GetSkillValue_1(SkillType.JUMP_OVER);
-		if (Random.Range(0, 100) > _ration) return;
+		int _ratio = GetSkillValue_1(SkillType.JUMP_OVER);
+		if (Random.Range(0, 100) > _ratio) return;
 
 		N5EnemyForce _enemyForce = N5GameMaster.Static.enemyForce;
 		if (_enemyForce)

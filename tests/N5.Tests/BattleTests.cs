@@ -26,7 +26,7 @@ public class BattleTests : GameTest
 		Assert.False(N5Application.Static.IsDoneTip());
 		StandIn.Wait(10f);
 
-		Assert.Equal(N5GameMaster.cu.ON_GAME, gm.GetState());
+		Assert.Equal(N5GameMaster.State.ON_GAME, gm.GetState());
 		Assert.True(N5Application.Static.IsDoneTip());
 		Assert.True(gm.gameRoot.activeSelf);
 		Assert.False(gm.startRoot.activeSelf);
@@ -68,7 +68,7 @@ public class BattleTests : GameTest
 		StandIn.Wait(10f);
 
 		Assert.True(gm.resultRoot.activeSelf);
-		Assert.Equal(N5GameMaster.cu.IDLE, gm.GetState());
+		Assert.Equal(N5GameMaster.State.IDLE, gm.GetState());
 		Assert.Equal(1, N5Inven.Static.waveRecent);
 	}
 
@@ -82,14 +82,14 @@ public class BattleTests : GameTest
 		gm.enemyForce.Goto(N5EnemyForce.Type.BREAK);
 		StandIn.Wait(6f);
 
-		Assert.Equal(N5GameMaster.cu.BREAK, gm.GetState());
+		Assert.Equal(N5GameMaster.State.BREAK, gm.GetState());
 		Assert.True(gm.clearRoot.activeSelf);
 		Assert.Equal(N5Data.Static.GetWaveReward(1), N5Inven.Static.haveGem);
 		Assert.Equal(5, N5Application.Static.saveData.maxWave);
 
 		Program.Click("ON_CLICK_NEXT_WAVE", null);
 		StandIn.Wait(4f);
-		Assert.Equal(N5GameMaster.cu.ON_GAME, gm.GetState());
+		Assert.Equal(N5GameMaster.State.ON_GAME, gm.GetState());
 		Assert.Equal("2", gm.textWave.text);
 	}
 

@@ -16,7 +16,7 @@ public class BossTests : GameTest
 		N5Application.Static.saveData.guideUseMethoDisplay = N5Config.Static.displayMethoUseGuideCount;
 		N5Inven.Static.waveRecent = wave;
 		Program.Click("ON_CLICK_CONTINUE", null);
-		for (int i = 0; i < 3000 && gm.GetState() != N5GameMaster.cu.ON_GAME; i++)
+		for (int i = 0; i < 3000 && gm.GetState() != N5GameMaster.State.ON_GAME; i++)
 			StandIn.Step();
 	}
 
@@ -61,8 +61,8 @@ public class BossTests : GameTest
 		Assert.True(N5Inven.Static.haveGold >= gold + table.reward_gold);
 		Assert.Empty(Host.Monsters());
 		Assert.False(Camera.main.GetComponent<OrbitCamera>().pauseUpdate);
-		WaitUntil(() => gm.GetState() == N5GameMaster.cu.BREAK);
-		Assert.Equal(N5GameMaster.cu.BREAK, gm.GetState());
+		WaitUntil(() => gm.GetState() == N5GameMaster.State.BREAK);
+		Assert.Equal(N5GameMaster.State.BREAK, gm.GetState());
 	}
 
 	[Fact]
@@ -105,8 +105,8 @@ public class BossTests : GameTest
 		boss.Damage(boss.GetHealth());
 		WaitUntil(() => gm.enemyForce.GetState() == N5EnemyForce.Type.B_END, 10f);
 		Assert.Equal(N5EnemyForce.Type.B_END, gm.enemyForce.GetState());
-		WaitUntil(() => gm.GetState() == N5GameMaster.cu.BREAK, 30f);
-		Assert.Equal(N5GameMaster.cu.BREAK, gm.GetState());
+		WaitUntil(() => gm.GetState() == N5GameMaster.State.BREAK, 30f);
+		Assert.Equal(N5GameMaster.State.BREAK, gm.GetState());
 	}
 
 	[Fact]

@@ -95,10 +95,10 @@ public class ChallengeTests : GameTest
 		gm.enemyForce.StopAllCoroutines();
 		gm.enemyForce.Goto(N5EnemyForce.Type.BREAK);
 		StandIn.Step();
-		Assert.Equal(N5GameMaster.cu.BREAK_ONESHOT, gm.GetState());
+		Assert.Equal(N5GameMaster.State.BREAK_ONESHOT, gm.GetState());
 		StandIn.Wait(3f);
 
-		Assert.Equal(N5GameMaster.cu.ON_GAME, gm.GetState());
+		Assert.Equal(N5GameMaster.State.ON_GAME, gm.GetState());
 		Assert.False(gm.clearRoot.activeSelf);
 		Assert.Equal(7, N5Inven.Static.waveRecent);
 	}
@@ -111,7 +111,7 @@ public class ChallengeTests : GameTest
 		Quick(0);
 		StandIn.Wait(1f);
 
-		Assert.Equal(N5GameMaster.cu.IDLE, gm.GetState());
+		Assert.Equal(N5GameMaster.State.IDLE, gm.GetState());
 		Assert.True(gm.rootChallengeCost.activeSelf);
 		Assert.Equal("X 2", gm.textChallengeCostGem.text);
 		Assert.Matches(@"^\d\d:\d\d:\d\d$", gm.textChallengeCostTime.text);
@@ -148,7 +148,7 @@ public class ChallengeTests : GameTest
 		Assert.Equal(stage, N5Inven.Static.challengeRecent1);
 		Assert.Equal(stage.ToString(), GameSaveData.GetString("_CHALLENGE_1", ""));
 		Assert.Equal(1, N5Inven.Static.challengeRecent2);
-		Assert.Equal(N5GameMaster.cu.IDLE, gm.GetState());
+		Assert.Equal(N5GameMaster.State.IDLE, gm.GetState());
 		Assert.Equal(GameMode.NORMAL, N5GameMaster.gameMode);
 
 		// a lower result leaves the best (the result's exit reloads the play scene)
@@ -176,7 +176,7 @@ public class ChallengeTests : GameTest
 
 		Assert.True(gm.quickModeOb.activeSelf);
 		Assert.False(gm.GetComponent<AudioSource>().isPlaying);
-		Assert.NotEqual(N5GameMaster.cu.IDLE, gm.GetState());
+		Assert.NotEqual(N5GameMaster.State.IDLE, gm.GetState());
 		Assert.Equal(GameMode.CHALLENGE, N5GameMaster.gameMode);
 		Assert.Equal(config.quickModeStartStage1, gm.quickModeStartStage);
 		Assert.Equal(1, Tries());
@@ -213,7 +213,7 @@ public class ChallengeTests : GameTest
 		Program.Click("ON_CLICK_CONTINUE_QUICK", "0");
 		Assert.False(gm.rootChallengeCost.activeSelf);
 		Assert.Equal(1, Tries());
-		Assert.NotEqual(N5GameMaster.cu.IDLE, gm.GetState());
+		Assert.NotEqual(N5GameMaster.State.IDLE, gm.GetState());
 	}
 
 	[Fact]

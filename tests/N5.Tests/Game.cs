@@ -51,7 +51,7 @@ public static class Host
 	{
 		Scenes.Register();
 		StandIn.LoadScene("Starter");
-		for (int i = 0; i < 1200 && !(N5GameMaster.Static && N5GameMaster.Static.GetState() == N5GameMaster.cu.IDLE); i++)
+		for (int i = 0; i < 1200 && !(N5GameMaster.Static && N5GameMaster.Static.GetState() == N5GameMaster.State.IDLE); i++)
 			StandIn.Step();
 	}
 
@@ -70,7 +70,7 @@ public static class Host
 	// until the game is on, then a second
 	public static void UntilOnGame()
 	{
-		for (int i = 0; i < 3000 && N5GameMaster.Static.GetState() != N5GameMaster.cu.ON_GAME; i++)
+		for (int i = 0; i < 3000 && N5GameMaster.Static.GetState() != N5GameMaster.State.ON_GAME; i++)
 			StandIn.Step();
 		StandIn.Wait(1f);
 	}

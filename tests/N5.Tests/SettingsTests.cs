@@ -19,7 +19,7 @@ public class SettingsTests : GameTest
 	static void StartGame()
 	{
 		Gm.ON_CLICK_CONTINUE();
-		Until(() => Gm.GetState() == N5GameMaster.cu.ON_GAME);
+		Until(() => Gm.GetState() == N5GameMaster.State.ON_GAME);
 	}
 
 	static void Escape()
@@ -69,7 +69,7 @@ public class SettingsTests : GameTest
 		N5GameMaster old = Gm;
 
 		Gm.ON_CLICK_LANGUAGE_SELECT("KOREAN");
-		Until(() => Gm != old && Gm && Gm.GetState() == N5GameMaster.cu.IDLE);
+		Until(() => Gm != old && Gm && Gm.GetState() == N5GameMaster.State.IDLE);
 		Assert.Equal("시작 스테이지", Label().text);
 		Assert.Equal("game_over_kor", Gm.imageGameOver.sprite.name);
 		Assert.True(Gm.imageGameLogoKorean.gameObject.activeSelf);
@@ -92,7 +92,7 @@ public class SettingsTests : GameTest
 		float time = Time.time;
 		StandIn.Wait(1);
 		Assert.Equal(time, Time.time);
-		Assert.Equal(N5GameMaster.cu.ON_GAME, Gm.GetState());
+		Assert.Equal(N5GameMaster.State.ON_GAME, Gm.GetState());
 
 		Gm.pauseRoot.GetComponent<N5UIPopupPause>().ON_CLICK_CONTINUE();
 		Assert.False(Gm.pauseRoot.activeSelf);
@@ -108,7 +108,7 @@ public class SettingsTests : GameTest
 
 		Gm.ON_CLICK_PAUSE();
 		Gm.pauseRoot.GetComponent<N5UIPopupPause>().ON_CLICK_EXIT();
-		Until(() => Gm.GetState() == N5GameMaster.cu.IDLE);
+		Until(() => Gm.GetState() == N5GameMaster.State.IDLE);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(Gm.startRoot.activeSelf);
 		Assert.False(Gm.gameRoot.activeSelf);
@@ -127,7 +127,7 @@ public class SettingsTests : GameTest
 
 		// what the ad helper answers for a skipped or failed ad
 		Gm.CallbackAdsFinishedGameOver(false);
-		Until(() => Gm.GetState() == N5GameMaster.cu.IDLE);
+		Until(() => Gm.GetState() == N5GameMaster.State.IDLE);
 		Assert.True(Gm.startRoot.activeSelf);
 	}
 

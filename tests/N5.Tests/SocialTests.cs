@@ -47,7 +47,7 @@ public class SocialTests : GameTest, IDisposable
 	// the enemy force's end of wave, once the play is on
 	static void ClearWave(int inNextWave)
 	{
-		Until(() => Gm.GetState() == N5GameMaster.cu.ON_GAME);
+		Until(() => Gm.GetState() == N5GameMaster.State.ON_GAME);
 		StandIn.Wait(3);
 		LsEventListener.Broadcast("EVENT_NEXT_WAVE", inNextWave, false);
 		Until(() => Gm.clearRoot.activeSelf);
@@ -168,7 +168,7 @@ public class SocialTests : GameTest, IDisposable
 		Serve(popups);
 		Host.StartToIdle();
 
-		Assert.Equal(N5GameMaster.cu.PREFARE, Gm.GetState());
+		Assert.Equal(N5GameMaster.State.PREFARE, Gm.GetState());
 		Assert.True(Gm.eventPopupRoot.activeSelf);
 		Assert.True(Gm.arrayArrivePopup[0].activeSelf);
 		Assert.False(Gm.arrayArrivePopup[1].activeSelf);
@@ -185,7 +185,7 @@ public class SocialTests : GameTest, IDisposable
 		Gm.arrayToggleNewArriveNoPopup[0].isOn = true;
 		Gm.ON_CLICK_NEW_ARRIVE_NO_POPUP24_01(true);
 		Gm.ON_CLICK_NEW_ARRIVE_CLOSE01();
-		Until(() => Gm.GetState() == N5GameMaster.cu.IDLE);
+		Until(() => Gm.GetState() == N5GameMaster.State.IDLE);
 
 		Assert.True(PlayerPrefs.HasKey("_APPLINK_NO_POPUP_24HOURS01"));
 		Assert.True(PlayerPrefs.HasKey("_NEW_ARRIVE_NO_POPUP_24HOURS01"));
@@ -198,13 +198,13 @@ public class SocialTests : GameTest, IDisposable
 		PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS01", DateTime.Now.ToString());
 		PlayerPrefs.SetString("_APPLINK_NO_POPUP_24HOURS01", DateTime.Now.ToString());
 		Host.StartToIdle();
-		Assert.Equal(N5GameMaster.cu.IDLE, Gm.GetState());
+		Assert.Equal(N5GameMaster.State.IDLE, Gm.GetState());
 
 		PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS01", DateTime.Now.AddHours(-25).ToString());
 		StandIn.Reset();
 		StandIn.ServerFolder = server;
 		Host.StartToIdle();
-		Assert.Equal(N5GameMaster.cu.PREFARE, Gm.GetState());
+		Assert.Equal(N5GameMaster.State.PREFARE, Gm.GetState());
 		Assert.True(Gm.arrayArrivePopup[0].activeSelf);
 		Assert.False(Gm.rootApplinkPopup.activeSelf);
 	}
@@ -228,7 +228,7 @@ public class SocialTests : GameTest, IDisposable
 			StandIn.ServerFolder = server;
 			Host.StartToIdle();
 			Gm.ON_CLICK_GOTO_EVENT_PAGE();
-			Until(() => Gm.GetState() == N5GameMaster.cu.IDLE);
+			Until(() => Gm.GetState() == N5GameMaster.State.IDLE);
 			Assert.False(Gm.rootApplinkPopup.activeSelf);
 		}
 		finally

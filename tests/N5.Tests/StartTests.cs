@@ -10,7 +10,7 @@ public class StartTests : GameTest
 		Host.StartToIdle();
 
 		N5GameMaster gm = N5GameMaster.Static;
-		Assert.Equal(N5GameMaster.cu.IDLE, gm.GetState());
+		Assert.Equal(N5GameMaster.State.IDLE, gm.GetState());
 		Assert.True(gm.startRoot.activeSelf);
 		Assert.Equal(N5Inven.Static.haveGold.ToString(), gm.textGold.text);
 		Assert.Equal(N5Inven.Static.haveGem.ToString(), gm.textHaveGem.text);

@@ -9,7 +9,7 @@ using UnityEngine.Analytics;
 /// 总管应用程序业务流程的类。
 /// 处理画面顶部展示的文字，以及游戏的胜利与失败。
 /// </summary>
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.State>
 {
   //==================================================
   IEnumerator CoroutineStageClear() {
@@ -143,7 +143,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     cameraOrbit._y = flyDestitination;
     cameraOrbit._distance = N5Config.Static.startCameraIdleZoom;
 
-    while(m_State == cu.BREAK) {
+    while(m_State == State.BREAK) {
       yield return null;
     }
 
@@ -182,7 +182,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     LsEventListener.Broadcast("EVENT_PLAY_SOUND_BGM", SOUND_BGM.BGM_1);
     enemyForce.SetNextState(N5EnemyForce.Type.SPAWN);
     playerScript.SetNextState(N5UnitPlayer.State.IDLE);
-    SetNextState(cu.ON_GAME);
+    SetNextState(State.ON_GAME);
     NextState();
   }
 
@@ -206,7 +206,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
     enemyForce.SetNextState(N5EnemyForce.Type.SPAWN);
     playerScript.SetNextState(N5UnitPlayer.State.IDLE);
-    SetNextState(cu.ON_GAME);
+    SetNextState(State.ON_GAME);
     NextState();
   }
 
@@ -337,11 +337,11 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
     StartCoroutine("CoroutineKnaightManageButton");
     EVENT_PLAYER_STATE(N5UnitPlayer.State.IDLE);
 
-    while(m_State == cu.ON_GAME) {
+    while(m_State == State.ON_GAME) {
       if(testFxMode == false)
         UpdateTouch();
       yield return null;
-    } // while(m_State == cu.ON_GAME)
+    } // while(m_State == State.ON_GAME)
     NextState();
 
     if(imageWarningMobApproach.gameObject.activeSelf) { // 怪物突然袭击标志

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Advertisements;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.State>
 {
 	IEnumerator CoroutineGCProcess()
 	{

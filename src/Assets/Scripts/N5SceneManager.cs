@@ -76,7 +76,7 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
                 return; 
             }
 
-			if (N5GameMaster.Static.GetState() == N5GameMaster.cu.ON_GAME)
+			if (N5GameMaster.Static.GetState() == N5GameMaster.State.ON_GAME)
 			{
                 //  튜토리얼 도중 esc를 받으면 안됌
                 if (listCloseFunction.Count > 0)
@@ -92,7 +92,7 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
                     N5GameMaster.Static.pauseRoot.SetActive(true);
 				}
 			}
-			else if (N5GameMaster.Static.GetState() == N5GameMaster.cu.IDLE)
+			else if (N5GameMaster.Static.GetState() == N5GameMaster.State.IDLE)
 			{
                 if (listCloseFunction.Count > 0)
                 {
@@ -103,7 +103,7 @@ public class N5SceneManager : LsState<N5SceneManager.Scene>
 				//못나가게 변경
                 LsEventListener.Broadcast("EVENT_UI_EXIT");
 			}
-			else if (N5GameMaster.Static.GetState() == N5GameMaster.cu.READY)
+			else if (N5GameMaster.Static.GetState() == N5GameMaster.State.READY)
 			{
                 if (listCloseFunction.Count > 0)
                 {

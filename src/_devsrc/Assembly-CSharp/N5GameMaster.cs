@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class N5GameMaster
-	: LsState<N5GameMaster.cu>
+	: LsState<N5GameMaster.State>
 {
 	public IEnumerator UpdateCannonList()
 	{

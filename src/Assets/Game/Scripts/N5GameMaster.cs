@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.State>
 {
     private IEnumerator CoroutineFlyGold(float inDelay, N5UnitBlock inMob)
     {
@@ -166,7 +166,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         {
             LsAdHelper.Static.ShowBanner();
         }
-        SetNextState(cu.GOTO_IDLE);
+        SetNextState(State.GOTO_IDLE);
         NextState();
         yield return null;
     }
@@ -182,7 +182,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         {
             buttonAppLink.gameObject.SetActive(true);
         }
-        while (m_State == cu.IDLE)
+        while (m_State == State.IDLE)
         {
             if (!buttonContinue.gameObject.activeSelf)
             {
@@ -235,7 +235,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         Resources.UnloadUnusedAssets();
         GC.Collect();
         playerScript.HideCannonDamageDigit(true);
-        Goto(cu.IDLE);
+        Goto(State.IDLE);
     }
 
     private IEnumerator CoroutineGotoGame()
@@ -280,13 +280,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         }
         N5Application.Static.saveData.playTime++;
         playerScript.HideCannonDamageDigit(false);
-        Goto(cu.READY);
+        Goto(State.READY);
     }
 
     private IEnumerator CoroutineReady()
     {
         yield return new WaitForSeconds(0.5f);
-        SetNextState(cu.ON_GAME);
+        SetNextState(State.ON_GAME);
         playerScript.StartGame();
         if (!N5Application.Static.IsDoneTip())
         {

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 using Random = UnityEngine.Random;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.State>
 {
     public void ON_CLICK_CANNON_BUY_CANCEL()
     {

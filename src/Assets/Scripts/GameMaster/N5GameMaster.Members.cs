@@ -482,7 +482,7 @@ public partial class N5GameMaster
 		LsEventListener.RemoveListener(this);
 	}
 
-	// Each state of cu runs the fullest of its bodies in the parts (LsState starts "<STATE>_STATE").
+	// LsState starts the coroutine "<STATE>_STATE" of each State.
 	IEnumerator PREFARE_STATE()
 	{
 		StartCoroutine(CoroutineAddGold());
@@ -500,9 +500,9 @@ public partial class N5GameMaster
 	// The start buttons (continue, challenge, restart, play dialog) leave the title screen.
 	void EVENT_START_GAME()
 	{
-		if (m_State == cu.IDLE)
+		if (m_State == State.IDLE)
 		{
-			SetNextState(cu.GOTO_READY);
+			SetNextState(State.GOTO_READY);
 		}
 	}
 
@@ -513,7 +513,7 @@ public partial class N5GameMaster
 		haveReachedFinalWave = isLastWave;
 		canSkillMeteoPerWave = true;
 		canSkillSpearPerWave = true;
-		SetNextState(gameMode == GameMode.CHALLENGE ? cu.BREAK_ONESHOT : cu.BREAK);
+		SetNextState(gameMode == GameMode.CHALLENGE ? State.BREAK_ONESHOT : State.BREAK);
 	}
 
 	// The enemy force moved on to another stage of the wave: the line on the HUD.
@@ -531,9 +531,9 @@ public partial class N5GameMaster
 	void EVENT_SET_DAMAGE(int inDamage)
 	{
 		StartCoroutine(CoroutineAddPrincessHP(-inDamage));
-		if (princessHP <= 0 && m_State == cu.ON_GAME)
+		if (princessHP <= 0 && m_State == State.ON_GAME)
 		{
-			SetNextState(cu.END);
+			SetNextState(State.END);
 			LsEventListener.Broadcast("EVENT_END_OF_GAME");
 		}
 	}
@@ -791,11 +791,11 @@ public partial class N5GameMaster
 	// Home from the pause: the game stops and the title comes back (gold and the wave reached stay).
 	void EVENT_GOTO_IDLE()
 	{
-		if (m_State == cu.ON_GAME)
+		if (m_State == State.ON_GAME)
 		{
 			StopCoroutine("CoroutineCheckSkillButton");
 			StopCoroutine("CoroutineKnaightManageButton");
-			SetNextState(cu.GOTO_IDLE);
+			SetNextState(State.GOTO_IDLE);
 		}
 	}
 
@@ -874,7 +874,7 @@ public partial class N5GameMaster
 
 	IEnumerator CoroutineQuickStart()
 	{
-		while (m_State != cu.IDLE)
+		while (m_State != State.IDLE)
 			yield return null;
 		N5Config c = N5Config.Static;
 		int slot = 0;

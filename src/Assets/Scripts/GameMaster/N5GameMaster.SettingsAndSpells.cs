@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using System.IO;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.State>
 {
     bool CanSpellMethoEnableButton()
     {
@@ -98,7 +98,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
         if (tipObject.activeSelf)
             return false;
 
-        if (m_State != N5GameMaster.cu.ON_GAME)
+        if (m_State != N5GameMaster.State.ON_GAME)
             return false;
 
         if (spellManager.OnSpell())
@@ -644,7 +644,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 
         clearRoot.SetActive(false);
 
-        SetNextState(cu.ON_GAME);
+        SetNextState(State.ON_GAME);
     }
 
     public void ON_CLICK_CLEAR_GEM_FREE() // 보석 무료 충전

@@ -7,7 +7,7 @@ using System.Diagnostics;
 using System.IO;
 using Debug = UnityEngine.Debug;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.State>
 {
 	private sealed partial class gi : IEnumerator<object>, IEnumerator, IDisposable
 	{

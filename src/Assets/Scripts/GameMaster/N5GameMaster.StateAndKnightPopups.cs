@@ -7,9 +7,9 @@ using System.Linq;
 using System;
 using UnityEngine.Advertisements;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.State>
 {
-	public enum cu
+	public enum State
 	{
 		PREFARE = 0,
 		IDLE,

@@ -7,7 +7,7 @@ using UnityEngine.SocialPlatforms;
 using UnityEngine.Advertisements;
 
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.State>
 {
 	// --- Event Function start
 	void EVENT_ADD_EXP( int inAddExp, Vector3 inFromPosition )
@@ -213,7 +213,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 	public void StartGame()
 	{
 		StopAllCoroutines();
-		SetNextState(cu.PREFARE);
+		SetNextState(State.PREFARE);
 		NextState();
 	}
 
@@ -239,7 +239,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		
 		if(spellManager.OnSpell())
 			return;
-		if(m_State != cu.ON_GAME)
+		if(m_State != State.ON_GAME)
 			return;
 		
 		if(Input.touchCount == 1)
@@ -353,7 +353,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		enemyForce.PrepareEnemy(currentWave);
 		backgourndManager.Prepare();
 		yield return new WaitForSeconds(0.5f);
-		SetNextState(cu.GOTO_IDLE);
+		SetNextState(State.GOTO_IDLE);
 		LsStateMachine.NextState();
 	}
 
@@ -420,7 +420,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		SetGameSpeed(-1.0f);
 		// while 종료 후
 
-		SetNextState(cu.ON_GAME);
+		SetNextState(State.ON_GAME);
 		NextState();
 	}
 
@@ -503,7 +503,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		SetGameSpeed(-1.0f);
 		// while 종료 후
 
-		SetNextState(cu.END);
+		SetNextState(State.END);
 		NextState();
 	}
 	
@@ -534,7 +534,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		// while 종료 후
 
 
-		SetNextState(cu.GOTO_IDLE);
+		SetNextState(State.GOTO_IDLE);
 		NextState();
 	}
 	#endregion // gamestate

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.UI;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.State>
 {
 	private sealed class ChangeTileRoutine : IEnumerator<object>, IEnumerator, IDisposable
 	{
@@ -214,7 +214,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			{
 				LsAdHelper.Static.ShowBanner();
 			}
-			n5GameMaster.SetNextState(cu.GOTO_IDLE);
+			n5GameMaster.SetNextState(State.GOTO_IDLE);
 			n5GameMaster.NextState();
 			current = null;
 			state = 2;
@@ -283,7 +283,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			default:
 				return false;
 			}
-			if (n5GameMaster.m_State == cu.IDLE)
+			if (n5GameMaster.m_State == State.IDLE)
 			{
 				if (!n5GameMaster.buttonContinue.gameObject.activeSelf)
 				{
@@ -392,7 +392,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			Resources.UnloadUnusedAssets();
 			GC.Collect();
 			n5GameMaster.playerScript.HideCannonDamageDigit(true);
-			n5GameMaster.Goto(cu.IDLE);
+			n5GameMaster.Goto(State.IDLE);
 			return false;
 		}
 		object IEnumerator<object>.Current
@@ -501,7 +501,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			}
 			N5Application.Static.saveData.playTime++;
 			n5GameMaster.playerScript.HideCannonDamageDigit(false);
-			n5GameMaster.Goto(cu.READY);
+			n5GameMaster.Goto(State.READY);
 			return false;
 		}
 		object IEnumerator<object>.Current
@@ -557,7 +557,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				return true;
 			case 1:
 				state = -1;
-				n5GameMaster.SetNextState(cu.ON_GAME);
+				n5GameMaster.SetNextState(State.ON_GAME);
 				n5GameMaster.playerScript.StartGame();
 				if (!N5Application.Static.IsDoneTip())
 				{
@@ -665,7 +665,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				LsEventListener.Broadcast("EVENT_PLAY_SOUND_BGM", SOUND_BGM.BGM_1);
 				n5GameMaster.enemyForce.SetNextState(N5EnemyForce.Type.SPAWN);
 				n5GameMaster.playerScript.SetNextState(N5UnitPlayer.State.IDLE);
-				n5GameMaster.SetNextState(cu.ON_GAME);
+				n5GameMaster.SetNextState(State.ON_GAME);
 				n5GameMaster.NextState();
 				return false;
 			}
@@ -771,7 +771,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			}
 			if (num <= 3)
 			{
-				if (n5GameMaster.m_State == cu.BREAK)
+				if (n5GameMaster.m_State == State.BREAK)
 				{
 					current = null;
 					state = 3;
@@ -862,7 +862,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				state = -1;
 				n5GameMaster.enemyForce.SetNextState(N5EnemyForce.Type.SPAWN);
 				n5GameMaster.playerScript.SetNextState(N5UnitPlayer.State.IDLE);
-				n5GameMaster.SetNextState(cu.ON_GAME);
+				n5GameMaster.SetNextState(State.ON_GAME);
 				n5GameMaster.NextState();
 				return false;
 			}

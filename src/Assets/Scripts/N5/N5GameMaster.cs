@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu> {
+public partial class N5GameMaster : LsState<N5GameMaster.State> {
 	#region 小怪、城堡、炮台更新
 	private void RefreshKnightManagePowerSection() {
 		// 头像类型显示隐藏

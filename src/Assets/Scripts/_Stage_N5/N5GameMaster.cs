@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 using UnityEngine.SocialPlatforms;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.State>
 {
 	IEnumerator PanOutCameraForTip()
 	{
@@ -163,7 +163,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		StartCoroutine("CoroutineKnaightManageButton");
 		
 		EVENT_PLAYER_STATE(N5UnitPlayer.State.IDLE);
-		while(m_State == cu.ON_GAME) {
+		while(m_State == State.ON_GAME) {
 			if(testFxMode == false) {
 				UpdateTouch();
 			}
@@ -235,7 +235,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		
 		LsEventListener.Broadcast("EVENT_UI_PRINCESS_ANIMATION", new object[]{"idle"});
 		
-		SetNextState(cu.GOTO_IDLE);
+		SetNextState(State.GOTO_IDLE);
 		NextState();
 	}
 	

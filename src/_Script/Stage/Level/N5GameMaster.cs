@@ -6,7 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.State>
 {
 	public IEnumerator CoroutineOpenStoreEvent(int inAmount)
 	{
@@ -252,7 +252,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 		imageBossAlert.sprite = newImage;
 		imageBossAlert.SetNativeSize();
 
-		if (GetState() == cu.ON_GAME)
+		if (GetState() == State.ON_GAME)
 		{
 			float duration = 0;
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu> {
+public partial class N5GameMaster : LsState<N5GameMaster.State> {
 	IEnumerator CoroutineTweenLevelUp(){
 		timeScaleOldLevelup=Time.timeScale;
 		if(N5Inven.Static.princessLevel<2) N5Inven.Static.princessLevel=2;
@@ -112,7 +112,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu> {
 		imageBossAlert.sprite=sp;
 		imageBossAlert.SetNativeSize();
 
-		if(GetState()==cu.ON_GAME){
+		if(GetState()==State.ON_GAME){
 			float oldZoom=0.0f;
 			OrbitCamera cam=Camera.main.GetComponent<OrbitCamera>();
 			if(cam){

@@ -12,7 +12,7 @@ using UnityEngine.Experimental.Networking;
 using UnityEngine.Advertisements;
 
 // this stuff is JOB OF GAME MASTER
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.State>
 {
     //============================================================
     #region GAME FLOW SCENARIO STATEMACHINE

@@ -11,13 +11,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 {
 	private sealed partial class gi : IEnumerator<object>, IEnumerator, IDisposable
 	{
-		private object avz;
+		private object current;
 		object IEnumerator.Current
 		{
 			[DebuggerHidden]
 			get
 			{
-				return this.avz;
+				return this.current;
 			}
 		}
 
@@ -26,7 +26,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		{
 		}
 
-		// the body was not emitted: it ends at once
+		// it ends at once
 		bool IEnumerator.MoveNext()
 		{
 			return false;
@@ -37,7 +37,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 			[DebuggerHidden]
 			get
 			{
-				return this.avz;
+				return this.current;
 			}
 		}
 
@@ -48,20 +48,20 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		}
 	}
 
-	private sealed class gj : IEnumerator<object>, IEnumerator, IDisposable
+	private sealed class GotoMainMenuIterator : IEnumerator<object>, IEnumerator, IDisposable
 	{
 		private int state;
 		private object current;
-		public N5GameMaster awg;
+		public N5GameMaster owner;
 		[DebuggerHidden]
-		public gj(int framePadding)
+		public GotoMainMenuIterator(int initialState)
 		{
-			this.state = framePadding;
+			this.state = initialState;
 		}
 
 		private bool MoveNext()
 		{
-			N5GameMaster master = this.awg;
+			N5GameMaster master = this.owner;
 			switch (this.state)
 			{
 			case 0:
@@ -115,15 +115,15 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		}
 	}
 
-	private sealed class gk : IEnumerator<object>, IEnumerator, IDisposable
+	private sealed class CaptureIterator : IEnumerator<object>, IEnumerator, IDisposable
 	{
 		private int state;
 		private object current;
 		public string savePath;
 		[DebuggerHidden]
-		public gk(int framePadding)
+		public CaptureIterator(int initialState)
 		{
-			this.state = framePadding;
+			this.state = initialState;
 		}
 
 		private bool MoveNext()
@@ -182,22 +182,22 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		}
 	}
 
-	private sealed class gl : IEnumerator<object>, IEnumerator, IDisposable
+	private sealed class ScreenshotSocialIterator : IEnumerator<object>, IEnumerator, IDisposable
 	{
 		private int state;
 		private object current;
-		public N5GameMaster awl;
+		public N5GameMaster owner;
 		private string shareText;
 		private string imagePath;
 		[DebuggerHidden]
-		public gl(int framePadding)
+		public ScreenshotSocialIterator(int initialState)
 		{
-			this.state = framePadding;
+			this.state = initialState;
 		}
 
 		private bool MoveNext()
 		{
-			N5GameMaster master = this.awl;
+			N5GameMaster master = this.owner;
 			switch (this.state)
 			{
 			default:
@@ -326,15 +326,15 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		}
 	}
 
-	private sealed class gm : IEnumerator<object>, IEnumerator, IDisposable
+	private sealed class WaitRealtimeOneSecondIterator : IEnumerator<object>, IEnumerator, IDisposable
 	{
 		private int state;
 		private object current;
 		private float startTime;
 		[DebuggerHidden]
-		public gm(int framePadding)
+		public WaitRealtimeOneSecondIterator(int initialState)
 		{
-			this.state = framePadding;
+			this.state = initialState;
 		}
 
 		private bool MoveNext()
@@ -394,25 +394,25 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		}
 	}
 
-	private sealed class gn : IEnumerator<object>, IEnumerator, IDisposable
+	private sealed class ShowKnightIterator : IEnumerator<object>, IEnumerator, IDisposable
 	{
 		private int state;
 
 		private object current;
 
-		public N5GameMaster awt;
+		public N5GameMaster owner;
 
 		public List<N5Inven.Unit> listInven;
 
 		[DebuggerHidden]
-		public gn(int framePadding)
+		public ShowKnightIterator(int initialState)
 		{
-			this.state = framePadding;
+			this.state = initialState;
 		}
 
 		private bool MoveNext()
 		{
-			N5GameMaster master = this.awt;
+			N5GameMaster master = this.owner;
 			switch (this.state)
 			{
 			default:
@@ -542,27 +542,27 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		}
 	}
 
-	private sealed class gp : IEnumerator<object>, IEnumerator, IDisposable
+	private sealed class CannonDisplayIterator : IEnumerator<object>, IEnumerator, IDisposable
 	{
 		private int state;
 		private object current;
-		public N5GameMaster aww;
+		public N5GameMaster owner;
 		private List<N5Inven.Cannon> cannonList;
 		private N5Inven.Cannon selectedCannon;
 		private GameSaveData saveData;
 		private List<N5Inven.Cannon>.Enumerator cannonEnumerator;
 		private float waitStart;
 		[DebuggerHidden]
-		public gp(int framePadding)
+		public CannonDisplayIterator(int initialState)
 		{
-			this.state = framePadding;
+			this.state = initialState;
 		}
 
 		private bool MoveNext()
 		{
 			try
 			{
-				N5GameMaster master = this.aww;
+				N5GameMaster master = this.owner;
 				bool resumeWait = false;
 				bool guideShown = false;
 				switch (this.state)
@@ -733,27 +733,27 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		}
 	}
 
-	private sealed class gq : IEnumerator<object>, IEnumerator, IDisposable
+	private sealed class DisplayCannonballIterator : IEnumerator<object>, IEnumerator, IDisposable
 	{
 		private int state;
 		private object current;
-		public N5GameMaster axf;
+		public N5GameMaster owner;
 		public N5Inven.Cannon inCannon;
 		private int ballCount;
 		private List<N5Inven.CannonBall>.Enumerator ballEnumerator;
 		private float waitStart;
 		private int emptyIndex;
 		[DebuggerHidden]
-		public gq(int framePadding)
+		public DisplayCannonballIterator(int initialState)
 		{
-			this.state = framePadding;
+			this.state = initialState;
 		}
 
 		private bool MoveNext()
 		{
 			try
 			{
-				N5GameMaster master = this.axf;
+				N5GameMaster master = this.owner;
 				bool resumeBall = false;
 				bool resumeEmpty = false;
 				switch (this.state)
@@ -926,30 +926,30 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		}
 	}
 
-	private sealed partial class gr : IEnumerator<object>, IEnumerator, IDisposable
+	private sealed partial class KnightDisplayIterator : IEnumerator<object>, IEnumerator, IDisposable
 	{
-		private int axl;
-		private object axm;
-		public N5GameMaster axn;
-		private bool axo;
-		private int axp;
-		private bool axq;
-		private int axr;
-		private int axs;
-		private float axt;
-		private List<string> axu;
-		private List<string>.Enumerator axv;
-		private List<int>.Enumerator axw;
+		private int state;
+		private object current;
+		public N5GameMaster owner;
+		private bool noHaveKnight;
+		private int countFrame;
+		private bool newArriveKnight;
+		private int haveCount;
+		private int maxOnManage;
+		private float waitStart;
+		private List<string> listKnightIDs;
+		private List<string>.Enumerator idEnumerator;
+		private List<int>.Enumerator haveIdEnumerator;
 		[DebuggerHidden]
-		public gr(int framePadding)
+		public KnightDisplayIterator(int initialState)
 		{
-			this.axl = framePadding;
+			this.state = initialState;
 		}
 
 		[DebuggerHidden]
 		void IDisposable.Dispose()
 		{
-			switch (this.axl)
+			switch (this.state)
 			{
 			default:
 				return;
@@ -961,7 +961,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 				}
 				finally
 				{
-					this.aya();
+					this.DisposeKeyLoop();
 				}
 
 				break;
@@ -974,7 +974,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 				}
 				finally
 				{
-					this.axz();
+					this.DisposeSecondSpecialLoop();
 				}
 
 				break;
@@ -987,7 +987,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 				}
 				finally
 				{
-					this.axy();
+					this.DisposeHaveLoop();
 				}
 
 				break;
@@ -1000,7 +1000,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 				}
 				finally
 				{
-					this.axx();
+					this.DisposeFirstSpecialLoop();
 				}
 
 				break;
@@ -1013,32 +1013,32 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 			}
 		}
 
-		// finally helpers of its four loops (axv: string lists, axw: the int list)
-		private void axx()
+		// finally helpers of its four loops (idEnumerator: string lists, haveIdEnumerator: the int list)
+		private void DisposeFirstSpecialLoop()
 		{
-			this.axl = -1;
-			this.axv.Dispose();
+			this.state = -1;
+			this.idEnumerator.Dispose();
 		}
 
-		private void axy()
+		private void DisposeHaveLoop()
 		{
-			this.axl = -1;
-			this.axw.Dispose();
+			this.state = -1;
+			this.haveIdEnumerator.Dispose();
 		}
 
-		private void axz()
+		private void DisposeSecondSpecialLoop()
 		{
-			this.axl = -1;
-			this.axv.Dispose();
+			this.state = -1;
+			this.idEnumerator.Dispose();
 		}
 
-		private void aya()
+		private void DisposeKeyLoop()
 		{
-			this.axl = -1;
-			this.axv.Dispose();
+			this.state = -1;
+			this.idEnumerator.Dispose();
 		}
 
-		// the body was not emitted: it ends at once
+		// it ends at once
 		bool IEnumerator.MoveNext()
 		{
 			return false;
@@ -1049,7 +1049,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 			[DebuggerHidden]
 			get
 			{
-				return this.axm;
+				return this.current;
 			}
 		}
 
@@ -1064,7 +1064,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 			[DebuggerHidden]
 			get
 			{
-				return this.axm;
+				return this.current;
 			}
 		}
 	}

@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using PelvovelGuard;
 
-// The members that the other parts of N5GameMaster use and none of them declares.
+// N5GameMaster: its fields, life cycle, state coroutines and the event handlers of the game flow.
 public partial class N5GameMaster
 {
 	public Text knightArrivePower;
@@ -467,7 +467,7 @@ public partial class N5GameMaster
 	{
 		Static = this;
 
-		// every EVENT_* handler of the parts
+		// every EVENT_* handler of the class
 		foreach (System.Reflection.MethodInfo method in GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
 		{
 			if (method.Name.StartsWith("EVENT_"))
@@ -689,7 +689,7 @@ public partial class N5GameMaster
 			StartCoroutine(CoroutineIncreaseFrameKnightUpgrade(kinghtGetRecentID));
 	}
 
-	// Started by these names: the bodies stand under others (get-special and upgrade-done popups, the recent-knight slot).
+	// Started by these names: the get-special and upgrade-done popups, the recent-knight slot.
 	IEnumerator CoroutineGetSpecialKnight(int knightId)
 	{
 		return Start_GetSpecial(knightId);

@@ -225,7 +225,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
     {
         Debug.Log("lordetec--N5GameMaster--ON_CLICK_START");
 
-        GameObject newCanvasIngame = (GameObject)GameObject.Instantiate(prefabCanvasPlay);
+        GameObject.Instantiate(prefabCanvasPlay);
 
         startRoot.SetActive(false);
     }
@@ -348,8 +348,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
             {
                 savePath = "content://" + ImagePath;
-                byte[] bytes = datas;
-                File.WriteAllBytes(ImagePath, bytes);
+                File.WriteAllBytes(ImagePath, datas);
             }
 
         }

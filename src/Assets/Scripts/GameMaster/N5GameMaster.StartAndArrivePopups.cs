@@ -120,7 +120,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 			case 0:
 				state = -1;
 				n5GameMaster.StartCoroutine(N5Data.Static.CoroutineReadData(true));
-				Debug.Log((object)"nimo--N5GameMaster--Start");
+				Debug.Log("nimo--N5GameMaster--Start");
 				LsEventListener.Broadcast("EVENT_PLAY_SOUND_BGM", SOUND_BGM.BGM_1);
 				n5GameMaster.orbitCamera = Camera.main.GetComponent<OrbitCamera>();
 				n5GameMaster.orbitCamera._y = N5Config.Static.startCameraIdleAngle;
@@ -288,7 +288,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 				state = -1;
 				if (!LsGPGS.Static.isLogined)
 				{
-					Debug.Log((object)"- request sign in...");
+					Debug.Log("- request sign in...");
 					LsGPGS.Static.Login(n5GameMaster.LoginCallback);
 				}
 				return false;
@@ -525,7 +525,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 	public void ON_CLICK_SETTING_BACKUP_WARN_OK()
 	{
-		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_SETTING_BACKUP_WARN_OK");
+		Debug.Log("nimo--N5GameMaster--ON_CLICK_SETTING_BACKUP_WARN_OK");
 		if (LsGPGS.Static.isLogined)
 		{
 			N5Application.Static.RestoreFromCloud();
@@ -541,40 +541,40 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 	public void ON_CLICK_SETTING_BACKUP_WARN_CANCEL()
 	{
-		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_SETTING_BACKUP_WARN_CANCEL");
+		Debug.Log("nimo--N5GameMaster--ON_CLICK_SETTING_BACKUP_WARN_CANCEL");
 		N5SceneManager.Static.UnregisterClose(ON_CLICK_SETTING_BACKUP_WARN_CANCEL);
 		backupWarnRoot.SetActive(false);
 	}
 
 	public void ON_CLICK_GOTO_EVENT_PAGE()
 	{
-		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_GOTO_EVENT_PAGE");
+		Debug.Log("nimo--N5GameMaster--ON_CLICK_GOTO_EVENT_PAGE");
 		N5Data.Static.GotoEventPage();
 		ON_CLICK_GOTO_EVENT_PAGE_CLOSE();
 	}
 
 	public void ON_CLICK_GOTO_EVENT_PAGE_CLOSE()
 	{
-		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_GOTO_EVENT_PAGE_CLOSE");
+		Debug.Log("nimo--N5GameMaster--ON_CLICK_GOTO_EVENT_PAGE_CLOSE");
 		N5SceneManager.Static.UnregisterClose(ON_CLICK_GOTO_EVENT_PAGE_CLOSE);
 		eventPopupRoot.SetActive(false);
 	}
 
 	public void ON_CLICK_GOTO_CROSS_PAGE()
 	{
-		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_GOTO_CROSS_PAGE");
+		Debug.Log("nimo--N5GameMaster--ON_CLICK_GOTO_CROSS_PAGE");
 		N5Data.Static.GotoCrossPage();
 	}
 
 	public void ON_CLICK_APP_LINK()
 	{
-		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_APP_LINK");
+		Debug.Log("nimo--N5GameMaster--ON_CLICK_APP_LINK");
 		Application.OpenURL(N5Data.Static.GetConfig().appLink);
 	}
 
 	public void ON_CLICK_APPLINK_NO_POPUP24_01(bool isActive)
 	{
-		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_APPLINK_NO_POPUP24_01");
+		Debug.Log("nimo--N5GameMaster--ON_CLICK_APPLINK_NO_POPUP24_01");
 		if (toggleApplinkPopup.isOn)
 		{
 			PlayerPrefs.SetString("_APPLINK_NO_POPUP_24HOURS01", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -587,7 +587,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 	public void ON_CLICK_APPLINK_CLOSE()
 	{
-		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_APPLINK_CLOSE");
+		Debug.Log("nimo--N5GameMaster--ON_CLICK_APPLINK_CLOSE");
 		rootApplinkPopup.SetActive(false);
 		N5SceneManager.Static.UnregisterClose(ON_CLICK_APPLINK_CLOSE);
 		TweenScale tweenScale0 = TweenScale.Begin(arrayArrivePopup[0].gameObject, 0.25f, Vector3.one);
@@ -603,7 +603,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 	public void ON_CLICK_NEW_ARRIVE_NO_POPUP24_01(bool isActive)
 	{
-		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_NEW_ARRIVE_NO_POPUP24_01");
+		Debug.Log("nimo--N5GameMaster--ON_CLICK_NEW_ARRIVE_NO_POPUP24_01");
 		if (arrayToggleNewArriveNoPopup[0].isOn)
 		{
 			PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS01", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -616,7 +616,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 	public void ON_CLICK_NEW_ARRIVE_NO_POPUP24_02(bool isActive)
 	{
-		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_NEW_ARRIVE_NO_POPUP24_02");
+		Debug.Log("nimo--N5GameMaster--ON_CLICK_NEW_ARRIVE_NO_POPUP24_02");
 		if (arrayToggleNewArriveNoPopup[1].isOn)
 		{
 			PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS02", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -629,7 +629,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 	public void ON_CLICK_NEW_ARRIVE_NO_POPUP24_03(bool isActive)
 	{
-		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_NEW_ARRIVE_NO_POPUP24_03");
+		Debug.Log("nimo--N5GameMaster--ON_CLICK_NEW_ARRIVE_NO_POPUP24_03");
 		if (arrayToggleNewArriveNoPopup[2].isOn)
 		{
 			PlayerPrefs.SetString("_NEW_ARRIVE_NO_POPUP_24HOURS03", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -642,7 +642,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 	public void ON_CLICK_NEW_ARRIVE_CLOSE01()
 	{
-		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_NEW_ARRIVE_CLOSE01");
+		Debug.Log("nimo--N5GameMaster--ON_CLICK_NEW_ARRIVE_CLOSE01");
 		arrayArrivePopup[0].SetActive(false);
 		N5SceneManager.Static.UnregisterClose(ON_CLICK_NEW_ARRIVE_CLOSE01);
 		TweenScale tweenScale0 = TweenScale.Begin(arrayArrivePopup[1].gameObject, 0.25f, Vector3.one);
@@ -655,7 +655,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 	public void ON_CLICK_NEW_ARRIVE_CLOSE02()
 	{
-		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_NEW_ARRIVE_CLOSE02");
+		Debug.Log("nimo--N5GameMaster--ON_CLICK_NEW_ARRIVE_CLOSE02");
 		arrayArrivePopup[1].SetActive(false);
 		N5SceneManager.Static.UnregisterClose(ON_CLICK_NEW_ARRIVE_CLOSE02);
 		TweenScale tweenScale = TweenScale.Begin(arrayArrivePopup[2].gameObject, 0.25f, Vector3.one);
@@ -665,7 +665,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 	public void ON_CLICK_NEW_ARRIVE_CLOSE03()
 	{
-		Debug.Log((object)"nimo--N5GameMaster--ON_CLICK_NEW_ARRIVE_CLOSE03");
+		Debug.Log("nimo--N5GameMaster--ON_CLICK_NEW_ARRIVE_CLOSE03");
 		arrayArrivePopup[2].SetActive(false);
 		N5SceneManager.Static.UnregisterClose(ON_CLICK_NEW_ARRIVE_CLOSE03);
 	}
@@ -674,7 +674,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 	{
 		for (int i = 0; i < parent.childCount; i++)
 		{
-			Debug.Log((object)("父对象的名字是" + parent.name + "子对象的名字是" + parent.GetChild(i).name));
+			Debug.Log("父对象的名字是" + parent.name + "子对象的名字是" + parent.GetChild(i).name);
 			parent.GetChild(i).gameObject.SetActive(true);
 			OnShowChild(parent.GetChild(i));
 		}
@@ -685,7 +685,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		Text[] array = parent.transform.GetComponentsInChildren<Text>();
 		for (int i = 0; i < array.Length; i++)
 		{
-			Debug.Log((object)("字体父对象的名字是：" + array[i].transform.parent.name + "字体的名字是：" + array[i].transform.name + "字体是" + array[i].text));
+			Debug.Log("字体父对象的名字是：" + array[i].transform.parent.name + "字体的名字是：" + array[i].transform.name + "字体是" + array[i].text);
 		}
 	}
 
@@ -693,7 +693,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 	{
 		if (child.transform.parent != null)
 		{
-			Debug.Log((object)("find父对象是：" + child.transform.parent.name));
+			Debug.Log("find父对象是：" + child.transform.parent.name);
 			OnFindParent(child.transform.parent);
 		}
 	}
@@ -758,14 +758,14 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 	private void ChinesizationClearRoot()
 	{
-		Debug.Log((object)"nimo--游戏成功阶段界面");
+		Debug.Log("nimo--游戏成功阶段界面");
 		clearRoot.transform.Find("root/01.button/share").localScale = Vector3.zero;
 		clearRoot.transform.Find("root/Fail").GetComponent<Text>().text = "失败 !!";
 	}
 
 	private void ChinesizationKnightObject()
 	{
-		Debug.Log((object)"nimo--骑士团界面");
+		Debug.Log("nimo--骑士团界面");
 		knightObject.transform.Find("root/00.image_bg/00.image_bg_Line/Bt_Share").GetComponent<TweenScale>().enabled = false;
 		knightObject.transform.Find("root/00.image_bg/00.image_bg_Line/Bt_Share").localScale = Vector3.zero;
 		knightObject.transform.Find("root/00.image_bg/00.image_bg_Line/Bt_Share").gameObject.SetActive(false);
@@ -781,7 +781,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 			{
 				tweenScale.enabled = false;
 			}
-			Debug.Log((object)("对象的名字是" + tweenScale.name));
+			Debug.Log("对象的名字是" + tweenScale.name);
 		}
 	}
 }

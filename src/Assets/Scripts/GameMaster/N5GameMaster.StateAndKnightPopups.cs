@@ -37,7 +37,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		animGetSpecial.gameObject.SetActive(false);
 		animUpgradeDone.gameObject.SetActive(false);
 
-		LsEventListener.Broadcast("EVENT_STOP_SOUND_BGM", (object)SOUND_BGM.BGM_1);
+		LsEventListener.Broadcast("EVENT_STOP_SOUND_BGM", SOUND_BGM.BGM_1);
 
 		rootGC.SetActive(true);
 		{
@@ -72,7 +72,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 				else
 					textGetSpecialDesc2.enabled = false;
 			}
-			LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", (object)SOUND_FX.GACHA_SUCCESS);
+			LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.GACHA_SUCCESS);
 			yield return null;
 		}
 	}
@@ -87,7 +87,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		int lv = N5Inven.Static.GetKnightLevel(knightId);
 		int prev_lv = lv - 1;
 
-		LsEventListener.Broadcast("EVENT_STOP_SOUND_BGM", (object)SOUND_BGM.BGM_1);
+		LsEventListener.Broadcast("EVENT_STOP_SOUND_BGM", SOUND_BGM.BGM_1);
 
 		rootGC.SetActive(true);
 		{
@@ -137,7 +137,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 			textUpgradeDoneDesc2Prev.enabled = useSkill2;
 			textUpgradeDoneDesc2.enabled = useSkill2;
 
-			LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", (object)SOUND_FX.GACHA_SUCCESS);
+			LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.GACHA_SUCCESS);
 
 			buttonCloseUpgradeDone.interactable = false;
 
@@ -147,7 +147,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 			var ts = TweenScale.Begin(textUpgradeDoneTitle.gameObject, 0.25f, Vector3.one);
 			ts.from = Vector3.one * 2;
 			ts.method = UITweener.Method.BounceIn;
-			LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", (object)SOUND_FX.GACHA_COUNT);
+			LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.GACHA_COUNT);
 
 			textUpgradeDoneTitle.enabled = true;
 			yield return StartCoroutine(N5Application.Static.WaitforSecondUnscaled(0.25f));
@@ -155,14 +155,14 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 			ts = TweenScale.Begin(textUpgradeDoneAttackPrev.gameObject, 0.25f, Vector3.one);
 			ts.from = Vector3.one * 1.15f;
 			ts.method = UITweener.Method.BounceIn;
-			LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", (object)SOUND_FX.GACHA_COUNT);
+			LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.GACHA_COUNT);
 
 			yield return StartCoroutine(N5Application.Static.WaitforSecondUnscaled(0.25f));
 
 			ts = TweenScale.Begin(textUpgradeDoneAttack.gameObject, 0.25f, Vector3.one);
 			ts.from = Vector3.one * 1.15f;
 			ts.method = UITweener.Method.BounceIn;
-			LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", (object)SOUND_FX.GACHA_COUNT);
+			LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.GACHA_COUNT);
 
 			if (textUpgradeDoneDescPrev.enabled)
 			{
@@ -171,14 +171,14 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 				ts = TweenScale.Begin(textUpgradeDoneDescPrev.gameObject, 0.25f, Vector3.one);
 				ts.from = Vector3.one * 1.15f;
 				ts.method = UITweener.Method.BounceIn;
-				LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", (object)SOUND_FX.GACHA_COUNT);
+				LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.GACHA_COUNT);
 
 				yield return StartCoroutine(N5Application.Static.WaitforSecondUnscaled(0.25f));
 
 				ts = TweenScale.Begin(textUpgradeDoneDesc.gameObject, 0.25f, Vector3.one);
 				ts.from = Vector3.one * 1.15f;
 				ts.method = UITweener.Method.BounceIn;
-				LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", (object)SOUND_FX.GACHA_COUNT);
+				LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.GACHA_COUNT);
 				
 			}
 
@@ -189,7 +189,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 				ts = TweenScale.Begin(textUpgradeDoneDesc2Prev.gameObject, 0.25f, Vector3.one);
 				ts.from = Vector3.one * 1.15f;
 				ts.method = UITweener.Method.BounceIn;
-				LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", (object)SOUND_FX.GACHA_COUNT);
+				LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.GACHA_COUNT);
 
 
 				yield return StartCoroutine(N5Application.Static.WaitforSecondUnscaled(0.25f));
@@ -197,7 +197,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 				ts = TweenScale.Begin(textUpgradeDoneDesc2.gameObject, 0.25f, Vector3.one);
 				ts.from = Vector3.one * 1.15f;
 				ts.method = UITweener.Method.BounceIn;
-				LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", (object)SOUND_FX.GACHA_COUNT);
+				LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.GACHA_COUNT);
 			}
 
 
@@ -208,7 +208,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 			ts = TweenScale.Begin(buttonCloseUpgradeDone.gameObject, 0.25f, Vector3.one);
 			ts.from = Vector3.one * 1.15f;
 			ts.method = UITweener.Method.BounceIn;
-			LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", (object)SOUND_FX.GACHA_COUNT);
+			LsEventListener.Broadcast("EVENT_PLAY_SOUND_FX", SOUND_FX.GACHA_COUNT);
 			buttonCloseUpgradeDone.interactable = true;
 		}
 	}

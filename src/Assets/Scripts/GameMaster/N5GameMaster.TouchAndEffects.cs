@@ -249,13 +249,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 			{
 				onPressed = true;
 				onClicked = true; // 주의 : onClicked는 onPressed를 대체할 수 있다!
-				movePosition = clickPosition = (Vector3)touch.position;
+				movePosition = clickPosition = touch.position;
 			}
 				
 			if(touch.phase == TouchPhase.Moved)
 			{
 				onPressed = true;
-				movePosition = (Vector3)touch.position;
+				movePosition = touch.position;
 				positionDelata = movePosition - movePositionPrev;
 			}
 				
@@ -263,7 +263,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 			{
 				onPressed = false;
 				onReleased = true;
-				releasePosition = (Vector3)touch.position;
+				releasePosition = touch.position;
 			}
 		}
 			
@@ -283,7 +283,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 			&&
 			clickDelta.y > 85.333336f
 			&&
-			playerScript.IsHitGround((Vector3)clickPosition)
+			playerScript.IsHitGround(clickPosition)
 		  )
 		{
 			// 후퇴 이벤트 발동
@@ -294,7 +294,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		{
 			if(bossAlertRoot.activeSelf == false)
 			{
-				if(playerScript.IsHitGround((Vector3)movePosition))
+				if(playerScript.IsHitGround(movePosition))
 				{
 					if(playerScript.StartAim(movePosition))
 					{
@@ -323,7 +323,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 			else
 			{
 				playerScript.LockAim(false);
-				if(playerScript.IsHitGround((Vector3)movePosition))
+				if(playerScript.IsHitGround(movePosition))
 				{
 					playerScript.Drag(movePosition);
 				}
@@ -336,7 +336,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 		if(onReleased)
 		{
-			if(playerScript.IsHitGround((Vector3)releasePosition))
+			if(playerScript.IsHitGround(releasePosition))
 				playerScript.Attack();
 			aimStarted = false;
 		}
@@ -631,10 +631,10 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		haveAdWatch = false;
 		watchAdCount = 0;
 		
-		SetDigitWithScaling((long)N5Inven.Static.GetSpellCostThunder(), textSkill1);
+		SetDigitWithScaling(N5Inven.Static.GetSpellCostThunder(), textSkill1);
 		
-		SetDigitWithScaling((long)N5Data.Static.GetPowerFromLevelTable_Skill1(N5Inven.Static.princessLevel), textSkillPower1);
-		SetDigitWithScaling((long)N5Data.Static.GetPowerFromLevelTable_Skill2(N5Inven.Static.princessLevel), textSkillPower2);
+		SetDigitWithScaling(N5Data.Static.GetPowerFromLevelTable_Skill1(N5Inven.Static.princessLevel), textSkillPower1);
+		SetDigitWithScaling(N5Data.Static.GetPowerFromLevelTable_Skill2(N5Inven.Static.princessLevel), textSkillPower2);
 		SetDigitWithScaling(0, textSkillPower3);
 
 		SetDigitWithScaling(0, textSkill3);
@@ -996,20 +996,19 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		yield return new WaitForSeconds(0.75f);
 		
 		// Tween 강제 종료 시켜준다.
-		GameObject _go = null;
-		_go = LsUtiliTween.RemoveTweenRecursive(princessLevelUpgradeSection.gameObject);
-		_go = LsUtiliTween.RemoveTweenRecursive(princessLevelUpgradeSection.rootClickArea);
-		_go = LsUtiliTween.RemoveTweenRecursive(textPrincessLevelStart.gameObject);
-		_go = LsUtiliTween.RemoveTweenRecursive(textPrincessLevel.gameObject);
-		_go = LsUtiliTween.RemoveTweenRecursive(arrowLevelup[0]);
-		_go = LsUtiliTween.RemoveTweenRecursive(arrowLevelup[1]);
-		_go = LsUtiliTween.RemoveTweenRecursive(textHaveMax.gameObject);
-		_go = LsUtiliTween.RemoveTweenRecursive(textPricessHPMax.gameObject);
-		_go = LsUtiliTween.RemoveTweenRecursive(textPricessHP.gameObject);
-		_go = LsUtiliTween.RemoveTweenRecursive(textSkill1.gameObject);
-		_go = LsUtiliTween.RemoveTweenRecursive(textSkillPower1.gameObject);
-		_go = LsUtiliTween.RemoveTweenRecursive(princessRoot.gameObject);
-		_go = LsUtiliTween.RemoveTweenRecursive(textSkillPower2.gameObject);
+		LsUtiliTween.RemoveTweenRecursive(princessLevelUpgradeSection.gameObject);
+		LsUtiliTween.RemoveTweenRecursive(princessLevelUpgradeSection.rootClickArea);
+		LsUtiliTween.RemoveTweenRecursive(textPrincessLevelStart.gameObject);
+		LsUtiliTween.RemoveTweenRecursive(textPrincessLevel.gameObject);
+		LsUtiliTween.RemoveTweenRecursive(arrowLevelup[0]);
+		LsUtiliTween.RemoveTweenRecursive(arrowLevelup[1]);
+		LsUtiliTween.RemoveTweenRecursive(textHaveMax.gameObject);
+		LsUtiliTween.RemoveTweenRecursive(textPricessHPMax.gameObject);
+		LsUtiliTween.RemoveTweenRecursive(textPricessHP.gameObject);
+		LsUtiliTween.RemoveTweenRecursive(textSkill1.gameObject);
+		LsUtiliTween.RemoveTweenRecursive(textSkillPower1.gameObject);
+		LsUtiliTween.RemoveTweenRecursive(princessRoot.gameObject);
+		LsUtiliTween.RemoveTweenRecursive(textSkillPower2.gameObject);
 		// 강제 종료 처리 끝
 		
 		// 하트에 대한 모션
@@ -1058,13 +1057,13 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		PlayEffectTextScale(Vector3.one, textPricessHP, 3.5f);
 
 		
-		SetDigitWithScaling((long)N5Inven.Static.GetSpellCostThunder(), textSkill1);
-		SetDigitWithScaling((long)N5Data.Static.GetPowerFromLevelTable_Skill1(N5Inven.Static.princessLevel), textSkillPower1);
+		SetDigitWithScaling(N5Inven.Static.GetSpellCostThunder(), textSkill1);
+		SetDigitWithScaling(N5Data.Static.GetPowerFromLevelTable_Skill1(N5Inven.Static.princessLevel), textSkillPower1);
 		
 		PlayEffectTextScale(Vector3.one, textSkill1, 3.5f);
 		PlayEffectTextScale(Vector3.one, textSkillPower1, 3.5f);
 		
-		SetDigitWithScaling((long)N5Data.Static.GetPowerFromLevelTable_Skill2(N5Inven.Static.princessLevel), textSkillPower2);
+		SetDigitWithScaling(N5Data.Static.GetPowerFromLevelTable_Skill2(N5Inven.Static.princessLevel), textSkillPower2);
 		PlayEffectTextScale(Vector3.one, textSkillPower2, 3.5f);
 		
 		LsUtiliTween.RemoveTweenRecursive(princessRoot);
@@ -1116,7 +1115,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		
 		textureBoss.texture = null;
 		assetCurrent = Resources.Load<Texture2D>(imagePath);
-		textureBoss.texture = assetCurrent as Texture2D;
+		textureBoss.texture = assetCurrent;
 		textureBoss.MakePixelPerfect();
 		textureBoss.SetDimensions((int)(textureBoss.width * 1.25f), (int)(textureBoss.height * 1.25f));
 		

@@ -472,7 +472,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 		yield return new WaitForSeconds(2.0f);
 		
 		tipArrow.SetActive(true);
-		tple.Position(tipArrow, new Vector3(0, -3, 0), new Vector3(0, -3, 5), 0.5f);
+		TweenPingPong.Position(tipArrow, new Vector3(0, -3, 0), new Vector3(0, -3, 5), 0.5f);
 		
 
 	}

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // Tween helper: moves an object to and fro between two local positions.
-public static class tple
+public static class TweenPingPong
 {
 	public static void Position(GameObject inTarget, Vector3 inFrom, Vector3 inTo, float inTime)
 	{

@@ -111,9 +111,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 		bool IEnumerator.MoveNext()
 		{
-			int num = state;
 			N5GameMaster n5GameMaster = owner;
-			switch (num)
+			switch (state)
 			{
 			default:
 				return false;
@@ -273,9 +272,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 		bool IEnumerator.MoveNext()
 		{
-			int num = state;
 			N5GameMaster n5GameMaster = owner;
-			switch (num)
+			switch (state)
 			{
 			default:
 				return false;
@@ -342,9 +340,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 		bool IEnumerator.MoveNext()
 		{
-			int num = state;
 			N5GameMaster n5GameMaster = owner;
-			switch (num)
+			switch (state)
 			{
 			default:
 				return false;
@@ -412,9 +409,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 		bool IEnumerator.MoveNext()
 		{
-			int num = state;
 			N5GameMaster n5GameMaster = owner;
-			switch (num)
+			switch (state)
 			{
 			default:
 				return false;
@@ -473,9 +469,8 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
 
 		bool IEnumerator.MoveNext()
 		{
-			int num = state;
 			N5GameMaster n5GameMaster = owner;
-			switch (num)
+			switch (state)
 			{
 			default:
 				return false;

@@ -9,7 +9,7 @@ using Debug = UnityEngine.Debug;
 
 public partial class N5GameMaster : LsState<N5GameMaster.State>
 {
-	private sealed partial class gi : IEnumerator<object>, IEnumerator, IDisposable
+	private sealed partial class EmptyIterator : IEnumerator<object>, IEnumerator, IDisposable
 	{
 		private object current;
 		object IEnumerator.Current

@@ -705,19 +705,19 @@ public partial class N5GameMaster
 		return CoroutineIncreaseFrameKnightUpgrade(knightId);
 	}
 
-	public static int CompareKnightID(int p0, int p1)
+	public static int CompareKnightID(int left, int right)
 	{
-		return p0 - p1;
+		return left - right;
 	}
 
-	public static int CompareCannon(N5Inven.Cannon p0, N5Inven.Cannon p1)
+	public static int CompareCannon(N5Inven.Cannon left, N5Inven.Cannon right)
 	{
-		return p0.cannonSlot.CompareTo(p1.cannonSlot);
+		return left.cannonSlot.CompareTo(right.cannonSlot);
 	}
 
-	public static int CompareCannonball(N5Inven.CannonBall p0, N5Inven.CannonBall p1)
+	public static int CompareCannonball(N5Inven.CannonBall left, N5Inven.CannonBall right)
 	{
-		return p0.level.CompareTo(p1.level);
+		return left.level.CompareTo(right.level);
 	}
 
 	// Number text: in full up to 9,999, then scaled (12.3K, 4.5M, 6.7B).

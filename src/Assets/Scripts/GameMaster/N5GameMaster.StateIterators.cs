@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.UI;
 
-public partial class N5GameMaster : LsState<N5GameMaster.cu>
+public partial class N5GameMaster : LsState<N5GameMaster.State>
 {
 	private sealed class ChangeTileRoutine : IEnumerator<object>, IEnumerator, IDisposable
 	{
@@ -211,7 +211,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			{
 				LsAdHelper.Static.ShowBanner();
 			}
-			n5GameMaster.SetNextState(cu.GOTO_IDLE);
+			n5GameMaster.SetNextState(State.GOTO_IDLE);
 			n5GameMaster.NextState();
 			current = null;
 			state = 2;
@@ -280,7 +280,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			default:
 				return false;
 			}
-			if (n5GameMaster.m_State == cu.IDLE)
+			if (n5GameMaster.m_State == State.IDLE)
 			{
 				if (!n5GameMaster.buttonContinue.gameObject.activeSelf)
 				{
@@ -388,7 +388,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			Resources.UnloadUnusedAssets();
 			GC.Collect();
 			n5GameMaster.playerScript.HideCannonDamageDigit(true);
-			n5GameMaster.Goto(cu.IDLE);
+			n5GameMaster.Goto(State.IDLE);
 			return false;
 		}
 		object IEnumerator<object>.Current
@@ -496,7 +496,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			}
 			N5Application.Static.saveData.playTime++;
 			n5GameMaster.playerScript.HideCannonDamageDigit(false);
-			n5GameMaster.Goto(cu.READY);
+			n5GameMaster.Goto(State.READY);
 			return false;
 		}
 		object IEnumerator<object>.Current
@@ -552,7 +552,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				return true;
 			case 1:
 				state = -1;
-				n5GameMaster.SetNextState(cu.ON_GAME);
+				n5GameMaster.SetNextState(State.ON_GAME);
 				n5GameMaster.playerScript.StartGame();
 				if (!N5Application.Static.IsDoneTip())
 				{
@@ -660,7 +660,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				LsEventListener.Broadcast("EVENT_PLAY_SOUND_BGM", SOUND_BGM.BGM_1);
 				n5GameMaster.enemyForce.SetNextState(N5EnemyForce.State.SPAWN);
 				n5GameMaster.playerScript.SetNextState(N5UnitPlayer.State.IDLE);
-				n5GameMaster.SetNextState(cu.ON_GAME);
+				n5GameMaster.SetNextState(State.ON_GAME);
 				n5GameMaster.NextState();
 				return false;
 			}
@@ -765,7 +765,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 			}
 			if (entryState <= 3)
 			{
-				if (n5GameMaster.m_State == cu.BREAK)
+				if (n5GameMaster.m_State == State.BREAK)
 				{
 					current = null;
 					state = 3;
@@ -855,7 +855,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.cu>
 				state = -1;
 				n5GameMaster.enemyForce.SetNextState(N5EnemyForce.State.SPAWN);
 				n5GameMaster.playerScript.SetNextState(N5UnitPlayer.State.IDLE);
-				n5GameMaster.SetNextState(cu.ON_GAME);
+				n5GameMaster.SetNextState(State.ON_GAME);
 				n5GameMaster.NextState();
 				return false;
 			}

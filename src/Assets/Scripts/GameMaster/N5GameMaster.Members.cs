@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using PelvovelGuard;
 
-// The members that the other parts of N5GameMaster use and none of them declares.
+// N5GameMaster: its fields, life cycle, state coroutines and the event handlers of the game flow.
 public partial class N5GameMaster
 {
 	public Text knightArrivePower;
@@ -467,7 +467,7 @@ public partial class N5GameMaster
 	{
 		Static = this;
 
-		// every EVENT_* handler of the parts
+		// every EVENT_* handler of the class
 		foreach (System.Reflection.MethodInfo method in GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
 		{
 			if (method.Name.StartsWith("EVENT_"))
@@ -482,7 +482,7 @@ public partial class N5GameMaster
 		LsEventListener.RemoveListener(this);
 	}
 
-	// Each state of cu runs the fullest of its bodies in the parts (LsState starts "<STATE>_STATE").
+	// LsState starts the coroutine "<STATE>_STATE" of each State.
 	IEnumerator PREFARE_STATE()
 	{
 		StartCoroutine(CoroutineAddGold());
@@ -500,9 +500,9 @@ public partial class N5GameMaster
 	// The start buttons (continue, challenge, restart, play dialog) leave the title screen.
 	void EVENT_START_GAME()
 	{
-		if (m_State == cu.IDLE)
+		if (m_State == State.IDLE)
 		{
-			SetNextState(cu.GOTO_READY);
+			SetNextState(State.GOTO_READY);
 		}
 	}
 
@@ -513,7 +513,7 @@ public partial class N5GameMaster
 		haveReachedFinalWave = isLastWave;
 		canSkillMeteoPerWave = true;
 		canSkillSpearPerWave = true;
-		SetNextState(gameMode == GameMode.CHALLENGE ? cu.BREAK_ONESHOT : cu.BREAK);
+		SetNextState(gameMode == GameMode.CHALLENGE ? State.BREAK_ONESHOT : State.BREAK);
 	}
 
 	// The enemy force moved on to another stage of the wave: the line on the HUD.
@@ -531,9 +531,9 @@ public partial class N5GameMaster
 	void EVENT_SET_DAMAGE(int inDamage)
 	{
 		StartCoroutine(CoroutineAddPrincessHP(-inDamage));
-		if (princessHP <= 0 && m_State == cu.ON_GAME)
+		if (princessHP <= 0 && m_State == State.ON_GAME)
 		{
-			SetNextState(cu.END);
+			SetNextState(State.END);
 			LsEventListener.Broadcast("EVENT_END_OF_GAME");
 		}
 	}
@@ -689,7 +689,7 @@ public partial class N5GameMaster
 			StartCoroutine(CoroutineIncreaseFrameKnightUpgrade(kinghtGetRecentID));
 	}
 
-	// Started by these names: the bodies stand under others (get-special and upgrade-done popups, the recent-knight slot).
+	// Started by these names: the get-special and upgrade-done popups, the recent-knight slot.
 	IEnumerator CoroutineGetSpecialKnight(int knightId)
 	{
 		return Start_GetSpecial(knightId);
@@ -705,19 +705,19 @@ public partial class N5GameMaster
 		return CoroutineIncreaseFrameKnightUpgrade(knightId);
 	}
 
-	public static int CompareKnightID(int p0, int p1)
+	public static int CompareKnightID(int left, int right)
 	{
-		return p0 - p1;
+		return left - right;
 	}
 
-	public static int CompareCannon(N5Inven.Cannon p0, N5Inven.Cannon p1)
+	public static int CompareCannon(N5Inven.Cannon left, N5Inven.Cannon right)
 	{
-		return p0.cannonSlot.CompareTo(p1.cannonSlot);
+		return left.cannonSlot.CompareTo(right.cannonSlot);
 	}
 
-	public static int CompareCannonball(N5Inven.CannonBall p0, N5Inven.CannonBall p1)
+	public static int CompareCannonball(N5Inven.CannonBall left, N5Inven.CannonBall right)
 	{
-		return p0.level.CompareTo(p1.level);
+		return left.level.CompareTo(right.level);
 	}
 
 	// Number text: in full up to 9,999, then scaled (12.3K, 4.5M, 6.7B).
@@ -791,11 +791,11 @@ public partial class N5GameMaster
 	// Home from the pause: the game stops and the title comes back (gold and the wave reached stay).
 	void EVENT_GOTO_IDLE()
 	{
-		if (m_State == cu.ON_GAME)
+		if (m_State == State.ON_GAME)
 		{
 			StopCoroutine("CoroutineCheckSkillButton");
 			StopCoroutine("CoroutineKnaightManageButton");
-			SetNextState(cu.GOTO_IDLE);
+			SetNextState(State.GOTO_IDLE);
 		}
 	}
 
@@ -874,7 +874,7 @@ public partial class N5GameMaster
 
 	IEnumerator CoroutineQuickStart()
 	{
-		while (m_State != cu.IDLE)
+		while (m_State != State.IDLE)
 			yield return null;
 		N5Config c = N5Config.Static;
 		int slot = 0;

@@ -254,7 +254,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
     {
         Debug.Log("sasa--N5GameMaster--骑士团购买人物："+ knightID);
 
-        MyAdvertisementManager.OnShowNativeAds(PageRapeSecret.PageKnightInfo);
+        MyAdvertisementManager.OnShowNativeAds(NativeAdPage.PageKnightInfo);
 
         tipKnightManageRemove.SetActive(false);
         if (!N5Inven.Static.CanBuy(knightID))
@@ -447,7 +447,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
     public void ON_CLICK_KNIGHT_UPGRADE(int knightID)
     {
         Debug.Log("sasa--N5GameMaster--ON_CLICK_KNIGHT_UPGRADE");
-        MyAdvertisementManager.OnShowNativeAds(PageRapeSecret.PageKnightInfo);
+        MyAdvertisementManager.OnShowNativeAds(NativeAdPage.PageKnightInfo);
 
         dialogUpgrade.gameObject.SetActive(true);
         dialogUpgrade.Initialize(knightID);
@@ -475,7 +475,7 @@ public partial class N5GameMaster : LsState<N5GameMaster.State>
     public void ON_CLICK_KNIGHT_SPECIAL_DETAIL(int knightId)
     {
         Debug.Log("sasa--N5GameMaster--ON_CLICK_KNIGHT_SPECIAL_DETAIL");
-        MyAdvertisementManager.OnShowNativeAds(PageRapeSecret.PageKnightInfo);
+        MyAdvertisementManager.OnShowNativeAds(NativeAdPage.PageKnightInfo);
 
         knightSpecialDetail.SetActive(true);
 

@@ -1,5 +1,5 @@
 // Page ids passed to MyAdvertisementManager.OnShowNativeAds.
-public static class PageRapeSecret
+public static class NativeAdPage
 {
 	public const int PageKnightInfo = 2;
 }
